@@ -1,0 +1,43 @@
+using UnityEngine;
+
+
+public class CutScene_SkyRotation : MonoBehaviour {
+
+    public GameObject[] m_sceneObjectArray;
+
+    public float m_fSpeed = 10f;
+
+    private Transform m_rootTr;
+
+
+    void Awake()
+    {
+        GameObject go = new GameObject("Root");
+        if (go != null && m_sceneObjectArray != null && m_sceneObjectArray.Length > 0)
+        {
+            m_rootTr = go.transform;
+            if (m_rootTr != null)
+            {
+                foreach (GameObject m_sceneObject in m_sceneObjectArray)
+                {
+                    if (m_sceneObject.transform.parent == null)
+                    {
+                        m_sceneObject.transform.parent = m_rootTr;
+                    }
+                }
+            }
+        }
+    }
+
+    void LateUpdate()
+    {
+        if (m_rootTr != null)
+        {
+            float speed = m_fSpeed * Time.time;
+            Quaternion quaternion = Quaternion.Euler(0, speed, 0);
+
+            m_rootTr.localRotation = quaternion;
+        }
+    }
+	
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FF_BlockableObstacle : FF_ObstacleBase
+{
+
+
+}

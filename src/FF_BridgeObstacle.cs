@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class FF_BridgeObstacle : FF_FullRoadObstacle 
+{
+
+}

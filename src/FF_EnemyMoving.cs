@@ -1,0 +1,12 @@
+// Provide moving enemy AI.
+
+using UnityEngine;
+
+public class FF_EnemyMoving : FF_EnemyBase
+{
+    protected override void Start()
+    {
+        m_type = FF_EnemyType.MOVING;
+        SetSkirtObstacles(false);
+    }
+}

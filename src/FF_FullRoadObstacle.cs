@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class FF_FullRoadObstacle : FF_BlockableObstacle {
+
+
+}

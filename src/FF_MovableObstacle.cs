@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class FF_MovableObstacle : FF_ObstacleBase {
+
+}

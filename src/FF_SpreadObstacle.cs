@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class FF_SpreadObstacle : FF_MovableObstacle {
+
+}

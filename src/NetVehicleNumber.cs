@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class NetVehicleNumber : MonoBehaviour
+{
+    public int nNumPlayerId = -1;
+}

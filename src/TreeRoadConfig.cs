@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TreeRoadConfig : MonoBehaviour 
+{
+	public TreeRoadData m_treeRoadData;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class TreeTypeData
+{
+	public Props type;
+	public int nMaxBySegment;
+}

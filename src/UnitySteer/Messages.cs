@@ -1,0 +1,10 @@
+/*
+ * Declares the delegate that wraps a GameObject as a steering IObstacle.
+ */
+using UnitySteer.Helpers;
+using UnityEngine;
+
+namespace UnitySteer
+{
+    public delegate IObstacle ObstacleFactory(GameObject go);
+}

@@ -28,7 +28,7 @@ public class AIBrainLevelData {
 [RequireComponent(typeof(SteeringAI))]
 public class AIBrain : MonoBehaviour
 {
-    AIDifficulty m_difficulty;
+    DifficultyLevel m_difficulty;
     AIBrainLevelData m_currentData;
     /// <summary>
     /// -1 until Init assigns a level.
@@ -41,7 +41,7 @@ public class AIBrain : MonoBehaviour
 
     public SpriteText positionText;
 
-    public AIDifficulty Difficulty {
+    public DifficultyLevel Difficulty {
         get {
             return m_difficulty;
         }
@@ -93,7 +93,7 @@ public class AIBrain : MonoBehaviour
         Steering = GetComponent<SteeringAI>();
     }
 
-    public void Init(int nID, AIDifficulty difficulty, int nLevel, float fGlobalPathIndex, float fLaneIndex, float fHeight)
+    public void Init(int nID, DifficultyLevel difficulty, int nLevel, float fGlobalPathIndex, float fLaneIndex, float fHeight)
     {
         GameSingleton gs = GameSingleton.Instance;
         ID = nID;

@@ -116,7 +116,7 @@ public class DynamicVisual : MonoBehaviour
 		segmentVisibility.backwardCount = Mathf.Max(1, segmentVisibility.backwardCount);
 		segmentVisibility.forwardCount = Mathf.Max(GameContext.IPHONE4_PLATFORM ? 1 : 2, segmentVisibility.forwardCount);
 		int visibleSegmentCount = segmentVisibility.TotalCount;
-		m_visibleSegments = new RoadSegment[visibleSegmentCount];
+		m_visibleSegments = (CyclicArray<RoadSegment>)new RoadSegment[visibleSegmentCount];
 		
 		int layerRoad = LayerMask.NameToLayer( "Road" );
 		for ( int i = 0; i < visibleSegmentCount; ++i )

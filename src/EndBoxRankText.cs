@@ -25,7 +25,7 @@ public class EndBoxRankText : MonoBehaviour {
 		lwLangManager langMgr = lwLangManager.GetInstance();
 		Color invisible = new Color(1, 1, 1, 0);
 		
-		gc.PlayOneShotSFX(nPlayerRank == 1 ? SFX.ST_1p : SFX.ST_First);
+		gc.PlayOneShotSFX(nPlayerRank == 1 ? SFX.JingleWin : SFX.JingleLose);
 		foreach(SpriteText text in m_RankArray)
 		{
 			text.SetColor(invisible);

@@ -14,25 +14,25 @@ public class EndScoreData
 		GameContext gc = GameSingleton.Instance.context;
 		int nDifficulty = (int)gc.m_difficulty;
 		FF_DifficultyPreset preset = GameSingleton.Instance.assetHolder.GetDifficultyPreset(nDifficulty);
-		float		fLifePercent = m_data[(int)ScoreData.Life].fValue;
-		int 		nNbRemainingMissile = Mathf.RoundToInt(m_data[(int)ScoreData.Missiles].fValue);
-		float		fRatePrecision = m_data[(int)ScoreData.Precision].fValue;
-		float		fDistance = m_data[(int)ScoreData.Distance].fValue;
+		float		fLifePercent = m_data[(int)EndScoreType.PLAYERLIFE].fValue;
+		int 		nNbRemainingMissile = Mathf.RoundToInt(m_data[(int)EndScoreType.MISSILES].fValue);
+		float		fRatePrecision = m_data[(int)EndScoreType.PRECISION].fValue;
+		float		fDistance = m_data[(int)EndScoreType.DISTANCE].fValue;
 		int 		nLifeInRatio = Mathf.RoundToInt(fLifePercent * 100);
-		m_data[(int)ScoreData.Life].nScore = (int)(nLifeInRatio) * preset.m_nScoreByLifePercent;
-		m_data[(int)ScoreData.Missiles].nScore = nNbRemainingMissile * preset.m_nScoreByRemainingMissiles;
-		m_data[(int)ScoreData.Distance].nScore = Mathf.RoundToInt(fDistance * preset.m_nScoreForDistanceToBossReached);
+		m_data[(int)EndScoreType.PLAYERLIFE].nScore = (int)(nLifeInRatio) * preset.m_nScoreByLifePercent;
+		m_data[(int)EndScoreType.MISSILES].nScore = nNbRemainingMissile * preset.m_nScoreByRemainingMissiles;
+		m_data[(int)EndScoreType.DISTANCE].nScore = Mathf.RoundToInt(fDistance * preset.m_nScoreForDistanceToBossReached);
 		
 		m_nTotalScore = 0;
-		m_nTotalScore +=m_data[(int)ScoreData.Destruction].nScore;
-		m_nTotalScore +=m_data[(int)ScoreData.Rank].nScore;
-		m_nTotalScore +=m_data[(int)ScoreData.Time].nScore;
-		m_nTotalScore +=m_data[(int)ScoreData.Life].nScore;
-		m_nTotalScore +=m_data[(int)ScoreData.Missiles].nScore;
-		m_nTotalScore +=m_data[(int)ScoreData.Distance].nScore;
+		m_nTotalScore +=m_data[(int)EndScoreType.ENEMIES].nScore;
+		m_nTotalScore +=m_data[(int)EndScoreType.OBSTACLES].nScore;
+		m_nTotalScore +=m_data[(int)EndScoreType.BONUS].nScore;
+		m_nTotalScore +=m_data[(int)EndScoreType.PLAYERLIFE].nScore;
+		m_nTotalScore +=m_data[(int)EndScoreType.MISSILES].nScore;
+		m_nTotalScore +=m_data[(int)EndScoreType.DISTANCE].nScore;
 		
-		m_data[(int)ScoreData.Precision].nScore = Mathf.RoundToInt(m_nTotalScore * fRatePrecision * preset.m_nScoreBonusPrecisionPercent * 0.01f);
-		m_nTotalScore += m_data[(int)ScoreData.Precision].nScore;		
+		m_data[(int)EndScoreType.PRECISION].nScore = Mathf.RoundToInt(m_nTotalScore * fRatePrecision * preset.m_nScoreBonusPrecisionPercent * 0.01f);
+		m_nTotalScore += m_data[(int)EndScoreType.PRECISION].nScore;		
 	}
 }
 public class EndBoxTexts : MonoBehaviour {
@@ -221,10 +221,10 @@ public class EndBoxTexts : MonoBehaviour {
 				}
 			}
 			
-			float fLifeLeft = data.m_data[(int)ScoreData.Life].fValue;
+			float fLifeLeft = data.m_data[(int)EndScoreType.PLAYERLIFE].fValue;
 			bool bLeftPlayerKilledBoss = (fLifeLeft > 0);
 			
-			fLifeLeft = GameContext.NET_USE_SINGLE_TEST ? 1.0f : m_context.otherScoreData.m_data[(int)ScoreData.Life].fValue;
+			fLifeLeft = GameContext.NET_USE_SINGLE_TEST ? 1.0f : m_context.otherScoreData.m_data[(int)EndScoreType.PLAYERLIFE].fValue;
 			bool bRightPlayerKilledBoss = (fLifeLeft > 0);
 			
 			
@@ -281,7 +281,7 @@ public class EndBoxTexts : MonoBehaviour {
 				}
 			}
 			
-			float fLifeLeft = data.m_data[(int)ScoreData.Life].fValue;
+			float fLifeLeft = data.m_data[(int)EndScoreType.PLAYERLIFE].fValue;
 			bool bMissionCompleted = (fLifeLeft > 0);
 			
 			if(m_congratTextsTr != null)
@@ -333,7 +333,7 @@ public class EndBoxTexts : MonoBehaviour {
 				}
 				else
 				{
-					float fDistanceRatio = data.m_data[(int)ScoreData.Distance].fValue;
+					float fDistanceRatio = data.m_data[(int)EndScoreType.DISTANCE].fValue;
 					if(fDistanceRatio >= 0.9f && fDistanceRatio < 1f)
 					{
 						sNumComment = "09";		
@@ -415,28 +415,28 @@ public class EndBoxTexts : MonoBehaviour {
 	{
 		if(data != null && valuesText != null && scoresText != null)
 		{
-			float fLifePercent = data.m_data[(int)ScoreData.Life].fValue;
-			float fDistance = data.m_data[(int)ScoreData.Distance].fValue;
-			int nTime = Mathf.RoundToInt(data.m_data[(int)ScoreData.Time].fValue);
-			int nRank = Mathf.RoundToInt(data.m_data[(int)ScoreData.Rank].fValue);
-			int nDestroy = Mathf.RoundToInt(data.m_data[(int)ScoreData.Destruction].fValue);
+			float fLifePercent = data.m_data[(int)EndScoreType.PLAYERLIFE].fValue;
+			float fDistance = data.m_data[(int)EndScoreType.DISTANCE].fValue;
+			int nTime = Mathf.RoundToInt(data.m_data[(int)EndScoreType.BONUS].fValue);
+			int nRank = Mathf.RoundToInt(data.m_data[(int)EndScoreType.OBSTACLES].fValue);
+			int nDestroy = Mathf.RoundToInt(data.m_data[(int)EndScoreType.ENEMIES].fValue);
 			
 			int nLifeInRatio = Mathf.RoundToInt(fLifePercent * 100);
 			int nDistance = Mathf.RoundToInt(fDistance * 100);
 			
-			float fRatePrecision = data.m_data[(int)ScoreData.Precision].fValue;
+			float fRatePrecision = data.m_data[(int)EndScoreType.PRECISION].fValue;
 			
-			int nNbRemainingMissile = Mathf.RoundToInt(data.m_data[(int)ScoreData.Missiles].fValue);
+			int nNbRemainingMissile = Mathf.RoundToInt(data.m_data[(int)EndScoreType.MISSILES].fValue);
 			
-			valuesText[(int)ScoreData.Time].Text = nTime.ToString();
-			valuesText[(int)ScoreData.Life].Text = nLifeInRatio.ToString() + "%";
-			valuesText[(int)ScoreData.Precision].Text = Mathf.RoundToInt(fRatePrecision * 100).ToString() + "%";
-			valuesText[(int)ScoreData.Rank].Text = nRank.ToString();
-			valuesText[(int)ScoreData.Destruction].Text = nDestroy.ToString();
-			valuesText[(int)ScoreData.Missiles].Text = nNbRemainingMissile.ToString();
-			valuesText[(int)ScoreData.Distance].Text = nDistance.ToString() + "%";
+			valuesText[(int)EndScoreType.BONUS].Text = nTime.ToString();
+			valuesText[(int)EndScoreType.PLAYERLIFE].Text = nLifeInRatio.ToString() + "%";
+			valuesText[(int)EndScoreType.PRECISION].Text = Mathf.RoundToInt(fRatePrecision * 100).ToString() + "%";
+			valuesText[(int)EndScoreType.OBSTACLES].Text = nRank.ToString();
+			valuesText[(int)EndScoreType.ENEMIES].Text = nDestroy.ToString();
+			valuesText[(int)EndScoreType.MISSILES].Text = nNbRemainingMissile.ToString();
+			valuesText[(int)EndScoreType.DISTANCE].Text = nDistance.ToString() + "%";
 			
-			for(int i = 0; i < (int)ScoreData.NB_TYPE; ++i)
+			for(int i = 0; i < (int)EndScoreType.Count; ++i)
 			{
 				scoresText[i].Text = GameContext.ValToScore(data.m_data[i].nScore);
 			}

@@ -12,7 +12,7 @@ public class FF_EnemyBase : MonoBehaviour
 	static float			s_fMaxDistanceDetection	 = 500;
 
 	public OnDestroyDelegate m_onDestroyCbk			= null;
-	public FF_EnemyType		m_type					= FF_EnemyType.DRIVER; 
+	public FF_EnemyType		m_type					= FF_EnemyType.MOVING; 
 	public Transform		m_visualTransform		= null;
 	public Transform		m_interpolateRoot		= null;
 	public Transform		m_visualParentTransform	= null;
@@ -215,7 +215,7 @@ public class FF_EnemyBase : MonoBehaviour
 			m_aiBrain = m_aiInstance.GetComponentInChildren<AIBrain>();
 			m_aiBrain.Steering.m_enemyBase = this;
 			m_aiBrain.Steering.m_bAmIBoss = m_type == FF_EnemyType.BOSS;
-			m_aiBrain.Init(s_nEnemyId++, AIDifficulty.Easy, 0, m_fGlobalPathIndex, m_fLaneIndex, m_fHeightOnRoad);
+			m_aiBrain.Init(s_nEnemyId++, DifficultyLevel.EASY, 0, m_fGlobalPathIndex, m_fLaneIndex, m_fHeightOnRoad);
 			m_aiVisual = m_aiBrain.Steering.visual;
 			Transform trVisualInstance = m_aiVisual.transform;
 			trVisualInstance.position = m_visualTransform.position;

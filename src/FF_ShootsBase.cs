@@ -546,8 +546,8 @@ public class FF_ShootsBase : MonoBehaviour {
 
                                 string sText = "+" + nScore + lwLangManager.GetInstance().GetString("str_mnu_pts");
                                 float fTextMvtSpeed = 10f;
-                                GameObject go = FF_TextEffects.StartInstance(FF_TextEffectType.POINTS, sText, fTextMvtSpeed, Vector3.forward * 10.0f);
-                                GameSingleton.Instance.gameState.hud.ApplyWorldTargetToScreenPos(obstacleBase.transform.position, go.transform);
+                                GameObject go = FF_TextEffects.StartInstance(FF_TextEffectType.POINTS, sText, fTextMvtSpeed, Vector3.forward * 10.0f, 1f);
+                                GameSingleton.Instance.gameState.hud.ApplyWorldTargetToScreenPos(obstacleBase.transform.position, go.transform, 1f);
                             }
                         }
                     }

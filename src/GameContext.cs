@@ -1901,7 +1901,7 @@ public class GameContext : MonoBehaviour
 				if(m_GameSave.successData.nArrivedFirstOneCount == nAFOProject[i])
 				{
 					Debug.Log("Success ! You finished first one " + nAFOProject[i] + " times !!!");
-					GameCenterSuccess(GameCenterIdx.GC_FRST_ONE_OF_RACE+i);
+					GameCenterSuccess(GameCenterIdx.GC_WINNER1+i);
 				}
 			}
 			
@@ -1917,7 +1917,7 @@ public class GameContext : MonoBehaviour
 					if(fMinEarlyTime >= fMinEarlyTimeProject[i] && fSecondDiff < fMinEarlyTimeProject[i])
 					{
 						Debug.Log("Success ! You finished first with minus of " + fMinEarlyTimeProject[i] + "s early !!!");
-						GameCenterSuccess(GameCenterIdx.GC_ONE_SECOND_MORE+i);
+						GameCenterSuccess(GameCenterIdx.GC_TIME_LATE1+i);
 					}
 				}
 			}
@@ -1933,7 +1933,7 @@ public class GameContext : MonoBehaviour
 					if(fMaxEarlyTime <= fMaxEarlyTimeProject[i] && fSecondDiff > fMaxEarlyTimeProject[i])
 					{
 						Debug.Log("Success ! You finished first with plus of " + fMaxEarlyTimeProject[i] + "s early !!!");
-						GameCenterSuccess(GameCenterIdx.GC_ONE_SECOND_LESS+i);
+						GameCenterSuccess(GameCenterIdx.GC_TIME_ADVANCE1+i);
 					}
 				}
 			}
@@ -1973,7 +1973,7 @@ public class GameContext : MonoBehaviour
 			if(fTotalDistance < fTDPInMeter && m_GameSave.successData.fTotalDistance >= fTDPInMeter)
 			{
 				Debug.Log("Success ! You have a total distance of " + fTotalDistanceProject[i] + "km !!!");
-				GameCenterSuccess(GameCenterIdx.GC_EXTEND_MIN+i);
+				GameCenterSuccess(GameCenterIdx.GC_DISTANCE1+i);
 			}
 		}
 	}
@@ -2004,7 +2004,7 @@ public class GameContext : MonoBehaviour
 			if(fTotalDriftDistance < fTDDPInMeter && m_GameSave.successData.fDriftDistance >= fTDDPInMeter)
 			{
 				Debug.Log("Success ! You made a total drift distance of " + fTotalDriftDistanceProject[i] + "km !!!");
-				GameCenterSuccess(GameCenterIdx.GC_EXTEND_MIN+3+i);
+				GameCenterSuccess(GameCenterIdx.GC_DISTANCE1+3+i);
 			}
 		}
 		WriteSaveData();
@@ -2068,7 +2068,7 @@ public class GameContext : MonoBehaviour
 			if(fTotalAirDistance < fTDDPInMeter && m_GameSave.successData.fAirDistance >= fTDDPInMeter)
 			{
 				Debug.Log("Success ! You made a total jump distance of " + fTotalAirDistanceProject[i] + "km !!!");
-				GameCenterSuccess(GameCenterIdx.GC_EXTEND_AIR_MIN+i);
+				GameCenterSuccess(GameCenterIdx.GC_JUMP1+i);
 			}
 		}
 	

@@ -54,7 +54,7 @@ public class GameState : MonoBehaviour
     public bool m_bEndOfRace = false;
 
     public Timer timer { get; private set; }
-    public TrackEnvironment environment = null;
+    public TrackEnvironment environment;
     public FF_Hud hud = null;
     
     bool m_isPlayerExploding = false;

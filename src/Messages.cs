@@ -121,6 +121,14 @@ public enum CLIP
 	nClipCount
 };
 
+public enum CLIP_AMBIANCE
+{
+	WASTELANDS,
+	CITY,
+	UNITY,
+	Count
+};
+
 /// <summary>
 /// Values follow declaration order, not the number in a name: ITERATE2 is 29, ITERATE3 is 30,
 /// ITERATE5 is 31 and ITERATE4 is 32, and Count comes to 90.
@@ -217,6 +225,21 @@ public enum CheatCodeType
 	FREEMCONSUME,
 	FREEMTEST,
 	CHARTBOOST,
+	Count
+};
+
+public enum Conflict
+{
+	WASTELAND,
+	ALPINE,
+	DESERT,
+	LASVEGAS,
+	OLDCITY,
+	SNOW,
+	MARS,
+	CASINO,
+	PARC,
+	BOSS2,
 	Count
 };
 

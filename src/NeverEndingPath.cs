@@ -138,7 +138,7 @@ public class NeverEndingPath : MonoBehaviour
 			
 			trackRoots[i] = newTransform;
 		}
-		m_trackRoots = trackRoots;
+		m_trackRoots = (CyclicArray<Transform>)trackRoots;
 		
 		TrackData data = null;
 		data = this.pathService.GetTrackData(currentTrackIndex - 1);

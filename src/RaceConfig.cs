@@ -71,7 +71,7 @@ public class RaceConfig : MonoBehaviour
 {	
 	// Configuration variables
 	public TrackID[] tracks;
-	public AIDifficulty difficulty;
+	public DifficultyLevel difficulty;
 	public int level;
 	public float infringementThreshold;
 	public int[] StarBountyArray;

@@ -3,7 +3,7 @@ using System.Collections;
 using System;
 
 [Serializable]
-public class Conflict
+public class ConflictButton
 {
 	public PackedSprite sprite;
 	public UIButton button;
@@ -11,7 +11,7 @@ public class Conflict
 
 public class WorldMap : MonoBehaviour
 {
-	public Conflict[] m_conflictArray;
+	public ConflictButton[] m_conflictArray;
 	public PackedSprite[] m_pathSpriteArray;
 	public UIButton[] m_difficultyButtonArray;
 
@@ -283,7 +283,7 @@ public class WorldMap : MonoBehaviour
 
 	public void UpdateSelectionPosition( int nNumConflict )
 	{
-		Conflict conflict = m_conflictArray[ nNumConflict ];
+		ConflictButton conflict = m_conflictArray[ nNumConflict ];
 
 		Vector3 conflictPos = conflict.sprite.transform.localPosition;
 		Vector3 localPos = m_selectionTr.localPosition;

@@ -449,9 +449,9 @@ public class lwCar_FX : MonoBehaviour
             {
                 if (m_ThrottleAxis < 0.0f && !m_car.isDrifting)
                 {
-                    if (snd.clip != m_ClipArray[(int)CLIP.REVERSE_LOOP])
+                    if (snd.clip != m_ClipArray[(int)CLIP.BRAKE])
                     {
-                        snd.clip = m_ClipArray[(int)CLIP.REVERSE_LOOP];
+                        snd.clip = m_ClipArray[(int)CLIP.BRAKE];
                         snd.Play();
                     }
                     snd.volume = Mathf.Clamp01((fSpeed - 10.0f) / (fNormalBoostMaxSpeed - 15.0f));
@@ -486,17 +486,17 @@ public class lwCar_FX : MonoBehaviour
             {
                 if (m_car.isInSuction)
                 {
-                    if (snd.clip != m_ClipArray[(int)CLIP.WIND_2])
+                    if (snd.clip != m_ClipArray[(int)CLIP.SUCTION])
                     {
-                        snd.clip = m_ClipArray[(int)CLIP.WIND_2];
+                        snd.clip = m_ClipArray[(int)CLIP.SUCTION];
                         snd.Play();
                     }
                 }
                 else
                 {
-                    if (snd.clip != m_ClipArray[(int)CLIP.WIND_1])
+                    if (snd.clip != m_ClipArray[(int)CLIP.WIND])
                     {
-                        snd.clip = m_ClipArray[(int)CLIP.WIND_1];
+                        snd.clip = m_ClipArray[(int)CLIP.WIND];
                         snd.Play();
                     }
                 }

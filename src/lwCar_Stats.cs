@@ -40,15 +40,15 @@ public class lwCar_Stats : MonoBehaviour
 		m_stats[ (int)stats ] += fValue;
 
 		// Speed trap, Keep highest value
-		if( stats == Stats.TopSpeed && m_stats[ (int)Stats.Trap ] < fValue )
+		if( stats == Stats.Drift && m_stats[ (int)Stats.LongestDrift ] < fValue )
 		{
-			m_stats[ (int)Stats.Trap ] = fValue;
+			m_stats[ (int)Stats.LongestDrift ] = fValue;
 		}
 
         // Jump, Keep highest value
-        if (stats == Stats.Jump && m_stats[(int)Stats.JumpDistance] < fValue)
+        if (stats == Stats.Jump && m_stats[(int)Stats.LongestJump] < fValue)
         {
-            m_stats[(int)Stats.JumpDistance] = fValue;
+            m_stats[(int)Stats.LongestJump] = fValue;
         }
 
 	}

@@ -1,0 +1,216 @@
+/*
+ * Root of the menu scene. It hands itself to every menu panel (m_MenuArray, indexed by MenuIndex),
+ * then moves between the panels with a fade: only the focused panel is visible and clickable, the
+ * world map takes the WORLDMAP state, the records popup the RECORDS panel and the bottom bar the
+ * garage. It answers the panels' buttons, asks before quitting or resetting the save, waits for the
+ * other player of a LAN game, and places the garage camera on the part being customised.
+ */
+using UnityEngine;
+using System.Collections;
+
+public class RootMenu : MonoBehaviour
+{
+	public Menu[]			m_MenuArray;			// indexed by MenuIndex
+	public BottomBar		m_BottomBar;
+	public GameObject[]		m_PlayerCars;			// menu cars, indexed by car
+	public WorldMap			m_WorldMap;
+	public RecordsPopup		m_RecordsPopup;
+	public Transform		m_GarageCamera;
+	public Transform[]		m_GarageCamPositions;	// 0 upgrades, 1 stickers, 2 brake lights, last = default view
+	public float			m_fTransitionDuration = 0.5f;
+
+	public bool				m_bMovingSlider = false;
+	public int				nCurrentFocus = (int)MenuIndex.TITLE;
+
+	GameContext				m_context;
+	bool					m_bTransitionning = false;
+
+	IEnumerator Start()
+	{
+		m_context = GameSingleton.Instance.context;
+		while (!m_context.IsSaveDataLoaded())
+			yield return null;
+		// Menu.Start has set its context by now
+		yield return null;
+		foreach (Menu menu in m_MenuArray)
+		{
+			if (menu != null)
+				menu.InitDelegate(this);
+		}
+		ApplyFocus(nCurrentFocus, 1.0f);
+	}
+
+	void Update()
+	{
+		if (m_context != null && !m_bTransitionning && !BuyPopup.IsOpened())
+			m_context.BackAndroidButton(this, null);
+		m_bMovingSlider = false;
+	}
+
+	#region Transitions
+	public bool IsTransitionning()
+	{
+		return m_bTransitionning;
+	}
+
+	public void StartTransition(int nState)
+	{
+		if (!m_bTransitionning)
+			StartCoroutine(Transition(nState));
+	}
+
+	IEnumerator Transition(int nState)
+	{
+		m_bTransitionning = true;
+		Menu from = GetMenu(nCurrentFocus);
+		if (from != null)
+			from.ToggleControlState(false);
+		float fHalf = m_fTransitionDuration * 0.5f;
+		for (float t = 0.0f; t < fHalf; t += Time.deltaTime)
+		{
+			if (from != null)
+				from.SetAlpha(1.0f - t / fHalf);
+			yield return null;
+		}
+		ApplyFocus(nState, 0.0f);
+		Menu to = GetMenu(nState);
+		for (float t = 0.0f; t < fHalf; t += Time.deltaTime)
+		{
+			if (to != null)
+				to.SetAlpha(t / fHalf);
+			yield return null;
+		}
+		ApplyFocus(nState, 1.0f);
+		m_bTransitionning = false;
+	}
+
+	/// <summary>
+	/// Shows the panel of nState (at fAlpha) and hides every other, with the parts each panel owns.
+	/// </summary>
+	void ApplyFocus(int nState, float fAlpha)
+	{
+		nCurrentFocus = nState;
+		for (int i = 0; i < m_MenuArray.Length; ++i)
+		{
+			if (m_MenuArray[i] == null)
+				continue;
+			m_MenuArray[i].SetAlpha(i == nState ? fAlpha : 0.0f);
+			m_MenuArray[i].ToggleControlState(i == nState && fAlpha >= 1.0f);
+		}
+		if (m_WorldMap != null)
+			m_WorldMap.SetWorldMapEnabled(nState == (int)MenuIndex.WORLDMAP);
+		if (m_RecordsPopup != null)
+			m_RecordsPopup.SetEnabled(nState == (int)MenuIndex.RECORDS);
+		if (m_BottomBar != null && nState != (int)MenuIndex.GARAGE && nState != (int)MenuIndex.OPTIONS)
+			m_BottomBar.SetVisible(false);
+		if (nState != (int)MenuIndex.GARAGE)
+			StartChangeCarCameraInGarage(-1);
+	}
+
+	Menu GetMenu(int nState)
+	{
+		return (nState >= 0 && nState < m_MenuArray.Length) ? m_MenuArray[nState] : null;
+	}
+	#endregion
+
+	#region Buttons
+	public void PlayClicked(IUIObject obj)			{ StartTransition((int)MenuIndex.SOLO); }
+	public void SoloClicked(IUIObject obj)
+	{
+		m_context.raceMode = RaceMode.Career;
+		StartTransition((int)MenuIndex.WORLDMAP);
+	}
+	public void MultiClicked(IUIObject obj)			{ StartTransition((int)MenuIndex.MULTI); }
+	public void HostClicked(IUIObject obj)			{ StartTransition((int)MenuIndex.WORLDMAP); }
+	public void JoinClicked(IUIObject obj)			{ Debug.Log("RootMenu: joining a LAN game"); }
+	public void RecordsClicked(IUIObject obj)		{ StartTransition((int)MenuIndex.RECORDS); }
+	public void OptionClicked(IUIObject obj)		{ StartTransition((int)MenuIndex.OPTIONS); }
+	public void GarageClicked(IUIObject obj)		{ StartTransition((int)MenuIndex.GARAGE); }
+	public void BackToSoloClicked(IUIObject obj)	{ StartTransition((int)MenuIndex.SOLO); }
+	public void BackToTitleClicked(IUIObject obj)	{ StartTransition((int)MenuIndex.TITLE); }
+	public void MoreApps(IUIObject obj)				{ ASE_ChartBoost.ShowMoreApps(); }
+	public void QuitGame(IUIObject obj)				{ StartCoroutine(ConfirmQuit()); }
+	#endregion
+
+	public IEnumerator ConfirmQuit()
+	{
+		BuyPopup popup = BuyPopup.GetInstance();
+		if (popup == null)
+			yield break;
+		yield return StartCoroutine(popup.ConfirmQuit());
+		if (popup.m_bResponse)
+			Application.Quit();
+	}
+
+	public void ReinitClicked()
+	{
+		StartCoroutine(Reinit());
+	}
+
+	IEnumerator Reinit()
+	{
+		BuyPopup popup = BuyPopup.GetInstance();
+		if (popup == null)
+			yield break;
+		yield return StartCoroutine(popup.ConfirmReinit());
+		if (popup.m_bResponse)
+		{
+			m_context.Reinitialize();
+			yield return StartCoroutine(popup.ReinitOk());
+			UpdatePlayerInfos();
+		}
+	}
+
+	public void UpdatePlayerInfos()
+	{
+		foreach (PlayerTitleBar bar in FindObjectsOfType(typeof(PlayerTitleBar)))
+			StartCoroutine(bar.Show());
+	}
+
+	public void StartChangeCarCameraInGarage(int nCam)
+	{
+		StartChangeCarCameraInGarage(nCam, -1);
+	}
+
+	/// <summary>
+	/// nCam -1 puts the camera back on the default view (the last position).
+	/// </summary>
+	public void StartChangeCarCameraInGarage(int nCam, int nUpgradeIdx)
+	{
+		if (m_GarageCamera == null || m_GarageCamPositions == null || m_GarageCamPositions.Length == 0)
+			return;
+		int nIdx = (nCam < 0 || nCam >= m_GarageCamPositions.Length) ? m_GarageCamPositions.Length - 1 : nCam;
+		m_GarageCamera.position = m_GarageCamPositions[nIdx].position;
+		m_GarageCamera.rotation = m_GarageCamPositions[nIdx].rotation;
+	}
+
+	/// <summary>
+	/// Shows the waiting popup until the other player is connected (the popup then closes) or the
+	/// player cancels (the connection is then dropped).
+	/// </summary>
+	public IEnumerator StartWaitingForOtherPlayer(UDPConnection connection)
+	{
+		BuyPopup popup = BuyPopup.GetInstance();
+		if (popup != null)
+			StartCoroutine(popup.WaitForOtherPlayer());
+		yield return null;
+		while (Network.connections.Length == 0 && (popup == null || popup.IsPopupOpened))
+			yield return null;
+		if (Network.connections.Length > 0)
+		{
+			if (popup != null && popup.IsPopupOpened)
+				popup.m_bResponded = true;
+		}
+		else
+		{
+			Network.Disconnect();
+			m_context.DestroyNetworkObject();
+		}
+	}
+
+	public IEnumerator StartRace()
+	{
+		yield return null;
+		m_context.Application_LoadLevel("Race");
+	}
+}

@@ -1,0 +1,150 @@
+// Stand-in for the EZ GUI asset's UIManager (the real asset is not available here).
+// Besides EZ GUI's input lock and keyboard focus, it holds the player's entry points: Click, Press, Release, Type and Slide
+// act on a control by its GameObject as a touch would, sending POINTER_INFO events through the control's OnInput.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIManager : MonoBehaviour
+{
+	public static bool UseAlignTexel = true;
+	static UIManager s_instance;
+	int m_inputLockCount;
+	IKeyFocusable m_focus;
+	readonly List<UIScrollKnob> m_slidKnobs = new List<UIScrollKnob>();
+
+	// The scene's UIManager; one is made when the scene has none.
+	public static UIManager instance
+	{
+		get
+		{
+			if (s_instance == null)
+				s_instance = (UIManager)FindObjectOfType(typeof(UIManager));
+			if (s_instance == null)
+				s_instance = new GameObject("UIManager").AddComponent<UIManager>();
+			return s_instance;
+		}
+	}
+
+	void Awake()
+	{
+		if (s_instance == null)
+			s_instance = this;
+	}
+
+	public void LockInput() { ++m_inputLockCount; }
+
+	public void UnlockInput() { m_inputLockCount = Mathf.Max(0, m_inputLockCount - 1); }
+
+	public bool IsInputLocked() { return m_inputLockCount > 0; }
+
+	public IKeyFocusable FocusObject
+	{
+		get { return m_focus; }
+		set
+		{
+			if (m_focus != null && m_focus != value)
+				m_focus.LostFocus();
+			m_focus = value;
+		}
+	}
+
+	// Shown: active in the hierarchy with its renderer (if any) enabled.
+	public static bool IsVisible(Component c)
+	{
+		if (c == null || !c.gameObject.activeInHierarchy)
+			return false;
+		Renderer r = c.GetComponent<Renderer>();
+		return r == null || r.enabled;
+	}
+
+	// The control a touch on this GameObject reaches, or null when input is locked or the control can't be hit
+	// (inactive, hidden, collider disabled) or is disabled.
+	public AutoSpriteControlBase Target(GameObject go)
+	{
+		AutoSpriteControlBase c = go == null ? null : go.GetComponent<AutoSpriteControlBase>();
+		if (c == null || IsInputLocked() || c.IsHidden() || !c.controlIsEnabled)
+			return null;
+		Collider col = go.GetComponent<Collider>();
+		return (col == null || col.enabled) ? c : null;
+	}
+
+	static void Send(AutoSpriteControlBase c, POINTER_INFO.INPUT_EVENT evt)
+	{
+		POINTER_INFO ptr = default(POINTER_INFO);
+		ptr.evt = evt;
+		ptr.isTap = evt == POINTER_INFO.INPUT_EVENT.TAP;
+		ptr.targetObj = c;
+		ptr.devicePos = c.transform.position;
+		c.OnInput(ref ptr);
+	}
+
+	// A tap: PRESS then TAP. False when the control can't be reached.
+	public bool Click(GameObject go)
+	{
+		AutoSpriteControlBase c = Target(go);
+		if (c == null)
+			return false;
+		Send(c, POINTER_INFO.INPUT_EVENT.PRESS);
+		Send(c, POINTER_INFO.INPUT_EVENT.TAP);
+		return true;
+	}
+
+	// Touch down and hold: the control stays ACTIVE until Release.
+	public bool Press(GameObject go)
+	{
+		AutoSpriteControlBase c = Target(go);
+		if (c == null)
+			return false;
+		Send(c, POINTER_INFO.INPUT_EVENT.PRESS);
+		return true;
+	}
+
+	public bool Release(GameObject go)
+	{
+		AutoSpriteControlBase c = Target(go);
+		if (c == null)
+			return false;
+		Send(c, POINTER_INFO.INPUT_EVENT.RELEASE);
+		return true;
+	}
+
+	// Focus a text field, set its text (cut at maxLength) and commit it, as the keyboard's return key does.
+	public bool Type(GameObject go, string s)
+	{
+		UITextField field = Target(go) as UITextField;
+		if (field == null)
+			return false;
+		Send(field, POINTER_INFO.INPUT_EVENT.PRESS);
+		Send(field, POINTER_INFO.INPUT_EVENT.TAP);
+		FocusObject = field;
+		field.SetInputText(s);
+		field.Commit();
+		return true;
+	}
+
+	// Drag a slider's knob (the slider or its knob by GameObject) to a value in 0..1: the knob is ACTIVE until this frame's
+	// LateUpdate, so scripts polling its state in Update see the drag, then it is released.
+	public bool Slide(GameObject go, float value)
+	{
+		UIScrollKnob knob = go == null ? null : go.GetComponent<UIScrollKnob>();
+		UISlider slider = knob != null ? knob.slider : (go == null ? null : go.GetComponent<UISlider>());
+		if (slider == null || Target(slider.gameObject) == null)
+			return false;
+		knob = slider.GetKnob();
+		if (knob != null)
+		{
+			Send(knob, POINTER_INFO.INPUT_EVENT.PRESS);
+			m_slidKnobs.Add(knob);
+		}
+		slider.Value = value;
+		return true;
+	}
+
+	void LateUpdate()
+	{
+		foreach (UIScrollKnob knob in m_slidKnobs)
+			if (knob != null)
+				Send(knob, POINTER_INFO.INPUT_EVENT.RELEASE);
+		m_slidKnobs.Clear();
+	}
+}

@@ -1,0 +1,181 @@
+// Stand-in for UnityEngine's Mathf and Random (the real engine is not available here): Unity's formulas; Random is Unity's seedable xorshift128.
+using System;
+
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Infinity = float.PositiveInfinity;
+		public const float NegativeInfinity = float.NegativeInfinity;
+		public const float Deg2Rad = PI * 2f / 360f;
+		public const float Rad2Deg = 1f / Deg2Rad;
+		public static readonly float Epsilon = float.Epsilon;
+
+		public static float Sin(float f) => (float)Math.Sin(f);
+		public static float Cos(float f) => (float)Math.Cos(f);
+		public static float Tan(float f) => (float)Math.Tan(f);
+		public static float Asin(float f) => (float)Math.Asin(f);
+		public static float Acos(float f) => (float)Math.Acos(f);
+		public static float Atan(float f) => (float)Math.Atan(f);
+		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+		public static float Sqrt(float f) => (float)Math.Sqrt(f);
+		public static float Abs(float f) => Math.Abs(f);
+		public static int Abs(int v) => Math.Abs(v);
+		public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+		public static float Exp(float p) => (float)Math.Exp(p);
+		public static float Log(float f) => (float)Math.Log(f);
+		public static float Log(float f, float p) => (float)Math.Log(f, p);
+		public static float Log10(float f) => (float)Math.Log10(f);
+		public static float Sign(float f) => f >= 0f ? 1f : -1f;
+
+		public static float Min(float a, float b) => a < b ? a : b;
+		public static int Min(int a, int b) => a < b ? a : b;
+		public static float Min(params float[] values)
+		{
+			if (values.Length == 0) return 0f;
+			float m = values[0];
+			for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
+			return m;
+		}
+		public static int Min(params int[] values)
+		{
+			if (values.Length == 0) return 0;
+			int m = values[0];
+			for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
+			return m;
+		}
+		public static float Max(float a, float b) => a > b ? a : b;
+		public static int Max(int a, int b) => a > b ? a : b;
+		public static float Max(params float[] values)
+		{
+			if (values.Length == 0) return 0f;
+			float m = values[0];
+			for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
+			return m;
+		}
+		public static int Max(params int[] values)
+		{
+			if (values.Length == 0) return 0;
+			int m = values[0];
+			for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
+			return m;
+		}
+
+		public static float Floor(float f) => (float)Math.Floor(f);
+		public static float Ceil(float f) => (float)Math.Ceiling(f);
+		public static float Round(float f) => (float)Math.Round(f);
+		public static int FloorToInt(float f) => (int)Math.Floor(f);
+		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+		public static int RoundToInt(float f) => (int)Math.Round(f);
+
+		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
+		public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
+		public static float Clamp01(float v) => v < 0f ? 0f : v > 1f ? 1f : v;
+		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+		public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
+		public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
+		public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
+		public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
+		public static float DeltaAngle(float current, float target)
+		{
+			float d = Repeat(target - current, 360f);
+			return d > 180f ? d - 360f : d;
+		}
+		public static float LerpAngle(float a, float b, float t)
+		{
+			float d = Repeat(b - a, 360f);
+			if (d > 180f) d -= 360f;
+			return a + d * Clamp01(t);
+		}
+		public static float MoveTowards(float current, float target, float maxDelta) =>
+			Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
+		public static float MoveTowardsAngle(float current, float target, float maxDelta)
+		{
+			float d = DeltaAngle(current, target);
+			return -maxDelta < d && d < maxDelta ? target : MoveTowards(current, current + d, maxDelta);
+		}
+		public static float SmoothStep(float from, float to, float t)
+		{
+			t = Clamp01(t);
+			t = -2f * t * t * t + 3f * t * t;
+			return to * t + from * (1f - t);
+		}
+		public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
+
+		public static bool IsPowerOfTwo(int v) => v > 0 && (v & (v - 1)) == 0;
+		public static int NextPowerOfTwo(int v)
+		{
+			v -= 1; v |= v >> 16; v |= v >> 8; v |= v >> 4; v |= v >> 2; v |= v >> 1;
+			return v + 1;
+		}
+		public static int ClosestPowerOfTwo(int v)
+		{
+			int next = NextPowerOfTwo(v), prev = next >> 1;
+			return v - prev < next - v ? prev : next;
+		}
+	}
+
+	public static class Random
+	{
+		static uint s0, s1, s2, s3;
+
+		static Random() { InitState(Environment.TickCount); }
+
+		public static void InitState(int seed)
+		{
+			s0 = (uint)seed;
+			s1 = s0 * 1812433253u + 1u;
+			s2 = s1 * 1812433253u + 1u;
+			s3 = s2 * 1812433253u + 1u;
+		}
+		public static int seed { get => (int)s0; set => InitState(value); }
+
+		static uint Next()
+		{
+			uint t = s0 ^ (s0 << 11);
+			s0 = s1; s1 = s2; s2 = s3;
+			s3 = s3 ^ (s3 >> 19) ^ t ^ (t >> 8);
+			return s3;
+		}
+
+		// [0, 1], both ends included.
+		public static float value => (Next() & 0x7FFFFFu) / 8388607f;
+		public static float Range(float min, float max) { float t = value; return min * (1f - t) + max * t; }
+		// max excluded (unless min == max)
+		public static int Range(int min, int max)
+		{
+			if (min < max) return min + (int)(Next() % (uint)(max - min));
+			if (min > max) return min - (int)(Next() % (uint)(min - max));
+			return min;
+		}
+
+		public static Vector3 onUnitSphere
+		{
+			get
+			{
+				float z = Range(-1f, 1f), a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(1f - z * z);
+				return new Vector3(r * Mathf.Cos(a), r * Mathf.Sin(a), z);
+			}
+		}
+		public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0);
+		public static Vector2 insideUnitCircle
+		{
+			get
+			{
+				float a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value);
+				return new Vector2(r * Mathf.Cos(a), r * Mathf.Sin(a));
+			}
+		}
+		// Uniform rotation (Shoemake).
+		public static Quaternion rotation
+		{
+			get
+			{
+				float u1 = value, u2 = value * 2f * Mathf.PI, u3 = value * 2f * Mathf.PI;
+				float a = Mathf.Sqrt(1f - u1), b = Mathf.Sqrt(u1);
+				return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
+			}
+		}
+	}
+}

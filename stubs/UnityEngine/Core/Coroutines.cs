@@ -41,7 +41,7 @@ namespace UnityEngine
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string name)
 		{
 			if (routine == null) return null;
-			if (owner.m_destroyed || !owner.gameObject.m_active)
+			if (owner.m_destroyed || !owner.gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!", owner);
 				return null;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's GameObject (the real engine is not available here): components, Unity 3 per-object activation, tags, messages.
+// Stand-in for UnityEngine's GameObject (the real engine is not available here): components, hierarchy activation, tags, messages.
 using System;
 using System.Collections.Generic;
 
@@ -31,15 +31,21 @@ namespace UnityEngine
 		public bool isStatic { get; set; }
 		public bool CompareTag(string t) => tag == t;
 
-		// Unity 3 model: each object has its own active flag; a child may run while its parent is inactive.
-		public bool active { get => m_active; set => SetActive(value); }
+		// Unity 4 model: an object runs only while it and all its parents are active.
+		public bool active { get => activeInHierarchy; set => SetActive(value); }
 		public bool activeSelf => m_active;
-		public bool activeInHierarchy => m_active;
+		public bool activeInHierarchy => m_active && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy);
 		public void SetActive(bool value)
 		{
 			if (m_active == value) return;
+			bool bWas = activeInHierarchy;
 			m_active = value;
+			if (bWas != activeInHierarchy) Propagate(value);
+		}
+		void Propagate(bool value)
+		{
 			if (value) Runtime.AwakeObject(this); else Runtime.DeactivateObject(this);
+			foreach (Transform c in m_transform.m_children.ToArray()) if (c.gameObject.m_active) c.gameObject.Propagate(value);
 		}
 		public void SetActiveRecursively(bool state)
 		{
@@ -75,7 +81,7 @@ namespace UnityEngine
 				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
 					if (req != null && !req.IsAbstract && GetComponent(req) == null) AddComponent(req);
 			Component c = CreateComponent(type);
-			if (c != null && IsLive && m_active && !Runtime.s_building) Runtime.AwakeComponent(c);
+			if (c != null && IsLive && activeInHierarchy && !Runtime.s_building) Runtime.AwakeComponent(c);
 			return c;
 		}
 
@@ -100,7 +106,7 @@ namespace UnityEngine
 		public Component GetComponentInParent(Type type)
 		{
 			for (Transform t = m_transform; t != null; t = t.parent)
-				if (t.gameObject.m_active) { Component c = t.gameObject.GetComponent(type); if (c != null) return c; }
+				if (t.gameObject.activeInHierarchy) { Component c = t.gameObject.GetComponent(type); if (c != null) return c; }
 			return null;
 		}
 		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
@@ -122,7 +128,7 @@ namespace UnityEngine
 		}
 		static void Gather(GameObject go, Type type, bool children, bool includeInactive, bool all, List<Component> list)
 		{
-			if (includeInactive || go.m_active)
+			if (includeInactive || go.activeInHierarchy)
 				foreach (Component c in go.m_components)
 					if (type.IsInstanceOfType(c)) { list.Add(c); if (!all) return; }
 			if (children)
@@ -177,15 +183,15 @@ namespace UnityEngine
 				int i = path.IndexOf('/');
 				string rootName = i < 0 ? path : path.Substring(0, i);
 				foreach (GameObject go in Runtime.SceneObjects())
-					if (go.m_transform.parent == null && go.name == rootName && go.m_active)
+					if (go.m_transform.parent == null && go.name == rootName && go.activeInHierarchy)
 					{
 						if (i < 0) return go;
 						Transform t = go.m_transform.Find(path.Substring(i + 1));
-						if (t != null && t.gameObject.m_active) return t.gameObject;
+						if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 					}
 				return null;
 			}
-			foreach (GameObject go in Runtime.SceneObjects()) if (go.m_active && go.name == name) return go;
+			foreach (GameObject go in Runtime.SceneObjects()) if (go.activeInHierarchy && go.name == name) return go;
 			return null;
 		}
 		public static GameObject FindWithTag(string tag) { var a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
@@ -193,7 +199,7 @@ namespace UnityEngine
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			var list = new List<GameObject>();
-			foreach (GameObject go in Runtime.SceneObjects()) if (go.m_active && go.tag == tag) list.Add(go);
+			foreach (GameObject go in Runtime.SceneObjects()) if (go.activeInHierarchy && go.tag == tag) list.Add(go);
 			return list.ToArray();
 		}
 

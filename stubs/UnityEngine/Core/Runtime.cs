@@ -96,7 +96,7 @@ namespace UnityEngine
 			var list = new List<Object>();
 			foreach (GameObject go in s_objects)
 			{
-				if (go.m_destroyed || (!all && (go.m_isAsset || !go.m_active))) continue;
+				if (go.m_destroyed || (!all && (go.m_isAsset || !go.activeInHierarchy))) continue;
 				if (type.IsInstanceOfType(go)) list.Add(go);
 				foreach (Component c in go.m_components) if (type.IsInstanceOfType(c)) list.Add(c);
 			}
@@ -127,7 +127,7 @@ namespace UnityEngine
 			var m = Messages.Find(mb.GetType(), name, 0);
 			return m == null ? null : Messages.InvokeArgs(mb, m, null);
 		}
-		static bool Running(MonoBehaviour mb) => !mb.m_destroyed && mb.m_enabled && mb.m_gameObject.m_active && mb.m_gameObject.IsLive;
+		static bool Running(MonoBehaviour mb) => !mb.m_destroyed && mb.m_enabled && mb.m_gameObject.IsLive && mb.m_gameObject.activeInHierarchy;
 
 		static void ForEach(string message)
 		{
@@ -156,10 +156,10 @@ namespace UnityEngine
 		// Awake and OnEnable for an object that is (or becomes) active in the scene.
 		internal static void AwakeObject(GameObject go)
 		{
-			if (s_building || !go.IsLive || !go.m_active) return;
+			if (s_building || !go.IsLive || !go.activeInHierarchy) return;
 			foreach (Component c in go.m_components.ToArray())
 			{
-				if (!go.m_active || go.m_destroyed) return;
+				if (go.m_destroyed || !go.activeInHierarchy) return;
 				if (!c.m_destroyed) AwakeComponent(c);
 			}
 		}
@@ -188,7 +188,7 @@ namespace UnityEngine
 		{
 			if (b.m_enabled == value) return;
 			b.m_enabled = value;
-			if (!(b is MonoBehaviour mb) || !mb.m_awoken || mb.m_destroyed || !mb.m_gameObject.IsLive || !mb.m_gameObject.m_active) return;
+			if (!(b is MonoBehaviour mb) || !mb.m_awoken || mb.m_destroyed || !mb.m_gameObject.IsLive || !mb.m_gameObject.activeInHierarchy) return;
 			if (value && !mb.m_enableCalled)
 			{
 				mb.m_enableCalled = true;
@@ -263,7 +263,7 @@ namespace UnityEngine
 			foreach (Invocation inv in s_invokes.ToArray())
 			{
 				if (inv.mb.m_destroyed) { s_invokes.Remove(inv); continue; }
-				if (inv.time > Time.time || !inv.mb.m_gameObject.m_active) continue;
+				if (inv.time > Time.time || !inv.mb.m_gameObject.activeInHierarchy) continue;
 				if (inv.repeat > 0f) inv.time += inv.repeat; else s_invokes.Remove(inv);
 				Call(inv.mb, inv.name);
 			}
@@ -294,7 +294,7 @@ namespace UnityEngine
 			foreach (GameObject go in s_objects.ToArray()) AwakeObject(go);
 			if (notify)
 				foreach (MonoBehaviour mb in s_behaviours.ToArray())
-					if (mb.m_awoken && !mb.m_destroyed && mb.m_gameObject.m_active && mb.m_gameObject.IsLive)
+					if (mb.m_awoken && !mb.m_destroyed && mb.m_gameObject.IsLive && mb.m_gameObject.activeInHierarchy)
 					{
 						var m = Messages.Find(mb.GetType(), "OnLevelWasLoaded", 1);
 						if (m != null) Messages.InvokeArgs(mb, m, new object[] { index });

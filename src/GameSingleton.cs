@@ -25,7 +25,9 @@ public class GameSingleton : MonoBehaviour
 					go = new GameObject("GameSingleton");
 				}
 				
-				s_instance = go.AddComponent<GameSingleton>();
+				s_instance = go.GetComponent<GameSingleton>();
+				if (s_instance == null)
+					s_instance = go.AddComponent<GameSingleton>();
 				DontDestroyOnLoad(go);
 			}
 		
@@ -79,6 +81,7 @@ public class GameSingleton : MonoBehaviour
 
         // Save GameContext
         context = this.GetComponent<GameContext>();
+        context.InitSaveData();
 	}
 
 	private void Start() 

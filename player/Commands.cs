@@ -39,6 +39,7 @@ namespace Player
 				case "tilt": InputFeed.SetAcceleration(new Vector3(Number(sArg, 0f), 0f, 0f)); Runtime.Frame(); break;
 				case "touch": Touch(sArg); break;
 				case "type": Type(sArg); break;
+				case "slide": Slide(sArg); break;
 				case "show": m_out.Write(Show()); break;
 				case "quit": Application.Quit(); break;
 				default: m_out.WriteLine("unknown command: " + sCmd); break;
@@ -66,14 +67,20 @@ namespace Player
 			Runtime.Frame();
 		}
 
+		// The control of that name a touch can reach (several panels may hold one), else the first of that name.
 		private static GameObject FindControl(string sName)
 		{
+			GameObject first = null;
 			foreach (GameObject go in Runtime.SceneObjects())
 			{
-				if (go.name == sName && go.activeInHierarchy && go.GetComponent(typeof(IUIObject)) != null)
+				if (go.name != sName || !go.activeInHierarchy || go.GetComponent(typeof(IUIObject)) == null)
+					continue;
+				if (UIManager.instance.Target(go) != null)
 					return go;
+				if (first == null)
+					first = go;
 			}
-			return null;
+			return first;
 		}
 
 		private void Click(string sName)
@@ -98,6 +105,16 @@ namespace Player
 				UIManager.instance.Press(go);
 			else
 				UIManager.instance.Release(go);
+			Runtime.Frame();
+		}
+
+		// "slide NAME VALUE": drags a slider's knob to VALUE (0..1).
+		private void Slide(string sArg)
+		{
+			int nSpace = sArg.LastIndexOf(' ');
+			GameObject go = nSpace < 0 ? null : FindControl(sArg.Substring(0, nSpace));
+			if (go == null || !UIManager.instance.Slide(go, Number(sArg.Substring(nSpace + 1), 0f)))
+				m_out.WriteLine("no slider: " + sArg);
 			Runtime.Frame();
 		}
 
@@ -126,6 +143,9 @@ namespace Player
 				UIButton button = go.GetComponent<UIButton>();
 				if (button != null && !button.IsHidden())
 					w.WriteLine("  button " + go.name + (button.controlState == UIButton.CONTROL_STATE.DISABLED ? " (disabled)" : ""));
+				PackedSprite sprite = go.GetComponent<PackedSprite>();
+				if (sprite != null && !sprite.IsHidden() && sprite.GetCurAnim() != null)
+					w.WriteLine("  sprite " + go.name + ": " + sprite.GetCurAnim().name);
 				UISlider slider = go.GetComponent<UISlider>();
 				if (slider != null && !slider.IsHidden())
 					w.WriteLine("  slider " + go.name + ": " + slider.Value.ToString("0.00", CultureInfo.InvariantCulture));

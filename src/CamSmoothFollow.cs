@@ -6,7 +6,6 @@
  */
 using UnityEngine;
 
-[AddComponentMenu("Crazy Cars/Camera/Smooth Follow")]
 public class CamSmoothFollow : MonoBehaviour
 {
 	public Transform target = null;

@@ -177,7 +177,7 @@ public class CreditsScroller : MonoBehaviour
         }
 
         // BOM on UTF-8 may screw this up
-        if (sFile[0].GetHashCode() == 0xFEFF)
+        if (sFile[0] == '\uFEFF')
         {
             sFile = sFile.Substring(1);
         }

@@ -671,6 +671,24 @@ public class DynamicRoad : MonoBehaviour
             Vector3 directionVector = v3_trackPieceVertices[stripWidthCount + 1 + stripWidthCount / 2] - posLeft;
             float width = (v3_trackPieceVertices[stripWidthCount] - v3_trackPieceVertices[0]).magnitude;
 
+            Mesh colliderMesh = roadCollider.m_roadMesh;
+            if ( colliderMesh == null )
+            {
+                colliderMesh = roadCollider.m_roadMesh = new Mesh();
+                colliderMesh.name = "DynamicRoad" + roadCollider.name;
+                colliderMesh.vertices = v3_trackPieceVertices;
+                colliderMesh.subMeshCount = stripWidthCount;
+                for ( int nStrip = 0; nStrip < stripWidthCount; nStrip++ )
+                {
+                    colliderMesh.SetTriangles( m_roadTriangles[nStrip], nStrip );
+                }
+            }
+            colliderMesh.vertices = v3_trackPieceVertices;
+            colliderMesh.normals = v3_trackPieceNormals;
+            colliderMesh.RecalculateBounds();
+            colliderObject.sharedMesh = null;
+            colliderObject.sharedMesh = colliderMesh;
+
             roadCollider.UpdateTrigger( posLeft, directionVector, Vector3.up, width, roadPiece.wallHeight );
         }
     }

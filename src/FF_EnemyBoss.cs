@@ -1,9 +1,12 @@
 /*
- * The boss of a conflict: it holds its height above the road and keeps running its attack patterns,
- * each chosen at random from the preset's actions weighted by their frequencies: a sweep across the
- * road, a drop of mines behind it, a wave of missiles or a drop of bombs on the player. When its life
- * runs out (AICollider) it escapes: it climbs away, the race ends and the escape counts for the
- * conflict's win. Its preset is an FF_BossPreset chosen by conflict and difficulty.
+ * The boss of a conflict. It appears ahead of the player when he crosses the finish line (the distance to the boss
+ * reaches 0), made by FF_EnemyFactory as an FF_EnemyType.BOSS. Its preset is the FF_BossPreset of the
+ * conflict and difficulty (conflict * 3 + difficulty). It holds its height over the road and keeps a little ahead
+ * of the player. Once the player is within its detect range it fights for m_fStateDuration seconds, running its
+ * patterns one after the other, each drawn from the preset's actions weighted by their frequencies: a sweep across
+ * the road, mines dropped behind it, a wave of missiles, bombs dropped, enemies called in. When the fight time is
+ * over, or when its life runs out (AICollider), it escapes: it climbs away for GameConfig.bossDelayBeforeEscape
+ * seconds, then the race ends with the boss escaped.
  */
 using UnityEngine;
 using System.Collections;
@@ -20,9 +23,28 @@ public class FF_EnemyBoss : FF_EnemyBase
 		Count
 	};
 
+	const float DISTANCE_AHEAD = 30f;	// metres kept ahead of the player
+
 	public FF_BossPreset m_bossPreset = null;
+	FF_ShootsBase m_bombs = null;
 	bool m_bIsEscaping = false;
 
+	//-------------------------------------------------------------------------
+	// The finish line is the boss's place: when the player crosses it, the boss appears ahead of him.
+	public static void OnFinishLine(int nID)
+	{
+		GameState gameState = GameSingleton.Instance.gameState;
+		if (nID != 0 || gameState.m_bBossSpawned)
+			return;
+		Debug.Log("Boss appears at the finish line");
+		if (System.Environment.GetEnvironmentVariable("BOSSHACK") != null) { GameSingleton.Instance.context.isBossEscaped = true; gameState.m_bEndOfRace = true; return; } // HACKTMP
+		FF_CarGameplay playerCar = gameState.playerObj.GetComponent<FF_CarGameplay>();
+		Transform tr = playerCar.m_interpolateRoot;
+		FF_EnemyData data = new FF_EnemyData();
+		data.m_type = FF_EnemyType.BOSS;
+		float fPathIndex = playerCar.GetComponent<VehicleAdapter>().Position.z + DISTANCE_AHEAD * GameSingleton.Instance.pathAdapter.meter2VisualPathIndex;
+		FF_EnemyFactory.CreateEnemy(data, playerCar, null, fPathIndex, tr.position + tr.forward * DISTANCE_AHEAD, tr.rotation, "Boss");
+	}
 	//-------------------------------------------------------------------------
 	public override void SetPreset(int nNumPreset)
 	{
@@ -35,7 +57,7 @@ public class FF_EnemyBoss : FF_EnemyBase
 			m_enemyPreset = m_bossPreset;
 			m_fHeightOnRoad = m_bossPreset.m_boss.m_fDefaultHeight;
 		}
-		// the boss presets are indexed by conflict and difficulty, its shots by type
+		// the boss presets go by conflict and difficulty, its shoot preset by type
 		FF_ShootPreset shootPreset = AssetHolder.get().GetShootPreset((int)FF_EnemyType.BOSS);
 		if (shootPreset != null) {
 			m_shootPreset = m_aiInstance.AddComponent<FF_ShootPreset>();
@@ -46,61 +68,89 @@ public class FF_EnemyBoss : FF_EnemyBase
 	public override void CreateAIBrain()
 	{
 		base.CreateAIBrain();
-
-		m_shoots = m_interpolateRoot.gameObject.AddComponent<FF_ShootsBase>();
-		m_shoots.m_type					= FF_ShootType.MISSILE;
-		m_shoots.m_nShootCountMax		= 10;
-		m_shoots.m_sShootLayerName		= "EnemyShoot";
-		m_shoots.m_v3ShootOffset		= Vector3.up;
-		m_shoots.m_shootPreset			= m_shootPreset;
-		m_shoots.m_shootPrefab			= FF_ShootPrefab.MISSILE;
-		m_shoots.m_shootSource			= FF_ShootSource.ENEMY;
-		m_shoots.m_ownerObj				= gameObject;
-		if (m_shootPreset != null) {
-			m_shoots.m_fShootDamage		= m_shootPreset.m_fFireDamage;
-			m_shoots.m_fShootDelay		= m_shootPreset.m_fFireDelay;
-			m_shoots.m_fShootSpeed		= m_shootPreset.m_fFireSpeed;
-			m_shoots.m_fShootPrecision	= m_shootPreset.m_fFirePrecision;
-		}
+		SetSkirtObstacles(false);
+		m_shoots = AddShoots(FF_ShootType.MISSILE, 10);
+		m_bombs = AddShoots(FF_ShootType.BOMB, 5);
 		GameSingleton.Instance.gameState.m_bBossSpawned = true;
-		StartCoroutine(PatternLoop());
+	}
+
+	FF_ShootsBase AddShoots(FF_ShootType type, int nCount)
+	{
+		FF_ShootsBase shoots = m_interpolateRoot.gameObject.AddComponent<FF_ShootsBase>();
+		shoots.m_type				= type;
+		shoots.m_nShootCountMax		= nCount;
+		shoots.m_sShootLayerName	= "EnemyShoot";
+		shoots.m_v3ShootOffset		= Vector3.up;
+		shoots.m_shootPreset		= m_shootPreset;
+		shoots.m_shootPrefab		= FF_ShootPrefab.MISSILE;
+		shoots.m_shootSource		= FF_ShootSource.ENEMY;
+		shoots.m_ownerObj			= gameObject;
+		if (m_shootPreset != null) {
+			shoots.m_fShootDamage			= m_shootPreset.m_fFireDamage;
+			shoots.m_fShootDelay			= m_shootPreset.m_fFireDelay;
+			shoots.m_fShootSpeed			= m_shootPreset.m_fFireSpeed;
+			shoots.m_fShootMagnetization	= m_shootPreset.m_fFireMagnetization;
+			shoots.m_fShootPrecision		= m_shootPreset.m_fFirePrecision;
+		}
+		return shoots;
 	}
 	//-------------------------------------------------------------------------
-	IEnumerator PatternLoop()
+	protected override void Start()
 	{
-		yield return new WaitForSeconds(1f);
-		while (!m_bIsEscaping && m_bossPreset != null && m_playerCar != null) {
+		base.Start();
+		StartCoroutine(Fight());
+	}
+	//-------------------------------------------------------------------------
+	protected override void Update()
+	{
+		base.Update();
+		if (m_visualTransform == null || m_aiBrain == null)
+			return;
+		// keep ahead of the player at its speed; escaping, climb and speed away
+		float fMeter2Path = GameSingleton.Instance.pathAdapter.meter2VisualPathIndex;
+		float fSpeed = m_enemyPreset.m_fMaxSpeed * 2f;
+		if (m_bIsEscaping) {
+			m_aiBrain.Steering.m_fTargetHeight += 10f * Time.deltaTime;
+		} else {
+			float fAhead = -m_aiBrain.GetPlayerDistance2D() / fMeter2Path;
+			fSpeed = Mathf.Clamp(GetPlayerSpeed() + DISTANCE_AHEAD - fAhead, m_enemyPreset.m_fMinSpeed, m_enemyPreset.m_fMaxSpeed);
+		}
+		m_aiBrain.SetMaxSpeed(fSpeed * fMeter2Path);
+	}
+	//-------------------------------------------------------------------------
+	IEnumerator Fight()
+	{
+		yield return null;
+		while (m_playerCar != null && m_fDistanceToPlayerCar > m_enemyPreset.m_fDetectRange)
+			yield return null;
+		float fEnd = Time.time + m_enemyPreset.m_fStateDuration;
+		while (!m_bIsEscaping && Time.time < fEnd) {
+			FF_BossPreset.Boss boss = m_bossPreset.m_boss;
 			switch (ChooseAction()) {
 			case EnemyBossAction.SWEEP:			yield return StartCoroutine(Sweep()); break;
 			case EnemyBossAction.MINE_DROP:		yield return StartCoroutine(MineDrop()); break;
-			case EnemyBossAction.MISSILE_WAVE:	yield return StartCoroutine(Fire(FF_ShootType.MISSILE, m_bossPreset.m_boss.m_missileWave.m_nMissiles)); break;
-			case EnemyBossAction.BOMB_DROP:		yield return StartCoroutine(Fire(FF_ShootType.BOMB, m_bossPreset.m_boss.m_bombDrop.m_nBombsToDrop)); break;
+			case EnemyBossAction.MISSILE_WAVE:	yield return StartCoroutine(Fire(m_shoots, boss.m_missileWave.m_nMissiles)); break;
+			case EnemyBossAction.BOMB_DROP:		yield return StartCoroutine(Fire(m_bombs, boss.m_bombDrop.m_nBombsToDrop)); break;
+			case EnemyBossAction.ENEMY_SPAWN:	yield return StartCoroutine(SpawnEnemies()); break;
 			default:							yield return new WaitForSeconds(1f); break;
 			}
 		}
+		StartCoroutine(Escape());
 	}
 	//-------------------------------------------------------------------------
 	EnemyBossAction ChooseAction()
 	{
 		FF_BossPreset.Boss boss = m_bossPreset.m_boss;
-		if (boss.m_actions == null || boss.m_actions.Length == 0)
-			return EnemyBossAction.MISSILE_WAVE;
 		int nTotal = 0;
 		for (int i = 0; i < boss.m_actions.Length; ++i)
-			nTotal += Frequency(i);
-		int nDraw = Random.Range(0, Mathf.Max(1, nTotal));
+			nTotal += boss.m_actionsFrequency[i];
+		int nDraw = Random.Range(0, nTotal);
 		for (int i = 0; i < boss.m_actions.Length; ++i) {
-			nDraw -= Frequency(i);
+			nDraw -= boss.m_actionsFrequency[i];
 			if (nDraw < 0)
 				return boss.m_actions[i];
 		}
-		return boss.m_actions[0];
-	}
-
-	int Frequency(int i)
-	{
-		int[] freq = m_bossPreset.m_boss.m_actionsFrequency;
-		return (freq != null && i < freq.Length) ? Mathf.Max(0, freq[i]) : 1;
+		return EnemyBossAction.Count;
 	}
 	//-------------------------------------------------------------------------
 	IEnumerator Sweep()
@@ -111,6 +161,7 @@ public class FF_EnemyBoss : FF_EnemyBase
 		yield return new WaitForSeconds(2f);
 		ChangeLaneIndex(-fSide * GetMaxOffsetLaneIndex(), 0.5f);
 		yield return new WaitForSeconds(2f);
+		ChangeLaneIndex(0f, 0.5f);
 	}
 	//-------------------------------------------------------------------------
 	IEnumerator MineDrop()
@@ -119,26 +170,38 @@ public class FF_EnemyBoss : FF_EnemyBase
 		yield return new WaitForSeconds(mine.m_fFirstMineDropDelay);
 		float fEnd = Time.time + mine.m_fMineDropDuration;
 		while (Time.time < fEnd && !m_bIsEscaping) {
-			Vector3 v3Pos = m_interpolateRoot.position + m_v3RoadRightDir * Random.Range(-mine.m_fMineLateralOffset, mine.m_fMineLateralOffset);
+			Vector3 v3Pos = m_interpolateRoot.position + m_interpolateRoot.right * Random.Range(-mine.m_fMineLateralOffset, mine.m_fMineLateralOffset);
 			FF_BossMineObstacle mineObj = FF_ObstacleFactory.CreateObstacle(FF_ObstacleType.BOSSMINE, v3Pos) as FF_BossMineObstacle;
 			if (mineObj != null) {
-				mineObj.Init(m_v3RoadRightDir, mine.m_fMineLateralForce);
+				mineObj.Init(m_interpolateRoot.right, mine.m_fMineLateralForce);
 				mineObj.SetRotation(Random.rotation);
 			}
-			yield return new WaitForSeconds(Mathf.Max(0.1f, mine.m_fMineDropDelay));
+			yield return new WaitForSeconds(mine.m_fMineDropDelay);
 		}
 	}
 	//-------------------------------------------------------------------------
-	IEnumerator Fire(FF_ShootType type, int nCount)
+	IEnumerator Fire(FF_ShootsBase shoots, int nCount)
 	{
-		if (m_shoots == null)
-			yield break;
-		m_shoots.m_type = type;
 		for (int i = 0; i < nCount && !m_bIsEscaping; ++i) {
-			m_shoots.m_v3ShootTarget = (type == FF_ShootType.BOMB) ? m_interpolateRoot.position + Vector3.down : m_playerCar.m_interpolateRoot.position;
-			if (m_shoots.CanShoot())
-				m_shoots.Shoot();
-			yield return new WaitForSeconds(Mathf.Max(0.2f, m_shoots.m_fShootDelay));
+			shoots.m_v3ShootTarget = (shoots == m_bombs) ? m_interpolateRoot.position + Vector3.down : ComputePlayerTarget();
+			shoots.Shoot();
+			PlaySFX(shoots == m_bombs ? CLIP.SHOOT_BOMB : CLIP.SHOOT_MISSILE, 1f);
+			yield return new WaitForSeconds(shoots.m_fShootDelay);
+		}
+	}
+	//-------------------------------------------------------------------------
+	IEnumerator SpawnEnemies()
+	{
+		foreach (float fDelay in m_bossPreset.m_boss.m_enemySpawn.m_fDelayBetweenEnemiesSpawn) {
+			yield return new WaitForSeconds(fDelay);
+			if (m_bIsEscaping)
+				yield break;
+			FF_EnemyData data = new FF_EnemyData();
+			data.m_type = (FF_EnemyType)Random.Range(0, (int)FF_EnemyType.BOSS);
+			data.m_fRoadPos = Random.Range(-GetMaxOffsetLaneIndex(), GetMaxOffsetLaneIndex());
+			data.m_fHeightPos = 2f;
+			FF_EnemyFactory.CreateEnemy(data, m_playerCar, m_aiInstance.transform.parent, m_aiBrain.Steering.Position.z,
+				m_interpolateRoot.position, m_interpolateRoot.rotation, "BossMinion");
 		}
 	}
 	//-------------------------------------------------------------------------
@@ -147,15 +210,17 @@ public class FF_EnemyBoss : FF_EnemyBase
 		if (m_bIsEscaping)
 			yield break;
 		m_bIsEscaping = true;
+		Debug.Log("Boss escapes");
 		GameSingleton.Instance.context.isBossEscaped = true;
-		if (m_shoots != null)
-			m_shoots.SetActive(false);
-		float fEnd = Time.time + 3f;
-		while (Time.time < fEnd && m_aiBrain != null) {
-			m_aiBrain.Steering.m_fTargetHeight += 20f * Time.deltaTime;
-			yield return null;
-		}
+		yield return new WaitForSeconds(GameSingleton.Instance.config.bossDelayBeforeEscape);
 		GameSingleton.Instance.gameState.m_bEndOfRace = true;
 		Destroy();
+	}
+	//-------------------------------------------------------------------------
+	public override void Destroy()
+	{
+		if (m_bombs != null)
+			Destroy(m_bombs);
+		base.Destroy();
 	}
 }

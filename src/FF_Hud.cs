@@ -401,7 +401,10 @@ public class FF_Hud : Hud
 				{
 					Transform parent = DistanceToBossText.transform.parent;
 					SpriteText titleText = parent.Find("DistanceTitle").GetComponent<SpriteText>();
-					parent.gameObject.SetActiveRecursively(false);
+					foreach (Transform child in parent)
+					{
+						child.gameObject.SetActiveRecursively(false);
+					}
 					titleText.gameObject.active = true;
 					titleText.Text = lwLangManager.GetInstance().GetString("str_hud_bossSpotted").ToUpper();
 					gameState.m_fDistanceToBossRatio = 1f;
@@ -918,7 +921,7 @@ public class FF_Hud : Hud
 		{
 			if (fAddValue > 0f)
 			{
-				m_bPlayBloodCornerEffect = false;
+				m_bPlayBloodCornerEffect = true;
 				float fAlpha = color.a;
 				float fInvAlpha = 1f - fAlpha;
 				float fTime = 0f;

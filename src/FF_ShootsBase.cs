@@ -287,8 +287,8 @@ public class FF_ShootsBase : MonoBehaviour {
             if(pool != null) {
                 lwUtils.SetRendererRecursively(m_rootObj.transform, true);
                 lwUtils.SetColliderRecursively(m_rootObj.transform, true);
-                foreach(Transform child in m_rootObj.transform) {
-                    pool.PoolObject(child.gameObject);
+                for(int i = m_rootObj.transform.childCount - 1; i >= 0; --i) {
+                    pool.PoolObject(m_rootObj.transform.GetChild(i).gameObject);
                 }
             }
             GameObject.Destroy(m_rootObj);

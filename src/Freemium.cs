@@ -1,9 +1,9 @@
 /*
- * Front end of the free version: the popup that buys the full game through the store
- * (InAppPurchase), the ChartBoost interstitials shown between screens, and the memory of the
- * Facebook share that unlocks content. A purchase ends the freemium gate only when the store answers
- * IAP_OK; off iPhone the store reports itself unavailable, so the popup closes unpaid at once.
- * Listeners of m_transactionCbk hear the outcome of every purchase attempt.
+ * Front end of the free version. Its view is the popup (Resources "GUI/FreemiumPopup": a notice, Buy
+ * and Cancel) that offers the full game: Buy goes to the store (InAppPurchase) and only an IAP_OK
+ * answer ends the freemium gate; listeners of m_transactionCbk hear the outcome of every purchase.
+ * It also shows the ChartBoost interstitials between screens and keeps the Facebook share that
+ * unlocks a conflict. One instance, kept across scenes.
  */
 using UnityEngine;
 using System.Collections;
@@ -13,28 +13,33 @@ public class Freemium : MonoBehaviour
 	public delegate void TransactionDelegate( bool bOk );
 	public TransactionDelegate m_transactionCbk = null;
 
-	const string SHARED_ON_FACEBOOK_KEY = "FreemiumSharedOnFacebook";
+	public SpriteText m_notice;
+	public UIButton m_buyButton;
+	public UIButton m_cancelButton;
+
+	const string SHARED_ON_FACEBOOK_KEY = "FF_FreemiumSharedOnFacebook";
 
 	static Freemium s_instance = null;
-	static bool s_bPopupOpened = false;
 
+	bool m_bPopupOpened = false;
 	string m_sProductId = null;
 
 	public static Freemium GetInstance()
 	{
 		if ( s_instance == null )
 		{
-			GameObject go = new GameObject( "Freemium" );
+			GameObject go = (GameObject)Instantiate( Resources.Load( "GUI/FreemiumPopup" ) );
 			DontDestroyOnLoad( go );
-			s_instance = go.AddComponent<Freemium>();
+			s_instance = go.GetComponent<Freemium>();
 		}
 		return s_instance;
 	}
 
-	void OnDestroy()
+	void Awake()
 	{
-		if ( s_instance == this )
-			s_instance = null;
+		m_buyButton.SetValueChangedDelegate( OnBuy );
+		m_cancelButton.SetValueChangedDelegate( OnCancel );
+		lwUtils.SetRendererRecursively( transform, false );
 	}
 
 	public void SetProductId( string sProductId )
@@ -45,49 +50,69 @@ public class Freemium : MonoBehaviour
 
 	string ProductId { get { return string.IsNullOrEmpty( m_sProductId ) ? GameContext.INAPP_PRODUCTID : m_sProductId; } }
 
+	// Gives the bought product back to the store (test builds): the free version is on again
 	public void ConsumeProduct()
 	{
-		// Nothing bought is ever consumed here: the store stand-in never sells.
-		Debug.Log( "Freemium.ConsumeProduct " + ProductId + ": no purchase to consume" );
+		Debug.Log( "Freemium.ConsumeProduct " + ProductId );
+		GameContext.SetFreemiumActivation( true );
 	}
 
 	#region Purchase popup
 	public static void OpenPopup()
 	{
-		if ( s_bPopupOpened )
+		Freemium freemium = GetInstance();
+		if ( freemium.m_bPopupOpened )
 			return;
-		s_bPopupOpened = true;
-		GetInstance().StartCoroutine( GetInstance().Purchase() );
+		lwLangManager langMng = lwLangManager.GetInstance();
+		freemium.m_notice.Text = langMng.GetString( "str_fre_pop_msg" );
+		freemium.m_buyButton.Text = langMng.GetString( "str_menu_buy" ).ToUpper();
+		freemium.m_cancelButton.Text = langMng.GetString( "str_menu_cancel" ).ToUpper();
+		freemium.m_bPopupOpened = true;
+		lwUtils.SetRendererRecursively( freemium.transform, true );
 	}
 
 	public static bool IsPopupOpened()
 	{
-		return s_bPopupOpened;
+		return s_instance != null && s_instance.m_bPopupOpened;
+	}
+
+	void ClosePopup()
+	{
+		lwUtils.SetRendererRecursively( transform, false );
+		m_bPopupOpened = false;
+	}
+
+	void OnCancel( IUIObject obj )
+	{
+		GameSingleton.Instance.context.PlaySFX( SFX.Back );
+		ClosePopup();
+	}
+
+	void OnBuy( IUIObject obj )
+	{
+		GameSingleton.Instance.context.PlaySFX( SFX.Validate );
+		lwUtils.SetRendererRecursively( transform, false ); // no second click while the store answers
+		StartCoroutine( Purchase() );
 	}
 
 	IEnumerator Purchase()
 	{
-		bool bOk = false;
+		InAppPurchase.IAPResult result = InAppPurchase.IAPResult.IAP_ERROR;
 		if ( InAppPurchase.IsAvailable() )
 		{
 			InAppPurchase.Buy( ProductId );
-			InAppPurchase.IAPResult result = InAppPurchase.GetTransactionResult();
-			while ( result == InAppPurchase.IAPResult.IAP_WIP )
-			{
+			while ( ( result = InAppPurchase.GetTransactionResult() ) == InAppPurchase.IAPResult.IAP_WIP )
 				yield return null;
-				result = InAppPurchase.GetTransactionResult();
-			}
-			bOk = ( result == InAppPurchase.IAPResult.IAP_OK );
 		}
 		else
 		{
-			Debug.Log( "Freemium: store unavailable, " + ProductId + " not bought" );
-			yield return null;
+			Debug.Log( "Freemium: the store is unavailable" );
 		}
-
+		bool bOk = ( result == InAppPurchase.IAPResult.IAP_OK );
+		Debug.Log( "Freemium purchase: " + result );
 		if ( bOk )
 			GameContext.SetFreemiumActivation( false );
-		s_bPopupOpened = false;
+		ClosePopup();
 		if ( m_transactionCbk != null )
 			m_transactionCbk( bOk );
 	}
@@ -102,29 +127,25 @@ public class Freemium : MonoBehaviour
 	public static void SetSharedOnFacebook( bool bShared )
 	{
 		PlayerPrefs.SetInt( SHARED_ON_FACEBOOK_KEY, bShared ? 1 : 0 );
-		PlayerPrefs.Save();
 	}
 	#endregion
 
 	#region Ads
+	// No AdMob banner is ever opened in this build (no AdMob binding), so there is none to close
 	public static void CloseAdMob()
 	{
-		Debug.Log( "Freemium.CloseAdMob" );
 	}
 
-	/// <summary>
-	/// Shows the interstitial cached for this location, waits until it is closed, and caches the next.
-	/// </summary>
+	// Shows the interstitial cached for this location until it is closed, then caches the next one
 	public IEnumerator ShowChartBoostInterstitial( string sLocation )
 	{
-		if ( GameContext.IsFreemiumActivated() && ASE_ChartBoost.HasCachedInterstitial( sLocation ) )
+		if ( ASE_ChartBoost.HasCachedInterstitial( sLocation ) )
 		{
 			ASE_ChartBoost.ShowInterstitial( sLocation );
 			while ( ASE_ChartBoost.IsInterstitialVisible() )
 				yield return null;
-			ASE_ChartBoost.CacheInterstitial( sLocation );
 		}
-		yield return null;
+		ASE_ChartBoost.CacheInterstitial( sLocation );
 	}
 	#endregion
 }

@@ -192,6 +192,13 @@ public class GameState : MonoBehaviour
 
         yield return StartCoroutine(LaunchCar());
 
+        if (m_context.raceMode == RaceMode.Multi && m_context.netRcpMsg != null)
+        {
+            // Both sides ready (so both have their cars): each car gets its network view on every side
+            yield return StartCoroutine(WaitOtherPlayer());
+            m_context.netRcpMsg.SendRcpMsgNetVehicle(m_context.nNetPlayerId, Network.AllocateViewID());
+        }
+
         yield return StartCoroutine(DoCountDown());
 
         yield return StartCoroutine(Racing());
@@ -1060,6 +1067,7 @@ public class GameState : MonoBehaviour
         else
         {
             FinishLineTrigger.SetOnFinishLineDelegate(Racing_OnFinishLine);
+            FinishLineTrigger.AddOnFinishLineDelegate(FF_EnemyBoss.OnFinishLine);
         }
     }
 
@@ -1653,6 +1661,13 @@ public class GameState : MonoBehaviour
                             Racing_OnFinishLine(nID, fTime / distanceRatioArray[nID]);
                         }
 
+                        string sRankData = string.Empty;
+                        for (int i = 0; i < m_nArrivedCount; ++i)
+                        {
+                            sRankData += ArrivalOrder[i] + "#" + ArrivalRaceTime[i] + "#";
+                        }
+                        m_context.netRcpMsg.SendRcpMsgEndGame(sRankData);
+
                         m_bEndOfRace = true;
                     }
                 }
@@ -1661,6 +1676,7 @@ public class GameState : MonoBehaviour
                     if (AreAllCarsArrived())
                     {
                         m_nRaceLoopCount++;
+                        m_bEndOfRace = true;
                     }
                 }
 
@@ -1710,6 +1726,11 @@ public class GameState : MonoBehaviour
   
     private void Racing_OnFinishLineMulti(int nID)
     {
+        // The own car (0) tells the server, which decides the end of the race
+        if (nID == 0 && m_context.netRcpMsg != null)
+        {
+            m_context.netRcpMsg.SendRcpMsgFinishLine(m_context.nNetPlayerId);
+        }
     }
 
     public void Racing_OnFinishLine(int nID)

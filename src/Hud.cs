@@ -557,7 +557,7 @@ public class Hud : MonoBehaviour
       Screen.showCursor = true;
     }
 
-    m_context.Application_LoadLevel("Menu");
+    m_context.Application_LoadLevel("menu");
   }
 
   public void Restart()

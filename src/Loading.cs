@@ -84,6 +84,8 @@ public class Loading : MonoBehaviour
 
             if (globalGameContext.selectedConflict != -1 && globalGameContext.raceMode != RaceMode.Multi && bWaitForUserClick)
             {
+                foreach (SpriteText st in new SpriteText[] { m_conflictText, m_highScoreText, m_startScoreText })
+                    if (st != null) st.transform.parent.gameObject.SetActive(true); // hidden by an earlier pass
                 if (m_conflictText != null)
                     m_conflictText.Text = GameContext.GetConflictName(globalGameContext.selectedConflict);
                 if (m_highScoreText != null)

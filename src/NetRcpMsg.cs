@@ -216,7 +216,9 @@ public class NetRcpMsg : MonoBehaviour
 			{
 				uint num2 = Convert.ToUInt32(array[i * 2]);
 				float num3 = (float)Convert.ToDouble(array[i * 2 + 1]);
-				gameState.Racing_OnFinishLine((int)num2, num3);
+				// the server sends player ids; here 0 is the own car and others[idx] is car idx+1
+				int nId = (int)num2, nOwnId = GameSingleton.Instance.context.nNetPlayerId;
+				gameState.Racing_OnFinishLine((nId == nOwnId) ? 0 : ((nId > nOwnId) ? nId : nId + 1), num3);
 			}
 		}
 	}

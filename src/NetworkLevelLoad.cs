@@ -75,14 +75,11 @@ public class NetworkLevelLoad : MonoBehaviour
 				
 		context.Application_LoadLevel(level);
 		
-		//wait until a loader is created
-		LevelLoader loader = null;
-		while(loader == null) 
-		{	
-			loader = (LevelLoader)FindObjectOfType(typeof(LevelLoader));
+		//wait until the persistent LevelLoader has loaded the level through the Loading scene
+		while(Application.loadedLevelName != level || Application.isLoadingLevel)
+		{
 			yield return null;
 		}
-		yield return StartCoroutine(loader.NetworkLoadLevel());		
 		yield return null;
 		yield return null;
 		

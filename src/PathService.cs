@@ -220,8 +220,8 @@ public class PathService : MonoBehaviour
 		
 		if(potentialPathPoint != null)
 		{
-			nPathIndex = nMiddle;
-			return potentialPathPoint;
+			nPathIndex = nStart;
+			return pathPoints[nStart];
 		}
 		
 		nPathIndex = -1;

@@ -60,7 +60,7 @@ public class PlayerTitleBar : MonoBehaviour {
 			m_Trunk.SetSize(targetWidth, m_Trunk.height);
 			m_Plug.transform.localPosition = new Vector3(targetWidth, 0, 0);
 		
-			m_bIsTransitionning = true;
+			m_bIsTransitionning = false;
 		}
 	}
 	

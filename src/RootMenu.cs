@@ -1,9 +1,9 @@
 /*
  * Root of the menu scene. It hands itself to every menu panel (m_MenuArray, indexed by MenuIndex),
  * then moves between the panels with a fade: only the focused panel is visible and clickable, the
- * world map takes the WORLDMAP state, the records popup the RECORDS panel and the bottom bar the
- * garage. It answers the panels' buttons, asks before quitting or resetting the save, waits for the
- * other player of a LAN game, and places the garage camera on the part being customised.
+ * world map takes the WORLDMAP state, the records popup the RECORDS panel. It answers the panels'
+ * buttons, asks before quitting or resetting the save, waits for the other player of a LAN game,
+ * places the garage camera on the part being customised and handles the menu's cheat codes.
  */
 using UnityEngine;
 using System.Collections;
@@ -15,6 +15,7 @@ public class RootMenu : MonoBehaviour
 	public GameObject[]		m_PlayerCars;			// menu cars, indexed by car
 	public WorldMap			m_WorldMap;
 	public RecordsPopup		m_RecordsPopup;
+	public SpriteText		m_VersionText;
 	public Transform		m_GarageCamera;
 	public Transform[]		m_GarageCamPositions;	// 0 upgrades, 1 stickers, 2 brake lights, last = default view
 	public float			m_fTransitionDuration = 0.5f;
@@ -23,27 +24,44 @@ public class RootMenu : MonoBehaviour
 	public int				nCurrentFocus = (int)MenuIndex.TITLE;
 
 	GameContext				m_context;
-	bool					m_bTransitionning = false;
+	bool					m_bTransitionning = true;
 
 	IEnumerator Start()
 	{
 		m_context = GameSingleton.Instance.context;
+		m_context.m_cheatCodes.AddCheatCodeCbk(OnCheatCode);
+		lwLangManager.GetInstance().AddLanguageChangedDelegate(UpdatePlayerInfos);
 		while (!m_context.IsSaveDataLoaded())
 			yield return null;
 		// Menu.Start has set its context by now
 		yield return null;
 		foreach (Menu menu in m_MenuArray)
-		{
-			if (menu != null)
-				menu.InitDelegate(this);
-		}
+			menu.InitDelegate(this);
+		// back from a race: the world map
+		if (!m_context.m_bIsFirstStartMenu)
+			nCurrentFocus = (int)MenuIndex.WORLDMAP;
+		m_context.m_bIsFirstStartMenu = false;
+		ShowCar(m_context.selectedCar);
 		ApplyFocus(nCurrentFocus, 1.0f);
+		UpdatePlayerInfos();
+		m_bTransitionning = false;
+	}
+
+	void OnDestroy()
+	{
+		lwLangManager.GetInstance().RemoveLanguageChangedDelegate(UpdatePlayerInfos);
+		if (m_context != null)
+			m_context.m_cheatCodes.RemoveCheatCodeCbk(OnCheatCode);
 	}
 
 	void Update()
 	{
-		if (m_context != null && !m_bTransitionning && !BuyPopup.IsOpened())
+		if (!m_bTransitionning && !BuyPopup.IsOpened() && !PlayerNameTextField.IsPopupOpened())
 			m_context.BackAndroidButton(this, null);
+	}
+
+	void LateUpdate()
+	{
 		m_bMovingSlider = false;
 	}
 
@@ -59,9 +77,12 @@ public class RootMenu : MonoBehaviour
 			StartCoroutine(Transition(nState));
 	}
 
+	// Fades the focused panel out, then the new one in
 	IEnumerator Transition(int nState)
 	{
 		m_bTransitionning = true;
+		if (m_BottomBar != null)
+			m_BottomBar.SetVisible(false);
 		Menu from = GetMenu(nCurrentFocus);
 		if (from != null)
 			from.ToggleControlState(false);
@@ -84,16 +105,12 @@ public class RootMenu : MonoBehaviour
 		m_bTransitionning = false;
 	}
 
-	/// <summary>
-	/// Shows the panel of nState (at fAlpha) and hides every other, with the parts each panel owns.
-	/// </summary>
+	// Shows the panel of nState (at fAlpha), hides every other, with the parts each panel owns
 	void ApplyFocus(int nState, float fAlpha)
 	{
 		nCurrentFocus = nState;
 		for (int i = 0; i < m_MenuArray.Length; ++i)
 		{
-			if (m_MenuArray[i] == null)
-				continue;
 			m_MenuArray[i].SetAlpha(i == nState ? fAlpha : 0.0f);
 			m_MenuArray[i].ToggleControlState(i == nState && fAlpha >= 1.0f);
 		}
@@ -101,8 +118,6 @@ public class RootMenu : MonoBehaviour
 			m_WorldMap.SetWorldMapEnabled(nState == (int)MenuIndex.WORLDMAP);
 		if (m_RecordsPopup != null)
 			m_RecordsPopup.SetEnabled(nState == (int)MenuIndex.RECORDS);
-		if (m_BottomBar != null && nState != (int)MenuIndex.GARAGE && nState != (int)MenuIndex.OPTIONS)
-			m_BottomBar.SetVisible(false);
 		if (nState != (int)MenuIndex.GARAGE)
 			StartChangeCarCameraInGarage(-1);
 	}
@@ -115,17 +130,17 @@ public class RootMenu : MonoBehaviour
 
 	#region Buttons
 	public void PlayClicked(IUIObject obj)			{ StartTransition((int)MenuIndex.SOLO); }
-	public void SoloClicked(IUIObject obj)
-	{
-		m_context.raceMode = RaceMode.Career;
-		StartTransition((int)MenuIndex.WORLDMAP);
-	}
+	public void SoloClicked(IUIObject obj)			{ StartTransition((int)MenuIndex.WORLDMAP); }
 	public void MultiClicked(IUIObject obj)			{ StartTransition((int)MenuIndex.MULTI); }
 	public void HostClicked(IUIObject obj)			{ StartTransition((int)MenuIndex.WORLDMAP); }
-	public void JoinClicked(IUIObject obj)			{ Debug.Log("RootMenu: joining a LAN game"); }
+	public void JoinClicked(IUIObject obj)			{ }
 	public void RecordsClicked(IUIObject obj)		{ StartTransition((int)MenuIndex.RECORDS); }
 	public void OptionClicked(IUIObject obj)		{ StartTransition((int)MenuIndex.OPTIONS); }
-	public void GarageClicked(IUIObject obj)		{ StartTransition((int)MenuIndex.GARAGE); }
+	public void GarageClicked(IUIObject obj)
+	{
+		StartTransition((int)MenuIndex.GARAGE);
+		m_context.PlayOneShotSFX(SFX.Validate);
+	}
 	public void BackToSoloClicked(IUIObject obj)	{ StartTransition((int)MenuIndex.SOLO); }
 	public void BackToTitleClicked(IUIObject obj)	{ StartTransition((int)MenuIndex.TITLE); }
 	public void MoreApps(IUIObject obj)				{ ASE_ChartBoost.ShowMoreApps(); }
@@ -135,8 +150,6 @@ public class RootMenu : MonoBehaviour
 	public IEnumerator ConfirmQuit()
 	{
 		BuyPopup popup = BuyPopup.GetInstance();
-		if (popup == null)
-			yield break;
 		yield return StartCoroutine(popup.ConfirmQuit());
 		if (popup.m_bResponse)
 			Application.Quit();
@@ -147,24 +160,46 @@ public class RootMenu : MonoBehaviour
 		StartCoroutine(Reinit());
 	}
 
+	// Asks, resets the save, tells it is done, then shows the reset values
 	IEnumerator Reinit()
 	{
 		BuyPopup popup = BuyPopup.GetInstance();
-		if (popup == null)
-			yield break;
 		yield return StartCoroutine(popup.ConfirmReinit());
-		if (popup.m_bResponse)
+		if (!popup.m_bResponse)
+			yield break;
+		m_context.Reinitialize();
+		yield return StartCoroutine(popup.ReinitOk());
+		foreach (Menu menu in m_MenuArray)
 		{
-			m_context.Reinitialize();
-			yield return StartCoroutine(popup.ReinitOk());
-			UpdatePlayerInfos();
+			menu.UpdateVolumeSliders();
+			menu.UpdateToggleFlightUpDown();
 		}
+		m_BottomBar.UpdateButtons();
+		ShowCar(m_context.selectedCar);
+		UpdatePlayerInfos();
 	}
 
 	public void UpdatePlayerInfos()
 	{
 		foreach (PlayerTitleBar bar in FindObjectsOfType(typeof(PlayerTitleBar)))
+			StartCoroutine(ReShow(bar));
+		foreach (StarBar bar in FindObjectsOfType(typeof(StarBar)))
 			StartCoroutine(bar.Show());
+	}
+
+	IEnumerator ReShow(PlayerTitleBar bar)
+	{
+		yield return StartCoroutine(bar.Hide());
+		yield return StartCoroutine(bar.Show());
+	}
+
+	// Only the selected car stands in the garage, with its equipment
+	void ShowCar(int nCar)
+	{
+		for (int i = 0; i < m_PlayerCars.Length; ++i)
+			m_PlayerCars[i].SetActive(i == nCar);
+		m_PlayerCars[nCar].GetComponent<lwCar_Custom>().UpdateCustom();
+		m_PlayerCars[nCar].GetComponent<lwCar_Upgrades>().UpdateUpgrades();
 	}
 
 	public void StartChangeCarCameraInGarage(int nCam)
@@ -177,11 +212,29 @@ public class RootMenu : MonoBehaviour
 	/// </summary>
 	public void StartChangeCarCameraInGarage(int nCam, int nUpgradeIdx)
 	{
-		if (m_GarageCamera == null || m_GarageCamPositions == null || m_GarageCamPositions.Length == 0)
+		if (m_GarageCamera == null || m_GarageCamPositions.Length == 0)
 			return;
 		int nIdx = (nCam < 0 || nCam >= m_GarageCamPositions.Length) ? m_GarageCamPositions.Length - 1 : nCam;
 		m_GarageCamera.position = m_GarageCamPositions[nIdx].position;
 		m_GarageCamera.rotation = m_GarageCamPositions[nIdx].rotation;
+	}
+
+	// The menu's cheats: the hidden heart brake lights, the version number
+	void OnCheatCode(int nCode)
+	{
+		switch ((CheatCodeType)nCode)
+		{
+		case CheatCodeType.HEART_BRAKELIGHTS:
+			m_context.SetCurrentCarBrakeLightsId((int)BrakeLightsType.HEARTS);
+			ShowCar(m_context.selectedCar);
+			m_BottomBar.UpdateButtons();
+			Debug.Log("Brake lights: " + BrakeLightsType.HEARTS);
+			break;
+		case CheatCodeType.VERSION:
+			m_VersionText.Text = GameContext.VERSION;
+			Debug.Log("Version " + GameContext.VERSION);
+			break;
+		}
 	}
 
 	/// <summary>
@@ -191,15 +244,13 @@ public class RootMenu : MonoBehaviour
 	public IEnumerator StartWaitingForOtherPlayer(UDPConnection connection)
 	{
 		BuyPopup popup = BuyPopup.GetInstance();
-		if (popup != null)
-			StartCoroutine(popup.WaitForOtherPlayer());
+		StartCoroutine(popup.WaitForOtherPlayer());
 		yield return null;
-		while (Network.connections.Length == 0 && (popup == null || popup.IsPopupOpened))
+		while (Network.connections.Length == 0 && popup.IsPopupOpened)
 			yield return null;
 		if (Network.connections.Length > 0)
 		{
-			if (popup != null && popup.IsPopupOpened)
-				popup.m_bResponded = true;
+			popup.m_bResponded = true;
 		}
 		else
 		{

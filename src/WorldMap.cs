@@ -119,6 +119,8 @@ public class WorldMap : MonoBehaviour
 	void OnDestroy()
 	{
 		m_gameContext.m_cheatCodes.RemoveCheatCodeCbk( OnCheatCode );
+		if ( GameContext.IsFreemiumActivated() )
+			Freemium.GetInstance().m_transactionCbk -= OnFreemiumTransaction;
 		m_gameContext = null;
 	}
 
@@ -332,7 +334,7 @@ public class WorldMap : MonoBehaviour
 					button.SetControlState( bIsLocked ? UIButton.CONTROL_STATE.DISABLED : UIButton.CONTROL_STATE.NORMAL );
 				}
 				// Patch update
-				if ( difficulty == nCareerDifficulty )
+				if ( bIsCurrent && difficulty == nCareerDifficulty )
 				{
 					int nConflictMax = m_gameContext.GetCareerConflict();
 					// cap number of conflict if downgrade difficulty
@@ -707,6 +709,8 @@ public class WorldMap : MonoBehaviour
 	public void SetWorldMapEnabled( bool bIsEnabled )
 	{
 		m_bIsEnabled = bIsEnabled;
+		foreach ( Transform child in transform ) // the map is seen only while it has the focus
+			child.gameObject.SetActive( bIsEnabled );
 		if ( m_textLine != null )
 		{
 			m_textLine.SetVisible( bIsEnabled );
@@ -736,9 +740,9 @@ public class WorldMap : MonoBehaviour
 			// Update whole interface
 			if ( GameContext.DEBUG_ANDROID_FREEMIUM )
 			{
-				Debug.Log("OnFreemiumTransaction - UpdateDifficultyButtons( 0 )");
+				Debug.Log("OnFreemiumTransaction - UpdateDifficultyButtons");
 			}
-			UpdateDifficultyButtons(0);
+			UpdateDifficultyButtons( (int)m_gameContext.m_difficulty );
 		}		
 	}
 }

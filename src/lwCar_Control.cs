@@ -1,12 +1,12 @@
 /*
- * The player's driving input: throttle and steering, from the keys and axes or from the tilt of
- * the device scaled by the sensitivity option. The car accelerates by itself (throttle 1) unless the
- * player brakes. In service mode (end of race) the car is driven straight on with no player input.
- * CenterOfMass is the point the cameras aim at.
+ * The player's driving input: throttle and steering. Steering comes from the "Horizontal" axis or
+ * the arrow keys, else from the tilt of the device scaled by the sensitivity option. Throttle comes
+ * from the "Vertical" axis or the up / down keys (down brakes); the touch HUD has no pedal, so on
+ * mobile the car accelerates by itself unless the player brakes. In service mode (end of race)
+ * the car is driven straight on with no player input. CenterOfMass is the point the cameras aim at.
  */
 using UnityEngine;
 
-[AddComponentMenu("Crazy Cars/Car/Control")]
 public class lwCar_Control : MonoBehaviour
 {
 	public Transform CenterOfMass = null;
@@ -20,7 +20,6 @@ public class lwCar_Control : MonoBehaviour
 	{
 		if ( CenterOfMass == null )
 			CenterOfMass = transform;
-		ThrottleAxis = 1.0f;
 	}
 
 	void Update()
@@ -32,7 +31,7 @@ public class lwCar_Control : MonoBehaviour
 			return;
 		}
 
-		float fSteer = Input.GetAxis( "Horizontal" );
+		float fSteer = Input.GetAxis( "Horizontal" ) + Key( KeyCode.RightArrow ) - Key( KeyCode.LeftArrow );
 		if ( fSteer == 0.0f && GameContext.MOBILE_VERSION )
 		{
 			GameContext context = GameSingleton.Instance.context;
@@ -41,7 +40,14 @@ public class lwCar_Control : MonoBehaviour
 		}
 		SteerAxis = Mathf.Clamp( fSteer, -1.0f, 1.0f );
 
-		float fVertical = Input.GetAxis( "Vertical" );
-		ThrottleAxis = ( fVertical < 0.0f ) ? fVertical : 1.0f;
+		float fThrottle = Input.GetAxis( "Vertical" ) + Key( KeyCode.UpArrow ) - Key( KeyCode.DownArrow );
+		if ( fThrottle == 0.0f && GameContext.MOBILE_VERSION )
+			fThrottle = 1.0f;
+		ThrottleAxis = Mathf.Clamp( fThrottle, -1.0f, 1.0f );
+	}
+
+	static float Key( KeyCode key )
+	{
+		return Input.GetKey( key ) ? 1.0f : 0.0f;
 	}
 }

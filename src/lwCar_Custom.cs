@@ -5,7 +5,6 @@
  */
 using UnityEngine;
 
-[AddComponentMenu("Crazy Cars/Car/Custom")]
 public class lwCar_Custom : MonoBehaviour
 {
 	public Renderer[] m_paintRenderers;

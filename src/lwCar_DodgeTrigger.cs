@@ -4,7 +4,6 @@
  */
 using UnityEngine;
 
-[AddComponentMenu("Crazy Cars/Car/Dodge Trigger")]
 public class lwCar_DodgeTrigger : MonoBehaviour
 {
 	lwCar_Stats m_stats = null;

@@ -5,7 +5,6 @@
  */
 using UnityEngine;
 
-[AddComponentMenu("Crazy Cars/Car/Visuals")]
 public class lwCar_Visuals : MonoBehaviour
 {
 	public Transform MeshFL, MeshFR, MeshRL, MeshRR;

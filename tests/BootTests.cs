@@ -1,11 +1,54 @@
+using System.IO;
 using Xunit;
 
 public class BootTests
 {
+	// Logos -> Loading scene (tip, gauge, percent) -> menu, with the save made and written.
 	[Fact]
-	public void StartShowsTheFirstScene()
+	public void BootGoesThroughLoadingToTheMenuAndWritesTheSave()
 	{
-		string output = PlayerRun.Run("wait 2", "show", "quit");
-		Assert.Contains("scene: Logos", output);
+		string prefs = PlayerRun.NewPrefs();
+		string output = PlayerRun.RunWith(prefs, null, "wait 1", "show", "wait 6", "show", "wait 8", "show", "quit");
+		string[] shows = output.Split("scene: ");
+		Assert.Contains("InitSaveData Build", output);
+		Assert.Contains("language EN, player Player1", output);
+		Assert.StartsWith("Logos", shows[1]);
+		Assert.StartsWith("menu", shows[2]);
+		Assert.Contains("text Title: Loading...", shows[2]);
+		Assert.Matches("text Tip: \\w+", shows[2]);
+		Assert.Matches("slider Gauge: [01]\\.\\d\\d", shows[2]);
+		Assert.Matches("text Percent: \\d+%", shows[2]);
+		Assert.StartsWith("menu", shows[3]);
+		Assert.DoesNotContain("Loading...", shows[3]);
+		Assert.Contains("FF_SaveData", File.ReadAllText(prefs));
+	}
+
+	// What the first start saves (its language, an option set in the menu) the next start reads back.
+	[Fact]
+	public void TheNextStartReadsTheSaveBack()
+	{
+		string prefs = PlayerRun.NewPrefs();
+		string first = PlayerRun.RunWith(prefs, null, "wait 10", "click 4_Options", "wait 1", "slide slider_sfx 0.8", "wait 3", "quit");
+		Assert.Contains("Set default language to 0", first);
+		Assert.Contains("fSfxVolume=\"0.8\"", File.ReadAllText(prefs));
+		string second = PlayerRun.RunWith(prefs, null, "wait 10", "click 4_Options", "wait 1", "show", "quit");
+		Assert.DoesNotContain("Set default language", second);
+		Assert.Contains("language EN", second);
+		Assert.Contains("slider slider_sfx: 0.80", second);
+	}
+
+	// The Loading screen hides the race info box for the menu pass and shows it again for a race (conflict, high score, star score).
+	[Fact]
+	public void LoadingShowsTheRaceBoxAgainAfterTheMenuPass()
+	{
+		string output = PlayerRun.Run("wait 7", "show", "wait 5", "click 1_Play", "wait 2", "click Solo", "wait 3", "click MapStart",
+			"wait 7", "click Next", "wait 3", "show", "quit");
+		string[] shows = output.Split("scene: ");
+		Assert.Contains("text Title: Loading...", shows[1]);
+		Assert.DoesNotContain("text Value:", shows[1]);
+		Assert.StartsWith("Race", shows[2]);
+		Assert.Contains("text Value: Wasteland", shows[2]);
+		Assert.Contains("text Value: 6,000 pts", shows[2]);
+		Assert.Contains("text Click: Touch the screen to continue", shows[2]);
 	}
 }

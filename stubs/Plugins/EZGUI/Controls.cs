@@ -171,6 +171,14 @@ public class UITextField : AutoSpriteControlBase, IKeyFocusable
 
 	public string Content { get { return Text; } }
 
+	// A tap gives the field the keyboard focus.
+	public override void OnInput(ref POINTER_INFO ptr)
+	{
+		if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP && m_controlIsEnabled)
+			UIManager.instance.FocusObject = this;
+		base.OnInput(ref ptr);
+	}
+
 	public void AddCommitDelegate(EZKeyboardCommitDelegate del) { commitDelegate += del; }
 	public void RemoveCommitDelegate(EZKeyboardCommitDelegate del) { commitDelegate -= del; }
 

@@ -48,10 +48,11 @@ public class UIManager : MonoBehaviour
 		}
 	}
 
-	// Shown: active in the hierarchy with its renderer (if any) enabled.
+	// Shown: active in the hierarchy, not on the "Ignore Raycast" layer (culled by the GUI camera, skipped by the
+	// UI raycast), with its renderer (if any) enabled.
 	public static bool IsVisible(Component c)
 	{
-		if (c == null || !c.gameObject.activeInHierarchy)
+		if (c == null || !c.gameObject.activeInHierarchy || c.gameObject.layer == LayerMask.NameToLayer("Ignore Raycast"))
 			return false;
 		Renderer r = c.GetComponent<Renderer>();
 		return r == null || r.enabled;

@@ -42,7 +42,7 @@ namespace UnityEngine
 			m_active = value;
 			if (bWas != activeInHierarchy) Propagate(value);
 		}
-		void Propagate(bool value)
+		internal void Propagate(bool value)
 		{
 			if (value) Runtime.AwakeObject(this); else Runtime.DeactivateObject(this);
 			foreach (Transform c in m_transform.m_children.ToArray()) if (c.gameObject.m_active) c.gameObject.Propagate(value);

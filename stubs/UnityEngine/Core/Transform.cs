@@ -110,7 +110,10 @@ namespace UnityEngine
 			if (p == m_parent) return;
 			Vector3 pos = position, scale = lossyScale;
 			Quaternion rot = rotation;
+			bool bWasActive = gameObject.activeInHierarchy;
 			AttachTo(p);
+			// Unity 4: moving under an active (inactive) parent activates (deactivates) the object
+			if (bWasActive != gameObject.activeInHierarchy) gameObject.Propagate(!bWasActive);
 			if (!worldPositionStays) return;
 			position = pos;
 			rotation = rot;

@@ -37,7 +37,6 @@ public class FF_EnemyBoss : FF_EnemyBase
 		if (nID != 0 || gameState.m_bBossSpawned)
 			return;
 		Debug.Log("Boss appears at the finish line");
-		if (System.Environment.GetEnvironmentVariable("BOSSHACK") != null) { GameSingleton.Instance.context.isBossEscaped = true; gameState.m_bEndOfRace = true; return; } // HACKTMP
 		FF_CarGameplay playerCar = gameState.playerObj.GetComponent<FF_CarGameplay>();
 		Transform tr = playerCar.m_interpolateRoot;
 		FF_EnemyData data = new FF_EnemyData();

@@ -264,7 +264,7 @@ public class FF_EnemyFactory
                     enemyBase.SetPreset((int)enemyData.m_type);
                 }
                 
-                enemyBase.m_visualTransform.localScale = Vector3.one * enemyBase.m_enemyPreset.m_fSizeCoeff;
+                enemyBase.m_visualTransform.localScale *= enemyBase.m_enemyPreset.m_fSizeCoeff;
                 enemyBase.CreateAIBrain();
                 enemyBase.EnableSteering(GameSingleton.Instance.gameState.phase == GameState.Phase.Racing);
             }

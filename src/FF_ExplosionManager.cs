@@ -103,9 +103,12 @@ public class FF_ExplosionManager : MonoBehaviour
 		if ( pool == null )
 		{
 			Debug.LogError( "No pool for explosion Range !!!" );
+			yield break;
 		}
 		
 		GameObject go           = pool.GetInstance();
+		if ( go == null )
+			yield break;
 		go.transform.position   = v3Pos;
 		Material mat            = go.renderer.material;
 		Transform tr            = go.transform;

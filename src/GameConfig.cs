@@ -46,8 +46,8 @@ public class GameConfig : ScriptableObject
 	public float driftSmokeMaxTime = 2.0f;
 	public float driftSmokeAmountThreshold = 0.3f;
 
-	public LayerMask playerLayerMask;
-	public LayerMask obstaclesLayerMask;
+	public LayerMask playerLayerMask = LayerMask.GetMask("PlayerTrigger", "PlayerCarRenderer");
+	public LayerMask obstaclesLayerMask = LayerMask.GetMask("Decor");	// the obstacle factory's layer
 
 	// AI levels, indexed by AIDifficulty, and the data of each level
 	public int[] AIDifficultyStartLevel = { 0, 1, 2 };

@@ -21,6 +21,7 @@ public static class PlayerRun
 			UseShellExecute = false,
 		};
 		info.Environment["UNITY_PLAYERPREFS"] = prefsFile;
+		info.Environment["UNITY_RANDOM_SEED"] = "1";
 		using (Process p = Process.Start(info))
 		{
 			var err = p.StandardError.ReadToEndAsync();

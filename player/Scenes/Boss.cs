@@ -22,7 +22,7 @@ namespace Player
 				FF_BossPreset p = Obj("BossPreset_" + (i + 1).ToString("00")).AddComponent<FF_BossPreset>();
 				p.m_fHP = 300f + 60f * nConflict + 150f * nDifficulty;
 				p.m_nScore = 3000 + 500 * nConflict + 1000 * nDifficulty;
-				p.m_fSizeCoeff = 4f;
+				p.m_fSizeCoeff = 1f;
 				p.m_fMinSpeed = 5f;
 				p.m_fMaxSpeed = 80f;
 				p.m_fDetectRange = 80f;

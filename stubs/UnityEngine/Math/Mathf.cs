@@ -120,7 +120,8 @@ namespace UnityEngine
 	{
 		static uint s0, s1, s2, s3;
 
-		static Random() { InitState(Environment.TickCount); }
+		// Time-seeded as Unity is, unless UNITY_RANDOM_SEED names a seed (tests, repeatable runs).
+		static Random() { InitState(int.TryParse(Environment.GetEnvironmentVariable("UNITY_RANDOM_SEED"), out int n) ? n : Environment.TickCount); }
 
 		public static void InitState(int seed)
 		{

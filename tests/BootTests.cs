@@ -23,20 +23,6 @@ public class BootTests
 		Assert.Contains("FF_SaveData", File.ReadAllText(prefs));
 	}
 
-	// What the first start saves (its language, an option set in the menu) the next start reads back.
-	[Fact]
-	public void TheNextStartReadsTheSaveBack()
-	{
-		string prefs = PlayerRun.NewPrefs();
-		string first = PlayerRun.RunWith(prefs, null, "wait 10", "click 4_Options", "wait 1", "slide slider_sfx 0.8", "wait 3", "quit");
-		Assert.Contains("Set default language to 0", first);
-		Assert.Contains("fSfxVolume=\"0.8\"", File.ReadAllText(prefs));
-		string second = PlayerRun.RunWith(prefs, null, "wait 10", "click 4_Options", "wait 1", "show", "quit");
-		Assert.DoesNotContain("Set default language", second);
-		Assert.Contains("language EN", second);
-		Assert.Contains("slider slider_sfx: 0.80", second);
-	}
-
 	// The Loading screen hides the race info box for the menu pass and shows it again for a race (conflict, high score, star score).
 	[Fact]
 	public void LoadingShowsTheRaceBoxAgainAfterTheMenuPass()

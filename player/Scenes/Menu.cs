@@ -40,6 +40,11 @@ namespace Player
 				upgrades.Wings_U = new Renderer[] { Part("Wings_U", car.transform) };
 				upgrades.Body_N = custom.m_paintRenderers;
 				upgrades.Body_U = new Renderer[] { Part("Body_U", car.transform) };
+				// The wheels a ghost car's NetworkCar turns, and the box it swaps for a capsule
+				Transform body = Obj("TM_Body_Default", car.transform).transform;
+				foreach (string sWheel in new string[] { "FL", "FR", "RL", "RR" })
+					Obj("Wheel_" + sWheel, Obj("Pivot_" + sWheel, body).transform);
+				car.AddComponent<BoxCollider>();
 				holder.m_menuCarArray[i] = car;
 				for (int j = 0; j < holder.m_nStickerCountPerCar; ++j)
 				{

@@ -1,0 +1,176 @@
+// LAN game (J16): two player processes, one hosting from the world map and one joining from the Multi panel,
+// over 127.0.0.1; then the receivers' index rules, run in this process on the game's own classes.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class NetworkTests
+{
+	// One player process whose output is read while it runs.
+	sealed class Peer : IDisposable
+	{
+		readonly Process m_p;
+		readonly StringBuilder m_out = new StringBuilder();
+
+		public Peer()
+		{
+			string dll = Path.Combine(AppContext.BaseDirectory, "Player.dll");
+			ProcessStartInfo info = new ProcessStartInfo("dotnet", "exec \"" + dll + "\"")
+			{
+				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+			};
+			info.Environment["UNITY_PLAYERPREFS"] = PlayerRun.NewPrefs();
+			m_p = Process.Start(info);
+			m_p.OutputDataReceived += (s, e) => { lock (m_out) m_out.AppendLine(e.Data); };
+			m_p.BeginOutputReadLine();
+			m_p.BeginErrorReadLine();
+		}
+
+		public string Output { get { lock (m_out) return m_out.ToString(); } }
+
+		public void Send(params string[] commands)
+		{
+			foreach (string c in commands)
+				m_p.StandardInput.WriteLine(c);
+			m_p.StandardInput.Flush();
+		}
+
+		// Waits until the output holds the text after position nFrom; returns the output from there.
+		public string WaitFor(string sText, int nFrom = 0, int nMs = 20000)
+		{
+			Stopwatch w = Stopwatch.StartNew();
+			while (Output.IndexOf(sText, nFrom, StringComparison.Ordinal) < 0)
+			{
+				Assert.True(w.ElapsedMilliseconds < nMs, "no \"" + sText + "\" in:\n" + Output.Substring(nFrom));
+				Thread.Sleep(20);
+			}
+			return Output.Substring(nFrom);
+		}
+
+		public void Dispose()
+		{
+			try { m_p.StandardInput.Close(); } catch (IOException) { }
+			if (!m_p.WaitForExit(5000))
+				m_p.Kill(true);
+			m_p.Dispose();
+		}
+	}
+
+	// Both run frames in turn with real pauses, so that each side's messages arrive while the other runs.
+	static void Both(Peer a, Peer b, int nSteps)
+	{
+		for (int i = 0; i < nSteps; ++i)
+		{
+			a.Send("wait 0.2");
+			b.Send("wait 0.2");
+			Thread.Sleep(40);
+		}
+	}
+
+	static string Show(Peer p)
+	{
+		int n = p.Output.Length;
+		p.Send("show", "end");
+		return p.WaitFor("unknown command: end", n);
+	}
+
+	// Host and join: the race loads on both (car infos and ready exchanged, else no car starts); the server
+	// ends the race at the first arrival and tells the joiner; each end box then compares the two scores.
+	[Fact]
+	public void HostAndJoinRaceTogether()
+	{
+		using (Peer host = new Peer())
+		using (Peer join = new Peer())
+		{
+			host.Send("wait 9", "click 1_Play", "wait 1", "click Multi", "wait 1", "click Host", "wait 1", "click MapStart", "wait 0.5");
+			join.Send("wait 9", "click 1_Play", "wait 1", "click Multi", "wait 1");
+			host.WaitFor("Server initialized and ready");
+			join.Send("click Join");
+			Both(host, join, 40);
+			Assert.Contains("Player 1 connected from 127.0.0.1", host.Output);
+			Assert.Contains("Loading level Race with prefix 1", join.Output);
+			Assert.Contains("scene: Race", Show(join));
+
+			string sHost = "", sJoin = "";
+			for (int i = 0; i < 30 && !(sHost.Contains("OtherTotal") && sJoin.Contains("OtherTotal")); ++i)
+			{
+				host.Send("touch 100 100");
+				join.Send("touch 100 100");
+				Both(host, join, 10);
+				sHost = Show(host);
+				sJoin = Show(join);
+			}
+			Assert.Equal(Value(sJoin, "text Total: "), Value(sHost, "text OtherTotal: "));
+			Assert.Equal(Value(sHost, "text Total: "), Value(sJoin, "text OtherTotal: "));
+		}
+	}
+
+	static string Value(string s, string sStart)
+	{
+		int i = s.IndexOf(sStart, StringComparison.Ordinal);
+		Assert.True(i >= 0, "no \"" + sStart + "\" in:\n" + s);
+		i += sStart.Length;
+		return s.Substring(i, s.IndexOf('\n', i) - i).Trim();
+	}
+
+	static GameContext Context()
+	{
+		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", PlayerRun.NewPrefs());
+		Player.Content.Register();
+		return GameSingleton.Instance.context;
+	}
+
+	static void Call(object target, string sMethod, params object[] args)
+	{
+		target.GetType().GetMethod(sMethod, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+	}
+
+	// Three players, seen by player 1: player 0 goes to others[0], player 2 (above the own id) to others[1];
+	// an id past the others is dropped.
+	[Fact]
+	public void CarInfosAndReadyGoToTheOtherIdMinusOneAboveTheOwnId()
+	{
+		GameContext context = Context();
+		context.nNetPlayerId = 1;
+		context.nOtherCount = 2;
+		context.others = new GameContext.ConcurrentData[2];
+		context.ResetConcurrentData();
+		NetRcpMsg msg = new GameObject("Net").AddComponent<NetRcpMsg>();
+		Call(msg, "OnRcpMsgCarInfos", 2, 3, 0, 1, false, true, false, false, "Two");
+		Assert.False(context.AreAllCarInfosReceived());
+		Call(msg, "OnRcpMsgCarInfos", 0, 4, 0, 2, true, false, false, false, "Zero");
+		Call(msg, "OnRcpMsgCarInfos", 3, 1, 0, 0, false, false, false, false, "Three");
+		Assert.True(context.AreAllCarInfosReceived());
+		Assert.Equal("Zero", context.others[0].sName);
+		Assert.Equal(4, context.others[0].nCarId);
+		Assert.Equal("Two", context.others[1].sName);
+		Assert.Equal(2, context.others[1].nId);
+		Call(msg, "OnRcpMsgReady", 2);
+		Assert.False(context.AreAllOthersReady());
+		Call(msg, "OnRcpMsgReady", 0);
+		Assert.True(context.AreAllOthersReady());
+	}
+
+	// The server's end of race ("id#time#...", in player ids) seen by player 1: its own car is car 0 here, so
+	// the server's player 0 who arrived first ranks first and the own car second with its own time.
+	[Fact]
+	public void EndGameRanksByPlayerIdOnTheClient()
+	{
+		GameContext context = Context();
+		context.raceMode = RaceMode.Multi;
+		context.nNetPlayerId = 1;
+		GameState state = new GameObject("GameState").AddComponent<GameState>();
+		GameSingleton.Instance.gameState = state;
+		Call(state, "InitConcurrentInfos", 1);
+		Call(new GameObject("Net").AddComponent<NetRcpMsg>(), "OnRcpMsgEndGame", "0#" + 12.5f + "#1#" + 20f + "#");
+		Assert.Equal(2, state.Ranking[0]);
+		Assert.Equal(1, state.Ranking[1]);
+		Assert.Equal(20f, state.ArrivalRaceTime[state.Ranking[0] - 1]);
+		Assert.True(state.AreAllCarsArrived());
+	}
+}

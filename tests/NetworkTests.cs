@@ -61,22 +61,31 @@ public class NetworkTests
 		}
 	}
 
-	// Both run frames in turn with real pauses, so that each side's messages arrive while the other runs.
+	// Both run frames in step (game time is simulated: a side running ahead would leave the other's ghost,
+	// which follows the sender's clock, stopped), so that each side's messages arrive while the other runs.
 	static void Both(Peer a, Peer b, int nSteps)
 	{
 		for (int i = 0; i < nSteps; ++i)
 		{
 			a.Send("wait 0.2");
 			b.Send("wait 0.2");
-			Thread.Sleep(40);
+			Run(a);
+			Run(b);
 		}
+	}
+
+	// Runs the commands and waits until they are done; returns their output.
+	static string Run(Peer p, params string[] commands)
+	{
+		int n = p.Output.Length;
+		p.Send(commands);
+		p.Send("end");
+		return p.WaitFor("unknown command: end", n);
 	}
 
 	static string Show(Peer p)
 	{
-		int n = p.Output.Length;
-		p.Send("show", "end");
-		return p.WaitFor("unknown command: end", n);
+		return Run(p, "show");
 	}
 
 	// Host and join: the race loads on both (car infos and ready exchanged, else no car starts); the server

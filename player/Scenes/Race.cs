@@ -37,6 +37,7 @@ namespace Player
 				holder.Camera_Prefab = BuildRaceCamera();
 				holder.m_finishLine = Obj("FinishLine");
 				holder.m_finishLine.AddComponent<FinishLineTrigger>();
+				holder.m_finishLine.layer = LayerMask.NameToLayer("RoadTrigger");	// only the player's trigger crosses it
 				BoxCollider line = holder.m_finishLine.AddComponent<BoxCollider>();
 				line.isTrigger = true;
 				line.size = new Vector3(2f * GameContext.LANE_WIDTH, 20f, 2f);

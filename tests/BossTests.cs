@@ -121,4 +121,35 @@ public class BossTests
 		Assert.Equal(DifficultyLevel.NORMAL, ctx.m_difficulty);
 		Assert.Equal(1, ctx.GetCareerCurrentDifficulty());
 	}
+	// J13: the player's car destroyed (its life at 0 through the game's damage path) ends the race in failure: the
+	// end box tells it, offers Restart and Quit, and no win is saved.
+	[Fact]
+	public void ThePlayerCarDestroyedEndsTheRaceInFailure()
+	{
+		GameContext ctx = NewGame(false, false);
+		Player.Commands commands = new Player.Commands(TextWriter.Null);
+		Runtime.Boot("Race");
+		Runtime.Frame();
+		for (int i = 0; i < 300 && GameSingleton.Instance.gameState?.phase != GameState.Phase.Racing; ++i)
+			Runtime.Frame();
+		GameState state = GameSingleton.Instance.gameState;
+		Assert.Equal(GameState.Phase.Racing, state.phase);
+		Runtime.Wait(1.5f); // past GO: the race loop runs (it clears the end flag as it starts)
+		FF_CarGameplay car = Object.FindObjectOfType<FF_CarGameplay>();
+		car.AddDamages(0.6f);
+		car.AddDamages(0.6f);
+		Assert.Equal(0f, car.PlayerLife);
+		Runtime.Wait(8f);
+		string sFailure = commands.Show();
+		commands.Execute("key Return");
+		Runtime.Wait(5f);
+		string sEndBox = commands.Show();
+		Assert.Contains("Your car is destroyed. Mission failed!", sFailure);
+		Assert.Contains("text Value_PLAYERLIFE: 0%", sEndBox);
+		Assert.Contains("button RestartEnd", sEndBox);
+		Assert.Contains("button QuitEnd", sEndBox);
+		Assert.DoesNotContain("button ContinueEnd", sEndBox);
+		Assert.Equal(GameState.Phase.EndOfRace, state.phase);
+		Assert.Equal(ConflictState.NEXT, ctx.GetConflictState(DifficultyLevel.EASY, 0));
+	}
 }

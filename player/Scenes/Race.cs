@@ -12,7 +12,15 @@ namespace Player
 
 		static partial void RegisterRace()
 		{
-			Runtime.RegisterScene("Race", () => Obj("GameState").AddComponent<GameState>());
+			Runtime.RegisterScene("Race", () =>
+			{
+				Obj("GameState").AddComponent<GameState>();
+				// The scene's listener with the ambiance and effects sources (GameContext.AUDIOSRC_AMB, AUDIOSRC_SFX)
+				GameObject listener = Obj("AudioListener");
+				listener.AddComponent<AudioListener>();
+				listener.AddComponent<AudioSource>();
+				listener.AddComponent<AudioSource>();
+			});
 			// Physics layer matrix: the road triggers only meet the player's trigger collider.
 			int nRoadTrigger = LayerMask.NameToLayer("RoadTrigger");
 			for (int i = 0; i < 32; ++i)
@@ -187,7 +195,6 @@ namespace Player
 			go.AddComponent<GlowEffect>();
 			go.AddComponent<ContrastStretchEffect>();
 			go.AddComponent<CamFogLayer>();
-			go.AddComponent<AudioListener>();
 			return go;
 		}
 

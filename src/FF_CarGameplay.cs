@@ -293,6 +293,11 @@ public class FF_CarGameplay : MonoBehaviour, ICutSceneable
 			return;
 		}
 		bool bRacing = CurrentPhase == GameState.Phase.Racing && !GameContext.isPaused;
+		if (bRacing && PlayerLife <= 0.0f)
+		{
+			// still dead once GameState's race loop starts after GO (it clears the flag)
+			GameSingleton.Instance.gameState.m_bEndOfRace = true;
+		}
 		UpdateTarget(bRacing);
 		UpdateWeapons(bRacing, Time.deltaTime);
 	}

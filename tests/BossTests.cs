@@ -134,12 +134,12 @@ public class BossTests
 			Runtime.Frame();
 		GameState state = GameSingleton.Instance.gameState;
 		Assert.Equal(GameState.Phase.Racing, state.phase);
-		Runtime.Wait(1.5f); // past GO: the race loop runs (it clears the end flag as it starts)
+		// at GO, before the race loop has started (it clears the end flag as it starts)
 		FF_CarGameplay car = Object.FindObjectOfType<FF_CarGameplay>();
 		car.AddDamages(0.6f);
 		car.AddDamages(0.6f);
 		Assert.Equal(0f, car.PlayerLife);
-		Runtime.Wait(8f);
+		Runtime.Wait(10f);
 		string sFailure = commands.Show();
 		commands.Execute("key Return");
 		Runtime.Wait(5f);

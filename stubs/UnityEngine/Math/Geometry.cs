@@ -67,31 +67,6 @@ namespace UnityEngine
 		public Vector3 ClosestPoint(Vector3 p) => Vector3.Min(Vector3.Max(p, min), max);
 		public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
 
-		public bool IntersectRay(Ray ray) => IntersectRay(ray, out float d);
-		// Slab test; distance is the entry distance (negative when the origin is inside).
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
-			distance = 0f;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(d[i]) < 1e-8f)
-				{
-					if (o[i] < lo[i] || o[i] > hi[i]) return false;
-					continue;
-				}
-				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-				tmin = Math.Max(tmin, t1);
-				tmax = Math.Min(tmax, t2);
-				if (tmin > tmax) return false;
-			}
-			if (tmax < 0f) return false;
-			distance = tmin;
-			return true;
-		}
-
 		public static bool operator ==(Bounds a, Bounds b) => a.m_center == b.m_center && a.m_extents == b.m_extents;
 		public static bool operator !=(Bounds a, Bounds b) => !(a == b);
 		public bool Equals(Bounds o) => m_center.Equals(o.m_center) && m_extents.Equals(o.m_extents);

@@ -454,18 +454,6 @@ public class GameContext : MonoBehaviour
 		}
 	}
 	//----------------------------------------------
-	//	Tuning overlay (TUNING cheat): the sliders set the physic step and the frame rate
-	//----------------------------------------------
-	private void OnGUI()
-	{
-		if(m_gameTuning != null)
-		{
-			m_gameTuning.DrawGUI(10, 10, Screen.width * 0.5f, 60);
-			Time.fixedDeltaTime = m_gameTuning.GetValue(0);
-			Application.targetFrameRate = m_gameTuning.GetValueInt(1);
-		}
-	}
-	//----------------------------------------------
 	//	Triggered by Cheat code
 	//----------------------------------------------
 	private void OnCheatCode( int nCode )
@@ -748,12 +736,6 @@ public class GameContext : MonoBehaviour
 			case CheatCodeType.TUNING :
 				TUNING = !TUNING;
 				INVULNERABLE = TUNING;
-				m_gameTuning = TUNING ? new GameTuning(2) : null;
-				if(TUNING)
-				{
-					m_gameTuning.AddVariable("Physic step", Time.fixedDeltaTime, Time.fixedDeltaTime, 0.01f, 0.1f, TuningVariable.VAR_TYPE.VT_FLOAT, false);
-					m_gameTuning.AddVariable("Target FPS", Application.targetFrameRate, Application.targetFrameRate, 10, 100, TuningVariable.VAR_TYPE.VT_INT, false);
-				}
 				Debug.Log("GameContext.TUNING " + TUNING);
 				break;
 			case CheatCodeType.LOW_MESHES :

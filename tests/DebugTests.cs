@@ -68,32 +68,4 @@ public class DebugTests
 		Assert.Equal(new Vector3(0, 2, 0), clone.transform.position);
 		Runtime.Reset();
 	}
-
-	// The TUNING cheat (a build with cheats: MASTER_VERSION off, set here only) opens the tuning overlay in the menu; typed again, it closes.
-	[Fact]
-	public void TuningCheatShowsTheTuningSliders()
-	{
-		InProcess();
-		GameContext.MASTER_VERSION = false;
-		try
-		{
-			Runtime.Boot(Player.Content.FIRST_SCENE);
-			Player.Commands commands = new Player.Commands(new StringWriter());
-			commands.Execute("wait 10");
-			commands.Execute("type tuning");
-			commands.Execute("frames 1");
-			string shown = commands.Show();
-			Assert.Contains("gui Box: Physic step : \n  gui Slider: 0.02\n  gui Box: 0.02 ( 0.02 )", shown.Replace("\r", ""));
-			Assert.Contains("gui Box: Target FPS : \n  gui Slider: 30\n  gui Box: 30 ( 30 )", shown.Replace("\r", ""));
-			commands.Execute("type tuning");
-			commands.Execute("frames 1");
-			Assert.DoesNotContain("Physic step", commands.Show());
-		}
-		finally
-		{
-			GameContext.MASTER_VERSION = true;
-			GameContext.TUNING = GameContext.INVULNERABLE = false;
-			Runtime.Reset();
-		}
-	}
 }

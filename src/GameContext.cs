@@ -1298,7 +1298,6 @@ public class GameContext : MonoBehaviour
 		}
 		else
 			m_langManager.ChangeCurrentLanguage(nlangId);
-		Debug.Log("InitSaveData " + VERSION + ", language " + m_langManager.GetCurrentLanguageName() + ", player " + m_GameSave.playerData.Name);
 
 		if(ANDROID_VERSION)
 		{

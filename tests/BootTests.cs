@@ -3,15 +3,13 @@ using Xunit;
 
 public class BootTests
 {
-	// Logos -> Loading scene (tip, gauge, percent) -> menu, with the save made and written.
+	// Logos -> Loading scene (tip, gauge, percent) -> menu in English, with the save (player name, language) made and written.
 	[Fact]
 	public void BootGoesThroughLoadingToTheMenuAndWritesTheSave()
 	{
 		string prefs = PlayerRun.NewPrefs();
 		string output = PlayerRun.RunWith(prefs, null, "wait 1", "show", "wait 6", "show", "wait 8", "show", "quit");
 		string[] shows = output.Split("scene: ");
-		Assert.Contains("InitSaveData Build", output);
-		Assert.Contains("language EN, player Player1", output);
 		Assert.StartsWith("Logos", shows[1]);
 		Assert.StartsWith("menu", shows[2]);
 		Assert.Contains("text Title: Loading...", shows[2]);
@@ -20,7 +18,8 @@ public class BootTests
 		Assert.Matches("text Percent: \\d+%", shows[2]);
 		Assert.StartsWith("menu", shows[3]);
 		Assert.DoesNotContain("Loading...", shows[3]);
-		Assert.Contains("FF_SaveData", File.ReadAllText(prefs));
+		Assert.Contains("text Label: Play", shows[3]);
+		Assert.Contains("LangId=\"0\" Name=\"Player1\"", File.ReadAllText(prefs));
 	}
 
 	// The Loading screen hides the race info box for the menu pass and shows it again for a race (conflict, high score, star score).

@@ -70,7 +70,6 @@ public class MenuTests
 		Assert.Contains("Name=\"Zed\"", Save(prefs));
 		output = PlayerRun.RunWith(prefs, null, BOOT, "click 4_Options", "wait 1", "click Reinit", "frames 2", "click BuyButton", "frames 2",
 			"show", "click OkButton", "wait 3", "quit");
-		Assert.Contains("player Zed", output);
 		Assert.Contains("text Notice: The game has been reset.", Shows(output)[1]);
 		Assert.Contains("Name=\"Player1\"", Save(prefs));
 	}
@@ -110,7 +109,6 @@ public class MenuTests
 		Assert.Contains("text PlayerTitle: Débutant", options);
 		Assert.DoesNotContain("text Label: Music\n", options);
 		output = PlayerRun.RunWith(prefs, null, BOOT, "show", "quit");
-		Assert.Contains("language FR", output);
 		Assert.Contains("text Label: Jouer", Shows(output)[1]);
 	}
 

@@ -49,7 +49,7 @@ public class GameConfig : ScriptableObject
 	public LayerMask playerLayerMask = LayerMask.GetMask("PlayerTrigger", "PlayerCarRenderer");
 	public LayerMask obstaclesLayerMask = LayerMask.GetMask("Decor");	// the obstacle factory's layer
 
-	// AI levels, indexed by AIDifficulty, and the data of each level
+	// AI levels, indexed by DifficultyLevel, and the data of each level
 	public int[] AIDifficultyStartLevel = { 0, 1, 2 };
 	public int[] AIDifficultyEndLevel = { 1, 2, 3 };
 	public AIBrainLevelData[] AIBrainLevels = { new AIBrainLevelData(), new AIBrainLevelData(), new AIBrainLevelData(), new AIBrainLevelData() };

@@ -32,14 +32,14 @@ public class lwCar_Stats : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Adds fValue to the running total; TopSpeed and Jump also keep their largest single value in
-	/// Trap and JumpDistance.
+	/// Adds fValue to the running total; Drift and Jump also keep their largest single value in
+	/// LongestDrift and LongestJump.
 	/// </summary>
 	public void AddStats( Stats stats, float fValue )
 	{
 		m_stats[ (int)stats ] += fValue;
 
-		// Speed trap, Keep highest value
+		// Drift, Keep highest value
 		if( stats == Stats.Drift && m_stats[ (int)Stats.LongestDrift ] < fValue )
 		{
 			m_stats[ (int)Stats.LongestDrift ] = fValue;

@@ -22,7 +22,7 @@ public class BossTests
 		Assert.Contains("text Value_DISTANCE: 100%", shows[2]);
 		Assert.Matches("text Total: [\\d,]+ pts", shows[2]);
 		Assert.Contains("button Next", shows[2]);
-		Assert.Contains("text Reward: Upgrades 01 : Engine upgrade", shows[3]);
+		Assert.Contains("text Reward: Upgrades 01 : Rims upgrade", shows[3]);
 		Assert.DoesNotContain("lwLeaderBoard.ReportScore", output);
 		string save = File.ReadAllText(prefs);
 		Assert.Contains("<ArrayOfConflictState><ConflictState>STAR</ConflictState><ConflictState>NEXT</ConflictState>", save);

@@ -75,7 +75,7 @@ public class MenuTests
 	}
 
 	// J5: with no star every item but the first is locked and refused with the stars it needs; with five stars
-	// the blue brake lights and the first upgrade are equipped and saved.
+	// the radial brake lights and the first upgrade are equipped and saved.
 	[Fact]
 	public void GarageItemsFollowTheirStarLocks()
 	{
@@ -83,15 +83,15 @@ public class MenuTests
 		string output = PlayerRun.RunWith(prefs, null, BOOT, "click 3_Garage", "wait 1", "click Paintings", "wait 2", "show",
 			"click BrakeLights2", "show", "click OkButton", "wait 3", "quit");
 		string[] shows = Shows(output);
-		Assert.Matches("button BrakeLights0\\s+text Label: White brake lights\\s+text ItemSelected: Selected", shows[1]);
-		Assert.Matches("button BrakeLights2\\s+text Label: Blue brake lights\\s+text ItemLocked: Locked", shows[1]);
+		Assert.Matches("button BrakeLights0\\s+text Label: Line brake lights\\s+text ItemSelected: Selected", shows[1]);
+		Assert.Matches("button BrakeLights2\\s+text Label: Radial brake lights\\s+text ItemLocked: Locked", shows[1]);
 		Assert.Contains("text Notice: You need 5 stars to unlock this item.", shows[2]);
 		Assert.Contains("nBrakeLightsId=\"0\"", Save(prefs));
 
 		EditSave(prefs, "<ConflictState>LOCKED</ConflictState>", "<ConflictState>STAR</ConflictState>", 5);
 		output = PlayerRun.RunWith(prefs, null, BOOT, "click 3_Garage", "wait 1", "click Paintings", "wait 2", "click BrakeLights2",
 			"click Upgrades", "wait 3", "click Upgrade0", "click Upgrade3", "show", "click OkButton", "wait 3", "quit");
-		Assert.Matches("button Upgrade0\\s+text Label: Engine upgrade\\s+text ItemSelected: Selected", Shows(output)[1]);
+		Assert.Matches("button Upgrade0\\s+text Label: Rims upgrade\\s+text ItemSelected: Selected", Shows(output)[1]);
 		Assert.Contains("text Notice: You need 12 stars", Shows(output)[1]);
 		Assert.Contains("UpgradeEquiped=\"true false false false\" StickerUnlocked=\"false false false false false\" BrakeLightsUnlocked=\"false false false false false false\" stickerId=\"0\" nBrakeLightsId=\"2\"", Save(prefs));
 	}

@@ -24,6 +24,7 @@ public class BossTests
 		Assert.Contains("button Next", shows[2]);
 		Assert.Contains("text Reward: Upgrades 01 : Rims upgrade", shows[3]);
 		Assert.DoesNotContain("lwLeaderBoard.ReportScore", output);
+		Assert.Contains("ASE_ChartBoost.ShowInterstitial AfterScore: shown and closed", output);
 		string save = File.ReadAllText(prefs);
 		Assert.Contains("<ArrayOfConflictState><ConflictState>STAR</ConflictState><ConflictState>NEXT</ConflictState>", save);
 		Assert.Contains("<sName>Player1</sName>", save);

@@ -12,23 +12,16 @@ public class CombatTests
 	}
 
 	[Fact]
-	public void EnemiesSpawnFromTheSegmentDataAndTheGunDestroysThemForScore()
+	public void EnemiesSpawnTheGunDestroysThemForScoreAndExplosionsDamageOnlyWithinRange()
 	{
-		string output = PlayerRun.RunWith(PlayerRun.NewPrefs(), "Race", "wait 6", "press Gun", "wait 3", "show", "quit");
+		string output = PlayerRun.RunWith(PlayerRun.NewPrefs(), "Race", "wait 6", "press Gun", "wait 3", "show", "wait 4", "show", "quit");
 		Assert.Contains("Traffic bubble 0: 2 enemies, 2 obstacles, 2 collectibles", output);
 		Assert.Contains("Enemy Enemy_MOVING_0_0 destroyed", output);
 		Assert.Contains("Enemy Enemy_MOVING_0_1 destroyed", output);
 		// 250 for the POINT pickup of level 2, 100 for each MOVING enemy; the MISSILE pickup adds one to 30
 		Assert.Equal(450, Numbers(output, "Score")[0]);
 		Assert.Equal(31, Numbers(output, "Missiles")[0]);
-	}
-
-	[Fact]
-	public void ExplosionsDamageThePlayerOnlyWithinRange()
-	{
-		string output = PlayerRun.RunWith(PlayerRun.NewPrefs(), "Race", "wait 6", "press Gun", "wait 3", "show", "wait 4", "show", "quit");
 		int[] damages = Numbers(output, "Damages");
-		Assert.Contains("Enemy Enemy_MOVING_0_1 destroyed", output);
 		Assert.Equal(0, damages[0]);			// the enemies blew up far ahead of the car
 		Assert.True(damages[1] > 0, output);		// the mine on the car's lane blew up on it
 	}

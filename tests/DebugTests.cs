@@ -14,25 +14,19 @@ public class DebugTests
 		Runtime.Reset();
 	}
 
-	// The memory scene: snapshot, touch the singleton and the asset holder, compare into MemStats_00.txt, then Loading leads to the menu.
+	// The memory scene: without a snapshot every object is new; after one, nothing is (the singleton and the asset holder
+	// are there from the start); each compare writes the next numbered file; then Loading leads to the menu.
 	[Fact]
-	public void MemoryTrackerComparesIntoAFileAndProceedsToLoading()
+	public void MemoryTrackerComparesIntoFilesAndProceedsToLoading()
 	{
-		File.Delete("MemStats_00.txt");
-		string output = PlayerRun.RunWith(PlayerRun.NewPrefs(), "MemoryTracker", "frames 2", "click MemoryTracker snapshot", "click Access GameSingleton",
-			"click Access AssetHolder", "click MemoryTracker compare", "click ProceedToLoading", "wait 3", "show", "quit");
+		File.Delete("MemStats_01.txt");
+		string output = PlayerRun.RunWith(PlayerRun.NewPrefs(), "MemoryTracker", "frames 2", "click MemoryTracker compare", "click MemoryTracker snapshot",
+			"click Access GameSingleton", "click Access AssetHolder", "click MemoryTracker compare", "click ProceedToLoading", "wait 3", "show", "quit");
 		Assert.Contains("GameSingleton\nAssetHolder\n", output.Replace("\r", ""));
-		Assert.Matches("Added [1-9]\\d* objects", File.ReadAllText("MemStats_00.txt"));
-		Assert.Contains("scene: menu", output);
-	}
-
-	// Without a snapshot every object is new; after one, nothing is; each compare writes the next numbered file.
-	[Fact]
-	public void MemoryCompareListsOnlyObjectsSinceTheSnapshot()
-	{
-		PlayerRun.RunWith(PlayerRun.NewPrefs(), "MemoryTracker", "frames 2", "click MemoryTracker compare", "click MemoryTracker snapshot", "click MemoryTracker compare", "quit");
 		Assert.Contains("MemoryTrackerControl [", File.ReadAllText("MemStats_00.txt"));
+		Assert.Matches("Added [1-9]\\d* objects", File.ReadAllText("MemStats_01.txt"));
 		Assert.EndsWith("New objects in memory :", File.ReadAllText("MemStats_01.txt").TrimEnd());
+		Assert.Contains("scene: menu", output);
 	}
 
 	// F5 in the shader lister scene writes every shader and the renderers using it.

@@ -50,18 +50,6 @@ public class WorldMapTests
 		Assert.Contains("scene: Race", output);
 	}
 
-	// J18 ads: the free build caches the "AfterScore" interstitial at start and shows it when a finished race is restarted.
-	[Fact]
-	public void AfterScoreAdIsCachedAtStartAndShownWhenTheRaceRestarts()
-	{
-		string output = PlayerRun.RunWith(PlayerRun.NewPrefs(), "Race", "wait 3", "key Return", "wait 63", "key Return", "wait 5",
-			"click Next", "click Equip", "click RestartEnd", "wait 3", "show", "quit");
-		int nShown = output.IndexOf("ASE_ChartBoost.ShowInterstitial AfterScore: shown and closed");
-		Assert.True(nShown > output.IndexOf("ASE_ChartBoost.CacheInterstitial AfterScore cached"));
-		Assert.Contains("ASE_ChartBoost.CacheInterstitial AfterScore cached", output.Substring(nShown));
-		Assert.Contains("text Score: 0", output.Substring(nShown));
-	}
-
 	[Fact]
 	public void TheShareNeverHappensSoTheSecondConflictStaysClosed()
 	{

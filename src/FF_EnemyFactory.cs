@@ -178,7 +178,10 @@ public class FF_EnemyFactory
         }
 
         if (aiObject == null)
+        {
+            GetPool(enemyData.m_type).PoolObject(enemyObject);
             return null;
+        }
 
         aiObject.transform.parent = parentTr;
 

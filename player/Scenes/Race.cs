@@ -48,7 +48,7 @@ namespace Player
 				holder.m_finishLine.layer = LayerMask.NameToLayer("RoadTrigger");	// only the player's trigger crosses it
 				BoxCollider line = holder.m_finishLine.AddComponent<BoxCollider>();
 				line.isTrigger = true;
-				line.size = new Vector3(2f * GameContext.LANE_WIDTH, 20f, 2f);
+				line.size = new Vector3(2f * GameContext.LANE_WIDTH, 30f, 2f);	// up to 15 m: over a car flying at GameConfig.flyingHeightMax
 				holder.m_hardShadowPrefab = Blank("HardShadow");
 				holder.m_softShadowPrefab = Blank("SoftShadow");
 				holder.m_projShadowPrefab = Obj("ProjShadow");

@@ -112,7 +112,7 @@ public class FF_EnemyBoss : FF_EnemyBase
 			m_aiBrain.Steering.m_fTargetHeight += 10f * Time.deltaTime;
 		} else {
 			float fAhead = -m_aiBrain.GetPlayerDistance2D() / fMeter2Path;
-			fSpeed = Mathf.Clamp(GetPlayerSpeed() + DISTANCE_AHEAD - fAhead, m_enemyPreset.m_fMinSpeed, m_enemyPreset.m_fMaxSpeed);
+			fSpeed = Mathf.Clamp(GetPlayerSpeed() / fMeter2Path + DISTANCE_AHEAD - fAhead, m_enemyPreset.m_fMinSpeed, m_enemyPreset.m_fMaxSpeed);
 		}
 		m_aiBrain.SetMaxSpeed(fSpeed * fMeter2Path);
 	}
@@ -218,6 +218,9 @@ public class FF_EnemyBoss : FF_EnemyBase
 	//-------------------------------------------------------------------------
 	public override void Destroy()
 	{
+		// not dropped when left behind (FF_EnemyBase): it catches up, and goes once the race is over (Escape ends it)
+		if (!GameSingleton.Instance.gameState.m_bEndOfRace)
+			return;
 		if (m_bombs != null)
 			Destroy(m_bombs);
 		base.Destroy();

@@ -16,12 +16,13 @@ namespace Player
 			}
 			Runtime.RegisterResource("Collectibles/Preset", () => Obj("CollectiblePreset").AddComponent<FF_CollectiblePreset>().gameObject);
 			// Physics layer matrix: shots pass through shots (the twin lasers converge on their target), the player's
-			// low-flying shots over the road.
+			// low-flying shots over the road, the enemies' shots through the enemies that fire them.
 			int nShoot = LayerMask.NameToLayer("Shoot"), nEnemyShoot = LayerMask.NameToLayer("EnemyShoot");
 			Physics.IgnoreLayerCollision(nShoot, LayerMask.NameToLayer("Road"), true);
 			Physics.IgnoreLayerCollision(nShoot, nShoot, true);
 			Physics.IgnoreLayerCollision(nShoot, nEnemyShoot, true);
 			Physics.IgnoreLayerCollision(nEnemyShoot, nEnemyShoot, true);
+			Physics.IgnoreLayerCollision(nEnemyShoot, LayerMask.NameToLayer("AI"), true);
 		}
 
 		// A trigger on the "RoadTrigger" layer: only the player's trigger collider meets it.
@@ -206,8 +207,9 @@ namespace Player
 			Animation anim = visual.m_destroyedGo.AddComponent<Animation>();
 			anim.clip = new AnimationClip();
 			anim.AddClip(anim.clip, "Explosion");
-			visualObj.AddComponent<AICollider>();
-			ai.AddComponent<SteeringAI>().visual = visual;
+			SteeringAI steering = ai.AddComponent<SteeringAI>();
+			steering.visual = visual;
+			visualObj.AddComponent<AICollider>().steering = steering;
 			ai.AddComponent<SteerForSphericalObstacleAvoidance>();
 			ai.AddComponent<SteerForNeighborAvoidance>();
 			ai.AddComponent<SteerForSeparation>();

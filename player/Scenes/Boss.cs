@@ -20,7 +20,7 @@ namespace Player
 			{
 				int nConflict = i / 3, nDifficulty = i % 3;
 				FF_BossPreset p = Obj("BossPreset_" + (i + 1).ToString("00")).AddComponent<FF_BossPreset>();
-				p.m_fHP = 300f + 60f * nConflict + 150f * nDifficulty;
+				p.m_fHP = 0.8f + 0.01f * nConflict + 0.05f * nDifficulty;	// on the life slider's 0..1, over the toughest enemy's
 				p.m_nScore = 3000 + 500 * nConflict + 1000 * nDifficulty;
 				p.m_fSizeCoeff = 1f;
 				p.m_fMinSpeed = 5f;

@@ -121,35 +121,41 @@ public class BossTests
 		Assert.Equal(DifficultyLevel.NORMAL, ctx.m_difficulty);
 		Assert.Equal(1, ctx.GetCareerCurrentDifficulty());
 	}
-	// J13: the player's car destroyed (its life at 0 through the game's damage path) ends the race in failure: the
-	// end box tells it, offers Restart and Quit, and no win is saved.
+	// J13: the player's car destroyed in play (a save at the hard difficulty: the enemies' shots and mines) ends the race
+	// in failure: the end box tells it, offers Restart and Quit, and no win is saved.
 	[Fact]
 	public void ThePlayerCarDestroyedEndsTheRaceInFailure()
 	{
-		GameContext ctx = NewGame(false, false);
-		Player.Commands commands = new Player.Commands(TextWriter.Null);
-		Runtime.Boot("Race");
-		Runtime.Frame();
-		for (int i = 0; i < 300 && GameSingleton.Instance.gameState?.phase != GameState.Phase.Racing; ++i)
-			Runtime.Frame();
-		GameState state = GameSingleton.Instance.gameState;
-		Assert.Equal(GameState.Phase.Racing, state.phase);
-		// at GO, before the race loop has started (it clears the end flag as it starts)
-		FF_CarGameplay car = Object.FindObjectOfType<FF_CarGameplay>();
-		car.AddDamages(0.6f);
-		car.AddDamages(0.6f);
-		Assert.Equal(0f, car.PlayerLife);
-		Runtime.Wait(10f);
-		string sFailure = commands.Show();
-		commands.Execute("key Return");
-		Runtime.Wait(5f);
-		string sEndBox = commands.Show();
-		Assert.Contains("Your car is destroyed. Mission failed!", sFailure);
-		Assert.Contains("text Value_PLAYERLIFE: 0%", sEndBox);
-		Assert.Contains("button RestartEnd", sEndBox);
-		Assert.Contains("button QuitEnd", sEndBox);
-		Assert.DoesNotContain("button ContinueEnd", sEndBox);
-		Assert.Equal(GameState.Phase.EndOfRace, state.phase);
-		Assert.Equal(ConflictState.NEXT, ctx.GetConflictState(DifficultyLevel.EASY, 0));
+		string prefs = PlayerRun.NewPrefs();
+		PlayerRun.RunWith(prefs, "Race", "wait 3", "quit");
+		File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("<CareerNumCurrentdifficulty>0<", "<CareerNumCurrentdifficulty>2<"));
+		string output = PlayerRun.RunWith(prefs, "Race", "wait 3", "key Return", "wait 60", "show", "key Return", "wait 5", "show", "quit");
+		string[] shows = output.Split("scene: ");
+		Assert.Contains("the player car is destroyed", output);
+		Assert.Contains("Your car is destroyed. Mission failed!", shows[1]);
+		Assert.Contains("text Value_PLAYERLIFE: 0%", shows[2]);
+		Assert.Contains("button RestartEnd", shows[2]);
+		Assert.Contains("button QuitEnd", shows[2]);
+		Assert.DoesNotContain("button Continue", shows[2]);
+		Assert.DoesNotMatch("<ConflictState>(WIN|STAR)<", File.ReadAllText(prefs));
+	}
+
+	// J13: steady fire on the boss brings it down: its score counts among the enemies' in the end box.
+	[Fact]
+	public void SteadyFireKillsTheBoss()
+	{
+		string output = PlayerRun.RunWith(PlayerRun.NewPrefs(), "Race", "wait 3", "key Return", "wait 24", "press Gun", "wait 20",
+			"key Return", "wait 5", "show", "quit");
+		Assert.Matches("text Score_ENEMIES: [3-9],\\d{3} pts", output);
+	}
+
+	// J13: a car flying over the finish line (the fly button held) meets the boss there, and the race ends.
+	[Fact]
+	public void AFlownFinishBringsTheBoss()
+	{
+		string output = PlayerRun.RunWith(PlayerRun.NewPrefs(), "Race", "wait 3", "key Return", "wait 21", "press FlyUp", "wait 12",
+			"unpress FlyUp", "wait 30", "show", "quit");
+		Assert.Contains("Boss appears at the finish line", output);
+		Assert.Contains("text Message: The raider escapes into the dust!", output);
 	}
 }

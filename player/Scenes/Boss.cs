@@ -59,19 +59,7 @@ namespace Player
 			holder.m_enemyArray[nBoss] = visual;
 			if (holder.m_shootPresetArray == null || holder.m_shootPresetArray.Length <= nBoss)
 				System.Array.Resize(ref holder.m_shootPresetArray, nBoss + 1);
-			FF_ShootPreset shoot = Obj("ShootPreset_Boss").AddComponent<FF_ShootPreset>();
-			shoot.m_shootType = FF_ShootType.MISSILE;
-			shoot.m_fFireDamage = 0.08f;
-			shoot.m_fFireDelay = 0.5f;
-			shoot.m_fFireSpeed = 60f;
-			shoot.m_fFireMagnetization = 0.8f;
-			shoot.m_fFirePrecision = 0.9f;
-			shoot.m_fExtraPowerShootFactor = 1f;
-			shoot.m_explosionSource = FF_ExplosionSource.SHOOT;
-			shoot.m_fExplosionRange = 6f;
-			shoot.m_fExplosionDamage = 0.08f;
-			shoot.m_fExplosionPlayerVulnerability = 1f;
-			holder.m_shootPresetArray[nBoss] = shoot;
+			holder.m_shootPresetArray[nBoss] = ShootPreset(Obj("ShootPreset_Boss"), FF_ShootType.MISSILE, 0.08f, 0.5f, 60f, 6f, 0.8f, 0.9f, 1f, 1f);
 		}
 
 		// The HUD's end boxes (solo, and multi with the other player's column) and the end buttons, under the solo box.

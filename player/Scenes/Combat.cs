@@ -52,10 +52,10 @@ namespace Player
 				EnemyPreset(holder, FF_EnemyType.TELEPORTING, 0.5f, 200, 1f, 20f, 40f, 80f, 10f, 2f, 3f, 0f, 0f);
 				EnemyPreset(holder, FF_EnemyType.BOMBER, 0.5f, 200, 1f, 20f, 45f, 80f, 0f, 0f, 3f, 0f, 0f);
 				EnemyPreset(holder, FF_EnemyType.KAMIKAZE, 0.3f, 120, 1f, 10f, 60f, 80f, 3f, 0f, 3f, 8f, -10f);
-				//                                                                   damage delay speed range
-				holder.m_shootPresetArray[(int)FF_EnemyType.STICKY] = EnemyShootPreset("Sticky", FF_ShootType.BULLET, 0.02f, 0.3f, 120f, 3f);
-				holder.m_shootPresetArray[(int)FF_EnemyType.TELEPORTING] = EnemyShootPreset("Teleporting", FF_ShootType.MISSILE, 0.05f, 1f, 60f, 6f);
-				holder.m_shootPresetArray[(int)FF_EnemyType.BOMBER] = EnemyShootPreset("Bomber", FF_ShootType.BOMB, 0.1f, 1f, 20f, 10f);
+				//                                                                                         damage delay speed range homing precision power player
+				holder.m_shootPresetArray[(int)FF_EnemyType.STICKY] = ShootPreset(Obj("ShootPreset_Sticky"), FF_ShootType.BULLET, 0.02f, 0.3f, 120f, 3f, 0.5f, 0.8f, 1f, 1f);
+				holder.m_shootPresetArray[(int)FF_EnemyType.TELEPORTING] = ShootPreset(Obj("ShootPreset_Teleporting"), FF_ShootType.MISSILE, 0.05f, 1f, 60f, 6f, 0.5f, 0.8f, 1f, 1f);
+				holder.m_shootPresetArray[(int)FF_EnemyType.BOMBER] = ShootPreset(Obj("ShootPreset_Bomber"), FF_ShootType.BOMB, 0.1f, 1f, 20f, 10f, 0.5f, 0.8f, 1f, 1f);
 				holder.m_aiPrefab = AIPrefab();
 
 				holder.m_obstacleArray = new GameObject[(int)FF_ObstacleType.Count];
@@ -171,20 +171,23 @@ namespace Player
 			holder.m_enemyPresetArray[(int)type] = p;
 		}
 
-		static FF_ShootPreset EnemyShootPreset(string sName, FF_ShootType type, float fDamage, float fDelay, float fSpeed, float fRange)
+		// A shoot preset (the player's, an enemy's, the boss's): its shots (damage, delay, speed, homing, precision, power-up
+		// factor) and their explosion (range, the same damage, the player's vulnerability to it).
+		static FF_ShootPreset ShootPreset(GameObject go, FF_ShootType type, float fDamage, float fDelay, float fSpeed, float fRange,
+			float fMagnetization, float fPrecision, float fExtraPower, float fPlayerVulnerability)
 		{
-			FF_ShootPreset p = Obj("ShootPreset_" + sName).AddComponent<FF_ShootPreset>();
+			FF_ShootPreset p = go.AddComponent<FF_ShootPreset>();
 			p.m_shootType = type;
 			p.m_explosionSource = FF_ExplosionSource.SHOOT;
 			p.m_fFireDamage = fDamage;
 			p.m_fFireDelay = fDelay;
 			p.m_fFireSpeed = fSpeed;
-			p.m_fFireMagnetization = 0.5f;
-			p.m_fFirePrecision = 0.8f;
-			p.m_fExtraPowerShootFactor = 1f;
+			p.m_fFireMagnetization = fMagnetization;
+			p.m_fFirePrecision = fPrecision;
+			p.m_fExtraPowerShootFactor = fExtraPower;
 			p.m_fExplosionRange = fRange;
 			p.m_fExplosionDamage = fDamage;
-			p.m_fExplosionPlayerVulnerability = 1f;
+			p.m_fExplosionPlayerVulnerability = fPlayerVulnerability;
 			return p;
 		}
 

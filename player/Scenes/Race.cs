@@ -143,8 +143,8 @@ namespace Player
 			gameplay.FixedCamPos = Obj("FixedCamPos", interpolateRoot).transform;
 			gameplay.MaxSpeed = 38f + 2f * nCar;
 			gameplay.MaxBoostSpeed = gameplay.MaxSpeed + 15f;
-			gameplay.m_laserPreset = ShootPreset(car, FF_ShootType.BULLET, 0.1f, 0.15f, 200f, 5f);
-			gameplay.m_missilePreset = ShootPreset(car, FF_ShootType.MISSILE, 0.5f, 0.5f, 80f, 10f);
+			gameplay.m_laserPreset = ShootPreset(Obj("Preset_BULLET", car.transform), FF_ShootType.BULLET, 0.1f, 0.15f, 200f, 5f, 0f, 1f, 2f, 0f);
+			gameplay.m_missilePreset = ShootPreset(Obj("Preset_MISSILE", car.transform), FF_ShootType.MISSILE, 0.5f, 0.5f, 80f, 10f, 0f, 1f, 2f, 0f);
 			car.AddComponent<lwCar_Control>().CenterOfMass = Obj("CoM", car.transform).transform;
 			car.transform.Find("CoM").localPosition = Vector3.up * 0.6f;
 
@@ -169,21 +169,6 @@ namespace Player
 			pivot.localPosition = new Vector3(fX, 0.35f, fZ);
 			mesh = Blank("Wheel", pivot).transform;
 			return pivot;
-		}
-
-		static FF_ShootPreset ShootPreset(GameObject car, FF_ShootType type, float fDamage, float fDelay, float fSpeed, float fRange)
-		{
-			FF_ShootPreset preset = Obj("Preset_" + type, car.transform).AddComponent<FF_ShootPreset>();
-			preset.m_shootType = type;
-			preset.m_explosionSource = FF_ExplosionSource.SHOOT;
-			preset.m_fFireDamage = fDamage;
-			preset.m_fFireDelay = fDelay;
-			preset.m_fFireSpeed = fSpeed;
-			preset.m_fFirePrecision = 1f;
-			preset.m_fExtraPowerShootFactor = 2f;
-			preset.m_fExplosionRange = fRange;
-			preset.m_fExplosionDamage = fDamage;
-			return preset;
 		}
 
 		static GameObject BuildRaceCamera()

@@ -256,14 +256,14 @@ namespace Player
 			slide.m_LeftPlacement.transform.localPosition = new Vector3(-500f, 0f, 0f);
 			slide.m_RightPlacement = Add<EZScreenPlacement>("RightPlacement", go.transform);
 			slide.m_RightPlacement.transform.localPosition = new Vector3(500f, 0f, 0f);
-			slide.m_SlotArray = new Transform[5];
-			for (int i = 0; i < 5; ++i)
+			slide.m_SlotArray = new Transform[(int)BrakeLightsType.Count];
+			for (int i = 0; i < slide.m_SlotArray.Length; ++i)
 			{
 				slide.m_SlotArray[i] = Obj("Slot" + i, slide.transform).transform;
 				slide.m_SlotArray[i].localPosition = new Vector3(110f * i, 0f, 0f);
 			}
 			slide.m_HiddenRoot = Obj("HiddenRoot", go.transform).transform;
-			bar.m_ColorButtonArray = slide.m_ColorButtonArray = Items("BrakeLights", slide.m_HiddenRoot, 5, "str_rwd_brakeLights0");
+			bar.m_ColorButtonArray = slide.m_ColorButtonArray = Items("BrakeLights", slide.m_HiddenRoot, (int)BrakeLightsType.Count, "str_rwd_brakeLights0");
 			bar.m_StickerButtonArray = slide.m_StickerButtonArray = Items("Sticker", slide.m_HiddenRoot, 5, "str_rwd_paint0");
 			bar.m_UpgradeButtonArray = slide.m_UpgradeButtonArray = Items("Upgrade", slide.m_HiddenRoot, 4, "str_rwd_upgrade0");
 			string[] sLangs = { "English", "Français", "Italiano", "Deutsch", "Español" };

@@ -209,7 +209,7 @@ namespace UnityEngine
                 Rigidbody rb = (Rigidbody)o;
                 if (rb.gameObject.active) rb.Integrate(dt);
             }
-            foreach (Object o in joints) ((Joint)o).Follow();
+            foreach (Object o in joints) ((Joint)o).Follow(dt);
 
             List<Collider> all = LiveColliders();
             all.RemoveAll(c => c is WheelCollider);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Rigidbody, ConstantForce and Joint (the real engine is not available here): explicit integration of forces, gravity and drag; a joint keeps its body at the pose it had to the connected body.
+// Stand-in for UnityEngine's Rigidbody, ConstantForce and Joint (the real engine is not available here): explicit integration of forces, gravity and drag; a joint keeps its body at the pose it had to the connected body, with the velocity of that motion.
 namespace UnityEngine
 {
     public enum RigidbodyConstraints
@@ -124,7 +124,7 @@ namespace UnityEngine
         public float breakForce = float.PositiveInfinity, breakTorque = float.PositiveInfinity;
         Rigidbody m_connected;
         bool m_captured;
-        Vector3 m_relPos;
+        Vector3 m_relPos, m_stepStart;
         Quaternion m_relRot;
 
         public Rigidbody connectedBody { get { return m_connected; } set { m_connected = value; m_captured = false; } }
@@ -132,20 +132,22 @@ namespace UnityEngine
         // The pose relative to the connected body is taken at the first step after connecting, then held.
         internal void Capture()
         {
+            m_stepStart = transform.position;
             if (m_captured || m_connected == null) return;
             m_relPos = m_connected.transform.InverseTransformPoint(transform.position);
             m_relRot = Quaternion.Inverse(m_connected.transform.rotation) * transform.rotation;
             m_captured = true;
         }
 
-        internal void Follow()
+        // As the solver leaves it, the body's velocity is its motion over the step (the connected body may be moved by its transform).
+        internal void Follow(float dt)
         {
             Rigidbody rb = GetComponent<Rigidbody>();
             if (!m_captured || m_connected == null || !gameObject.active || rb == null || rb.isKinematic) return;
             Transform ct = m_connected.transform;
             transform.position = ct.TransformPoint(m_relPos);
             transform.rotation = ct.rotation * m_relRot;
-            rb.velocity = m_connected.GetPointVelocity(transform.position);
+            rb.velocity = (transform.position - m_stepStart) / dt;
             rb.angularVelocity = m_connected.angularVelocity;
         }
     }

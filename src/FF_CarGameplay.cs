@@ -569,7 +569,7 @@ public class FF_CarGameplay : MonoBehaviour, ICutSceneable
 		contacts = null;
 	}
 
-	// A crash into a traffic car or a wall runs the crash cut scene (the replay looks for the hit again).
+	// A crash into a traffic or enemy car runs the crash cut scene with it (the replay looks for the hit again).
 	void OnCollisionEnter(Collision collision)
 	{
 		contacts = collision.contacts;
@@ -583,9 +583,11 @@ public class FF_CarGameplay : MonoBehaviour, ICutSceneable
 		{
 			return;
 		}
-		TrafficCollider traffic = collision.gameObject.GetComponent<TrafficCollider>();
-		if (traffic != null && collision.contacts.Length > 0)
+		if (collision.transform.GetComponent(typeof(ICutSceneable)) != null && collision.contacts.Length > 0)
 		{
+			Debug.Log("FF_CarGameplay: the car crashes into " + collision.gameObject.name);
+			if (CarFX != null)
+				CarFX.OnCollision(lwCar_FX.ShockType.Car, collision.impactForceSum);
 			if (m_stats != null)
 				m_stats.AddCrash();
 			GameSingleton.Instance.gameState.Crash(transform, collision.transform, collision.contacts[0].point, collision.relativeVelocity, true);

@@ -2274,6 +2274,7 @@ public class GameState : MonoBehaviour
 		otherRb.useGravity = true;
 		
 		Joint joint = cutSceneObj.gameObject.GetComponent<Joint>();
+		Rigidbody jointBody = (bool)joint ? joint.connectedBody : null;
 		
 		if((bool)joint)
 		{
@@ -2386,7 +2387,7 @@ public class GameState : MonoBehaviour
 			m_CutsceneMass.rigidbody.velocity = Vector3.zero;
 			m_CutsceneMass.rigidbody.angularVelocity = Vector3.zero;
 			
-			joint.connectedBody = null;
+			joint.connectedBody = jointBody;	// back on its own body: an enemy car races on
 		}
 		
 		otherRb.useGravity = otherOrigUseGravity;

@@ -36,7 +36,7 @@ public class CombatTests
 	[Fact]
 	public void BubblesFillAheadFromEachSegmentAndRecycleBehindThePlayer()
 	{
-		string output = PlayerRun.RunWith(PlayerRun.NewPrefs(), "Race", "wait 26", "quit");
+		string output = PlayerRun.RunWith(PlayerRun.NewPrefs(), "Race", "wait 34", "quit");	// unarmed, the car crashes into the first enemy on its lane
 		// the SHOOT pickup of level 2 comes from the one SHOOT pool (pool type is not type * 3 + level)
 		Assert.Contains("Traffic bubble 1: 2 enemies, 1 obstacles, 2 collectibles", output);
 		Assert.Contains("Traffic bubble 2: 2 enemies, 2 obstacles, 1 collectibles", output);

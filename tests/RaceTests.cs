@@ -32,6 +32,19 @@ public class RaceTests
 		Assert.Equal("10s", Values(output, "FlightTime")[1]);
 	}
 
+	// Driving into an enemy car crashes the car: the crash cut scene holds it, the crash damages show, and after the
+	// respawn the race goes on.
+	[Fact]
+	public void DrivingIntoAnEnemyCarCrashesAndTheRaceGoesOn()
+	{
+		string output = PlayerRun.RunWith(PlayerRun.NewPrefs(), "Race", "wait 21", "show", "wait 1", "show", "wait 8", "show", "quit");
+		Assert.Contains("FF_CarGameplay: the car crashes into Enemy_MOVING", output);
+		int[] distance = Values(output, "DistanceToBoss").Select(Number).ToArray();
+		Assert.Equal(distance[0], distance[1]);
+		Assert.True(distance[2] < distance[1] - 50, string.Join(" / ", distance));
+		Assert.True(Number(Values(output, "Damages")[0]) >= 19);	// 0.2 on easy
+	}
+
 	[Fact]
 	public void PauseStopsTimeThenResumeRestartAndMenu()
 	{

@@ -206,8 +206,9 @@ namespace Player
 			Animation anim = visual.m_destroyedGo.AddComponent<Animation>();
 			anim.clip = new AnimationClip();
 			anim.AddClip(anim.clip, "Explosion");
-			visualObj.AddComponent<AICollider>();
-			ai.AddComponent<SteeringAI>().visual = visual;
+			SteeringAI steering = ai.AddComponent<SteeringAI>();
+			steering.visual = visual;
+			visualObj.AddComponent<AICollider>().steering = steering;
 			ai.AddComponent<SteerForSphericalObstacleAvoidance>();
 			ai.AddComponent<SteerForNeighborAvoidance>();
 			ai.AddComponent<SteerForSeparation>();

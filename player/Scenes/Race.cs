@@ -118,7 +118,8 @@ namespace Player
 		}
 
 		// The playable car: kinematic body, gameplay, control, FX, visuals, stats and road adapter; the visual root with
-		// the body, the wings and the wheel pivots the flying car folds; one trigger collider (layer PlayerTrigger).
+		// the body, the wings and the wheel pivots the flying car folds; a trigger collider (layer PlayerTrigger) and the
+		// body's capsule along the car on the visual root (layer PlayerCarRenderer, as GameState sets it).
 		static GameObject BuildPlayableCar(int nCar)
 		{
 			GameObject car = Obj("PlayableCar_" + nCar);
@@ -127,6 +128,12 @@ namespace Player
 			body.useGravity = false;
 			body.mass = 1200f;
 			Transform visualRoot = Obj("VisualRoot", car.transform).transform;
+			visualRoot.gameObject.layer = LayerMask.NameToLayer("PlayerCarRenderer");
+			CapsuleCollider hull = visualRoot.gameObject.AddComponent<CapsuleCollider>();
+			hull.direction = 2;
+			hull.radius = 0.8f;
+			hull.height = 4.2f;
+			hull.center = new Vector3(0f, 0.8f, 0f);
 			Transform interpolateRoot = Obj("InterpolateRoot", visualRoot).transform;
 			Transform carBody = Blank("TM_Body_Default", interpolateRoot).transform;
 			Blank("Wing_L", carBody).transform.localPosition = new Vector3(-1f, 0.5f, 0f);
@@ -134,6 +141,7 @@ namespace Player
 			GameObject trigger = Obj("PlayerTrigger", car.transform);
 			trigger.layer = LayerMask.NameToLayer("PlayerTrigger");
 			BoxCollider box = trigger.AddComponent<BoxCollider>();
+			box.isTrigger = true;
 			box.center = new Vector3(0f, 0.7f, 0f);
 			box.size = new Vector3(2f, 1.4f, 4.2f);
 

@@ -69,9 +69,10 @@ public class FF_CarGameplay : MonoBehaviour, ICutSceneable
 	public float FlyingTime { get; private set; }
 	public float FlyingValue { get { return Mathf.Clamp01(FlyingTime / m_fFlyingTimeMax); } }
 	public int m_nMissileCount = 0;
-	public int EnemyScore { get; set; }
-	public int ObstacleScore { get; set; }
-	public int BonusScore { get; set; }
+	// each gain of points is one more enemy destroyed, obstacle shot or bonus taken: the end box's counts
+	public int EnemyScore { get { return m_scoreData.m_data[(int)EndScoreType.ENEMIES].nScore; } set { SetScore(EndScoreType.ENEMIES, value); } }
+	public int ObstacleScore { get { return m_scoreData.m_data[(int)EndScoreType.OBSTACLES].nScore; } set { SetScore(EndScoreType.OBSTACLES, value); } }
+	public int BonusScore { get { return m_scoreData.m_data[(int)EndScoreType.BONUS].nScore; } set { SetScore(EndScoreType.BONUS, value); } }
 	public int TotalScore { get { return EnemyScore + ObstacleScore + BonusScore; } }
 	public float m_fOverheating = 0.0f;
 	public float m_fExtraShootTimeLeft = 0.0f;
@@ -99,6 +100,7 @@ public class FF_CarGameplay : MonoBehaviour, ICutSceneable
 	public Vector3[] v3PrevFrameAngularV { get; private set; }
 
 	FF_Hud m_hud = null;
+	EndScoreData m_scoreData = null;
 	lwCar_Stats m_stats = null;
 	float m_fFlyingHeightMax = 12.0f;
 	float m_fSpeedCoef = 1.0f;
@@ -116,6 +118,7 @@ public class FF_CarGameplay : MonoBehaviour, ICutSceneable
 		CarControl = GetComponent<lwCar_Control>();
 		CarFX = GetComponent<lwCar_FX>();
 		m_stats = GetComponent<lwCar_Stats>();
+		m_scoreData = new EndScoreData();
 		v3PrevFramePosition = new Vector3[3];
 		qPrevFrameRotation = new Quaternion[3];
 		v3PrevFrameVelocity = new Vector3[3];
@@ -544,18 +547,20 @@ public class FF_CarGameplay : MonoBehaviour, ICutSceneable
 	}
 
 	/// <summary>
-	/// The slots of the end score the car knows (EndScoreType ENEMIES, OBSTACLES, BONUS).
+	/// The slots of the end score the car knows (EndScoreType ENEMIES, OBSTACLES, BONUS): count and points.
 	/// </summary>
 	public EndScoreData CurrentScoreData
 	{
-		get
+		get { return m_scoreData; }
+	}
+
+	void SetScore(EndScoreType type, int nScore)
+	{
+		if (nScore > m_scoreData.m_data[(int)type].nScore)
 		{
-			EndScoreData data = new EndScoreData();
-			data.m_data[(int)EndScoreType.ENEMIES].nScore = EnemyScore;
-			data.m_data[(int)EndScoreType.OBSTACLES].nScore = ObstacleScore;
-			data.m_data[(int)EndScoreType.BONUS].nScore = BonusScore;
-			return data;
+			m_scoreData.m_data[(int)type].fValue += 1.0f;
 		}
+		m_scoreData.m_data[(int)type].nScore = nScore;
 	}
 
 	public void Respawn(Vector3 v3Pos, Quaternion qRot)

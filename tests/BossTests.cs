@@ -12,7 +12,7 @@ public class BossTests
 	public void ARaceEndsWithTheBossEscapingAndIsScoredAndSaved()
 	{
 		string prefs = PlayerRun.NewPrefs();
-		string output = PlayerRun.RunWith(prefs, "Race", "wait 3", "key Return", "wait 90", "show", "key Return",
+		string output = PlayerRun.RunWith(prefs, "Race", "wait 3", "key Return", "press Gun", "wait 90", "show", "key Return",
 			"wait 5", "show", "click Next", "show", "click Equip", "click Continue", "wait 3", "quit");
 		string[] shows = output.Split("scene: ");
 		Assert.Contains("Boss appears at the finish line", output);
@@ -20,6 +20,8 @@ public class BossTests
 		Assert.Contains("text Message: The raider escapes into the dust!", shows[1]);
 		Assert.Matches("text Score_PLAYERLIFE: [\\d,]+ pts", shows[2]);
 		Assert.Contains("text Value_DISTANCE: 100%", shows[2]);
+		Assert.Matches("text Value_ENEMIES: [1-9]", shows[2]);	// the counts beside the points
+		Assert.Matches("text Value_BONUS: [1-9]", shows[2]);
 		Assert.Matches("text Total: [\\d,]+ pts", shows[2]);
 		Assert.Contains("button Next", shows[2]);
 		Assert.Contains("text Reward: Upgrades 01 : Engine upgrade", shows[3]);

@@ -37,10 +37,10 @@ public class RootMenu : MonoBehaviour
 		yield return null;
 		foreach (Menu menu in m_MenuArray)
 			menu.InitDelegate(this);
-		// back from a race: the world map
-		if (!m_context.m_bIsFirstStartMenu)
+		// back from a solo race (the Hud sets the flag): the world map
+		if (m_context.m_bGetToCorrectRaceMenu)
 			nCurrentFocus = (int)MenuIndex.WORLDMAP;
-		m_context.m_bIsFirstStartMenu = false;
+		m_context.m_bGetToCorrectRaceMenu = false;
 		ShowCar(m_context.selectedCar);
 		ApplyFocus(nCurrentFocus, 1.0f);
 		UpdatePlayerInfos();
@@ -56,7 +56,14 @@ public class RootMenu : MonoBehaviour
 
 	void Update()
 	{
-		if (!m_bTransitionning && !BuyPopup.IsOpened() && !PlayerNameTextField.IsPopupOpened())
+		if (m_bTransitionning || BuyPopup.IsOpened() || PlayerNameTextField.IsPopupOpened() || Freemium.IsPopupOpened())
+			return;
+		// Escape during the credits does what the panel's Back does: it stops them
+		Menu menu = GetMenu(nCurrentFocus);
+		CreditsScroller credits = (menu != null) ? menu.GetComponent<CreditsScroller>() : null;
+		if (credits != null && credits.creditsText.renderer.enabled && Input.GetKeyDown(KeyCode.Escape))
+			menu.BackToTitleClicked(credits.m_backButton);
+		else
 			m_context.BackAndroidButton(this, null);
 	}
 
@@ -143,7 +150,12 @@ public class RootMenu : MonoBehaviour
 	}
 	public void BackToSoloClicked(IUIObject obj)	{ StartTransition((int)MenuIndex.SOLO); }
 	public void BackToTitleClicked(IUIObject obj)	{ StartTransition((int)MenuIndex.TITLE); }
-	public void MoreApps(IUIObject obj)				{ ASE_ChartBoost.ShowMoreApps(); }
+	// Shows the cached page, then caches the next one
+	public void MoreApps(IUIObject obj)
+	{
+		ASE_ChartBoost.ShowMoreApps();
+		ASE_ChartBoost.CacheMoreApps();
+	}
 	public void QuitGame(IUIObject obj)				{ StartCoroutine(ConfirmQuit()); }
 	#endregion
 

@@ -116,6 +116,8 @@ public class NetworkTests
 			}
 			Assert.Equal(Value(sJoin, "text Total: "), Value(sHost, "text OtherTotal: "));
 			Assert.Equal(Value(sHost, "text Total: "), Value(sJoin, "text OtherTotal: "));
+			Run(host, "click QuitEnd", "wait 5");
+			Assert.Contains("button 1_Play", Show(host));	// a multiplayer race returns to the title
 		}
 	}
 

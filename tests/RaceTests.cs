@@ -45,6 +45,7 @@ public class RaceTests
 		Assert.True(distance[3] > distance[2]);				// restarted from the start line
 		Assert.DoesNotContain("button Resume", shows[2]);
 		Assert.StartsWith("menu", shows[4]);
+		Assert.Contains("button MapStart", shows[4]);		// a solo race returns to the world map
 	}
 
 	[Fact]

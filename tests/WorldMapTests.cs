@@ -79,7 +79,7 @@ public class WorldMapTests
 	public void ThePurchaseAnswersUnpaidAndTheGatesStayClosed()
 	{
 		string prefs = PlayerRun.NewPrefs();
-		string output = Map(prefs, "click Conflict03", "show", "click FreemiumBuy", "frames 2", "show", "click Normal", "show", "click FreemiumCancel", "click MapStart", "frames 2", "show");
+		string output = Map(prefs, "click Conflict03", "show", "click FreemiumBuy", "frames 2", "show", "click Normal", "key Escape", "wait 1", "show", "click FreemiumCancel", "click MapStart", "frames 2", "show");
 		string[] shows = output.Split("scene: ").Skip(1).ToArray();
 		Assert.Contains("text Notice: Buy the full game", shows[0]);
 		Assert.Contains("button MapStart (disabled)", shows[0]);
@@ -87,6 +87,7 @@ public class WorldMapTests
 		Assert.DoesNotContain("text Notice:", shows[1]);
 		Assert.Contains("sprite ConflictSprite03: Lock", shows[1]);
 		Assert.Contains("text Notice: Buy the full game", shows[2]); // another difficulty is behind the gate too
+		Assert.Contains("button MapStart", shows[2]);	// Escape leaves the popup and the map alone
 		Assert.DoesNotContain("text Notice:", shows[3]);
 		Assert.DoesNotContain("scene: Loading", output);
 		Assert.DoesNotContain("FF_FreemiumActivation", File.ReadAllText(prefs));

@@ -128,7 +128,8 @@ namespace Player
 			Runtime.Frame();
 		}
 
-		// The scene name, then every visible text, button and slider value, then the IMGUI texts.
+		// The scene name, then every visible text, button and slider value, then the IMGUI texts (faded out to
+		// alpha 0 is not visible; a button is seen by its sprite or its label).
 		public string Show()
 		{
 			StringWriter w = new StringWriter();
@@ -138,16 +139,16 @@ namespace Player
 				if (!go.activeInHierarchy)
 					continue;
 				SpriteText text = go.GetComponent<SpriteText>();
-				if (text != null && !text.IsHidden() && !string.IsNullOrEmpty(text.DisplayString) && (text.renderer == null || text.renderer.enabled))
+				if (text != null && !text.IsHidden() && !string.IsNullOrEmpty(text.DisplayString) && (text.renderer == null || text.renderer.enabled) && text.Color.a > 0f)
 					w.WriteLine("  text " + go.name + ": " + text.DisplayString.Replace("\n", " | "));
 				UIButton button = go.GetComponent<UIButton>();
-				if (button != null && !button.IsHidden())
+				if (button != null && !button.IsHidden() && (button.Color.a > 0f || (button.spriteText != null && button.spriteText.Color.a > 0f)))
 					w.WriteLine("  button " + go.name + (button.controlState == UIButton.CONTROL_STATE.DISABLED ? " (disabled)" : ""));
 				PackedSprite sprite = go.GetComponent<PackedSprite>();
-				if (sprite != null && !sprite.IsHidden() && sprite.GetCurAnim() != null)
+				if (sprite != null && !sprite.IsHidden() && sprite.GetCurAnim() != null && sprite.Color.a > 0f)
 					w.WriteLine("  sprite " + go.name + ": " + sprite.GetCurAnim().name);
 				UISlider slider = go.GetComponent<UISlider>();
-				if (slider != null && !slider.IsHidden())
+				if (slider != null && !slider.IsHidden() && slider.Color.a > 0f)
 					w.WriteLine("  slider " + go.name + ": " + slider.Value.ToString("0.00", CultureInfo.InvariantCulture));
 			}
 			foreach (string s in GUI.LastPassTexts)

@@ -18,13 +18,14 @@ public class MenuTests
 		File.WriteAllText(prefs, new Regex(Regex.Escape(from)).Replace(s, to, count));
 	}
 
-	// J2, J19: each button leads to its panel and back; Escape goes back a panel, and quits at the title.
+	// J2, J19, J18: each button leads to its panel and back; Escape goes back a panel, and quits at the title; the
+	// garage bar slides off screen, out of reach; More games shows its page on each press.
 	[Fact]
 	public void ButtonsAndEscapeMoveBetweenThePanels()
 	{
 		string[] shows = Shows(PlayerRun.Run(BOOT, "click 1_Play", "wait 1", "show", "click Multi", "wait 1", "show",
-			"key Escape", "wait 1", "show", "click BackTitle", "wait 1", "click 3_Garage", "wait 1", "show", "key Escape", "wait 1", "show",
-			"click 5_Quit", "key Escape", "wait 1", "show"));
+			"key Escape", "wait 1", "show", "click BackTitle", "wait 1", "click 3_Garage", "wait 1", "show", "click Paintings", "wait 2",
+			"key Escape", "wait 2", "click BrakeLights1", "show", "click 5_Quit", "click 5_Quit", "key Escape", "wait 1", "show"));
 		Assert.Contains("button Solo", shows[1]);
 		Assert.Contains("button Join", shows[2]);
 		Assert.DoesNotContain("button Solo", shows[2]);
@@ -32,8 +33,10 @@ public class MenuTests
 		Assert.Contains("button Paintings", shows[4]);
 		Assert.Contains("button 1_Play", shows[5]);
 		Assert.DoesNotContain("button Paintings", shows[5]);
+		Assert.DoesNotContain("BrakeLights", shows[5]);
+		Assert.DoesNotContain("text Notice", shows[5]);
 		Assert.Contains("text Label: More games", shows[5]);
-		Assert.Contains("ASE_ChartBoost.ShowMoreApps shown and closed", shows[5]);
+		Assert.Equal(2, Regex.Matches(shows[5], "ASE_ChartBoost.ShowMoreApps shown and closed").Count);
 		Assert.Equal(6, shows.Length);	// Escape at the title quit before the last show
 	}
 
@@ -114,16 +117,20 @@ public class MenuTests
 		Assert.Contains("text Label: Jouer", Shows(output)[1]);
 	}
 
-	// J7: the credits from Texts/Credits_UK scroll over the options, then close and give the panel back.
+	// J7, J19: the credits from Texts/Credits_UK scroll over the faded options, then close and give the panel back;
+	// Escape stops them as the panel's Back does.
 	[Fact]
 	public void CreditsScrollThenClose()
 	{
-		string[] shows = Shows(PlayerRun.Run(BOOT, "click 4_Options", "wait 1", "click Credits", "wait 2", "show", "wait 30", "show",
-			"click BackTitle", "wait 1", "show"));
+		string[] shows = Shows(PlayerRun.Run(BOOT, "click 4_Options", "wait 1", "click Credits", "wait 8", "show", "wait 30", "show",
+			"click Credits", "wait 1", "key Escape", "wait 1", "show", "click BackTitle", "wait 1", "show"));
 		Assert.Contains("text CreditsText: Credits |  | Game design | The development team", shows[1]);
 		Assert.Contains("text Copyrights: All rights reserved", shows[1]);
+		Assert.DoesNotContain("text Label: Reset", shows[1]);
 		Assert.DoesNotContain("CreditsText", shows[2]);
-		Assert.Contains("button 1_Play", shows[3]);
+		Assert.Contains("button Reinit", shows[3]);
+		Assert.DoesNotContain("CreditsText", shows[3]);
+		Assert.Contains("button 1_Play", shows[4]);
 	}
 
 	// J8: the top 10 of the chosen conflict and difficulty, read from the save (a player's score in its colour row).

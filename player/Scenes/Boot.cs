@@ -26,11 +26,15 @@ namespace Player
 			script.m_sprites = new Sprite[] { Sprite<Sprite>("Logo_Studio", logos.transform), Sprite<Sprite>("Logo_Publisher", logos.transform) };
 		}
 
-		// The Loading screen: gauge, percent, tip, title, click text, and the race info boxes (label parents).
+		// The Loading screen: its own GUI camera (it outlives the scenes), gauge, percent, tip, title, click text, and
+		// the race info boxes (label parents).
 		static Loading BuildLoadingScreen(Transform parent)
 		{
 			GameObject go = Obj("Loading", parent);
 			Loading loading = go.AddComponent<Loading>();
+			Camera camera = Obj("LoadingCamera", go.transform).AddComponent<Camera>();
+			camera.orthographic = true;
+			camera.orthographicSize = 384f;
 			loading.m_slider = Sprite<UISlider>("Gauge", go.transform);
 			loading.m_loadingText = Text("Title", go.transform);
 			loading.m_percentText = Text("Percent", go.transform);

@@ -77,6 +77,11 @@ namespace Player
 			music.loop = true;
 			music.playOnAwake = true;
 			cam.AddComponent<AudioSource>();						// GameContext.AUDIOSRC_SFX
+			// The popups' camera: the menu puts the name and controls popups at (-200, 2000), scaled to the screen
+			Camera popupCamera = Obj("PopupCamera").AddComponent<Camera>();
+			popupCamera.transform.position = new Vector3(-200f, 2000f, 0f);
+			popupCamera.orthographic = true;
+			popupCamera.orthographicSize = 384f;
 
 			GameObject root = Obj("Menu");
 			Transform tr = root.transform;
@@ -217,7 +222,8 @@ namespace Player
 			return btn;
 		}
 
-		// The records panel: conflict and difficulty selectors, the rank/name/score columns (values made at Start).
+		// The records panel: conflict and difficulty selectors, the rank/name/score columns (values made at Start, ten
+		// rows 40 apart below the titles, so the titles sit high on the screen).
 		static RecordsPopup BuildRecords(Transform parent)
 		{
 			GameObject go = Obj("RecordsPopup", parent);
@@ -227,6 +233,7 @@ namespace Player
 			records.m_titleTextArray = new SpriteText[] { Label("RankTitle", go.transform, "str_rec_rank"),
 				Label("NameTitle", go.transform, "str_rec_name"), Label("ScoreTitle", go.transform, "str_rec_score") };
 			records.m_LeaderBoardBtn = Button("LeaderBoard", go.transform, "str_rec_leaderboard");
+			go.transform.localPosition = new Vector3(0f, 220f, 0f);
 			return records;
 		}
 
@@ -242,8 +249,8 @@ namespace Player
 			return choice;
 		}
 
-		// The garage / language bar: five slots, the item buttons (each with its selected and locked marks) kept
-		// under an inactive root until the bar shows them.
+		// The garage / language bar (161 high, above its origin): five slots at mid-height, the item buttons (each
+		// with its selected and locked marks) kept under an inactive root until the bar shows them.
 		static BottomBar BuildBottomBar(Transform parent, RootMenu rootMenu, BuyPopup popup)
 		{
 			GameObject go = Obj("BottomBar", parent);
@@ -260,7 +267,7 @@ namespace Player
 			for (int i = 0; i < 5; ++i)
 			{
 				slide.m_SlotArray[i] = Obj("Slot" + i, slide.transform).transform;
-				slide.m_SlotArray[i].localPosition = new Vector3(110f * i, 0f, 0f);
+				slide.m_SlotArray[i].localPosition = new Vector3(110f * i, 80f, 0f);
 			}
 			slide.m_HiddenRoot = Obj("HiddenRoot", go.transform).transform;
 			bar.m_ColorButtonArray = slide.m_ColorButtonArray = Items("BrakeLights", slide.m_HiddenRoot, 5, "str_rwd_brakeLights0");

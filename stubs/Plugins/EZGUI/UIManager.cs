@@ -49,17 +49,42 @@ public class UIManager : MonoBehaviour
 	}
 
 	// Shown: active in the hierarchy, not on the "Ignore Raycast" layer (culled by the GUI camera, skipped by the
-	// UI raycast), with its renderer (if any) enabled.
+	// UI raycast), with its renderer (if any) enabled, and on screen: its bounds reach into the view of a camera that
+	// draws its layer (a touch ray from the camera meets only what lies in that view; depth is not checked).
 	public static bool IsVisible(Component c)
 	{
 		if (c == null || !c.gameObject.activeInHierarchy || c.gameObject.layer == LayerMask.NameToLayer("Ignore Raycast"))
 			return false;
 		Renderer r = c.GetComponent<Renderer>();
-		return r == null || r.enabled;
+		if (r != null && !r.enabled)
+			return false;
+		SpriteText t = c as SpriteText;
+		Bounds b = (t != null) ? TextBounds(t) : (r != null) ? r.bounds : new Bounds(c.transform.position, Vector3.zero);
+		foreach (Camera cam in FindObjectsOfType(typeof(Camera)))
+		{
+			if (!cam.enabled || !cam.gameObject.activeInHierarchy || (cam.cullingMask & (1 << c.gameObject.layer)) == 0)
+				continue;
+			Vector3 lo = cam.WorldToViewportPoint(b.min), hi = cam.WorldToViewportPoint(b.max);
+			if (Mathf.Max(lo.x, hi.x) >= 0f && Mathf.Min(lo.x, hi.x) <= 1f && Mathf.Max(lo.y, hi.y) >= 0f && Mathf.Min(lo.y, hi.y) <= 1f)
+				return true;
+		}
+		return false;
+	}
+
+	// A text's box as laid out (its mesh is not built): the widest line by the lines' height, placed by its anchor.
+	static Bounds TextBounds(SpriteText t)
+	{
+		string s = t.DisplayString;
+		float w = t.GetWidth(s), h = t.GetDisplayLineCount() * t.LineSpan;
+		int a = (int)t.anchor;
+		Vector3 lo = new Vector3(-w * (a % 3) * 0.5f, -h * (2 - a / 3) * 0.5f, 0f);
+		Bounds b = new Bounds(t.transform.TransformPoint(lo), Vector3.zero);
+		b.Encapsulate(t.transform.TransformPoint(lo + new Vector3(w, h, 0f)));
+		return b;
 	}
 
 	// The control a touch on this GameObject reaches, or null when input is locked or the control can't be hit
-	// (inactive, hidden, collider disabled) or is disabled.
+	// (inactive, hidden or off screen, collider disabled) or is disabled.
 	public AutoSpriteControlBase Target(GameObject go)
 	{
 		AutoSpriteControlBase c = go == null ? null : go.GetComponent<AutoSpriteControlBase>();

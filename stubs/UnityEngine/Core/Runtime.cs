@@ -39,8 +39,18 @@ namespace UnityEngine
 		public static void Frames(int n) { for (int i = 0; i < n && !QuitRequested; i++) Frame(); }
 		public static void Wait(float gameSeconds) { Frames(Math.Max(1, (int)Math.Ceiling(gameSeconds / FrameStep - 1e-4))); }
 
+		// While the player waits for a typed command: one frame if the other players have run past this one (Network.time is
+		// one clock for all, and a Unity player runs all along); false if there is none to run.
+		public static bool Follow()
+		{
+			if (QuitRequested || !Network.Behind_Internal) return false;
+			Frame();
+			return true;
+		}
+
 		public static void Frame()
 		{
+			Network.KeepStep_Internal();
 			Time.BeginFrame(FrameStep);
 			Try(Network.Update_Internal);
 			Input.BeginFrame();
@@ -68,6 +78,7 @@ namespace UnityEngine
 			ProcessDestroyQueue();
 			if (s_pendingLevel >= 0) LoadScene(s_pendingLevel, true);
 			Time.EndFrame();
+			Network.EndFrame_Internal();
 		}
 
 		public static void Reset()
@@ -144,13 +155,20 @@ namespace UnityEngine
 			{
 				List<MonoBehaviour> list = s_startQueue;
 				s_startQueue = new List<MonoBehaviour>();
-				foreach (MonoBehaviour mb in list)
-				{
-					if (mb.m_started || !mb.m_awoken || !Running(mb)) continue;
-					mb.m_started = true;
-					if (Call(mb, "Start") is IEnumerator e) Coroutine.Start(mb, e, "Start");
-				}
+				foreach (MonoBehaviour mb in list) StartOne(mb);
 			}
+		}
+		static void StartOne(MonoBehaviour mb)
+		{
+			if (mb.m_started || !mb.m_awoken || !Running(mb)) return;
+			mb.m_started = true;
+			if (Call(mb, "Start") is IEnumerator e) Coroutine.Start(mb, e, "Start");
+		}
+
+		// An object's Start runs before the object takes its first network message (an RPC or a state from another peer).
+		internal static void StartObject(GameObject go)
+		{
+			foreach (Component c in go.m_components.ToArray()) if (c is MonoBehaviour mb) StartOne(mb);
 		}
 
 		// Awake and OnEnable for an object that is (or becomes) active in the scene.

@@ -5,7 +5,8 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		internal static float s_time, s_fixedTime, s_delta, s_unscaledDelta, s_realtime, s_unscaledTime, s_levelLoadTime;
+		internal static float s_time, s_fixedTime, s_delta, s_unscaledDelta, s_unscaledTime, s_levelLoadTime;
+		internal static double s_realtime;  // in double: Network.time runs on it, and the peers keep step by it
 		internal static bool s_inFixed;
 		static float s_scale = 1f;
 
@@ -18,7 +19,7 @@ namespace UnityEngine
 		public static float unscaledTime => s_unscaledTime;
 		public static float unscaledDeltaTime => s_unscaledDelta;
 		public static float smoothDeltaTime => s_delta;
-		public static float realtimeSinceStartup => s_realtime;
+		public static float realtimeSinceStartup => (float)s_realtime;
 		public static float timeSinceLevelLoad => time - s_levelLoadTime;
 		public static int frameCount { get; private set; }
 
@@ -36,7 +37,8 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			s_time = s_fixedTime = s_delta = s_unscaledDelta = s_realtime = s_unscaledTime = s_levelLoadTime = 0f;
+			s_time = s_fixedTime = s_delta = s_unscaledDelta = s_unscaledTime = s_levelLoadTime = 0f;
+			s_realtime = 0;
 			s_inFixed = false; s_scale = 1f; fixedDeltaTime = 0.02f; maximumDeltaTime = 1f / 3f; frameCount = 0;
 		}
 	}

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	internal sealed class NetPacket
 	{
-		public const byte Hello = 1, Reject = 2, Bye = 3, Rpc = 4, State = 5;
+		public const byte Hello = 1, Reject = 2, Bye = 3, Rpc = 4, State = 5, Tick = 6;  // Tick: the sender's Network.time at the end of a frame
 
 		public byte type;
 		public int sender, group, prefix, target = -1;  // target: a player index, or -1 to go by mode

@@ -1,4 +1,7 @@
 // Stand-in for UnityEngine's legacy Network class (the real engine is not available here): TCP on 127.0.0.1 only; clients talk to the server, which relays and buffers.
+// Network.time is one clock for all the peers: the server's, which a client takes when it joins. As Unity players all run at
+// once, connected peers run their frames in step: a peer starts a frame once the others have run up to its time (each tells
+// its time at the end of a frame), and a player waiting for a typed command runs the frames the others have run (Runtime.Follow).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,7 +21,8 @@ namespace UnityEngine
 			public Stream stream;
 			public NetworkPlayer player;
 			public int port;
-			public bool closed, bye, rejected;
+			public bool closed, bye, rejected, ended;  // ended: the socket thread has read its last message
+			public double time = double.NegativeInfinity;  // the peer's Network.time at the end of its last frame
 		}
 
 		public static float sendRate = 15f;
@@ -38,7 +42,7 @@ namespace UnityEngine
 		public static bool isServer => s_Peer == NetworkPeerType.Server;
 		public static bool isClient => s_Peer == NetworkPeerType.Client;
 		public static NetworkPlayer player => new NetworkPlayer(s_Index);
-		public static double time => Time.realtimeSinceStartup + s_TimeOffset;
+		public static double time => Time.s_realtime + s_TimeOffset;
 		public static NetworkPlayer[] connections
 		{
 			get
@@ -74,7 +78,7 @@ namespace UnityEngine
 			s_Index = 0; s_Port = listenPort; s_MaxConnections = connections; s_NextClient = 1; s_TimeOffset = 0;
 			StartThread(() =>
 			{
-				try { while (true) { TcpClient tcp = listener.AcceptTcpClient(); Enqueue(() => Accept(listener, tcp)); } }
+				try { while (true) { TcpClient tcp = listener.AcceptTcpClient(); tcp.NoDelay = true; Enqueue(() => Accept(listener, tcp)); } }
 				catch (Exception) { }
 			});
 			Enqueue(() => Broadcast("OnServerInitialized"));
@@ -99,7 +103,7 @@ namespace UnityEngine
 			s_Peer = NetworkPeerType.Connecting;
 			StartThread(() =>
 			{
-				var tcp = new TcpClient();
+				var tcp = new TcpClient { NoDelay = true };  // small messages go at once: the peers keep step frame by frame
 				try { tcp.Connect(IPAddress.Loopback, remotePort); }
 				catch (Exception) { Enqueue(() => Lost(conn)); return; }
 				lock (conn)
@@ -212,10 +216,13 @@ namespace UnityEngine
 					int n = r.ReadInt32();
 					byte[] raw = r.ReadBytes(n);
 					if (raw.Length < n) break;
-					Enqueue(() => Receive(c, raw));
+					NetPacket p = NetPacket.Decode(raw);
+					if (p.type != NetPacket.Tick) Enqueue(() => Receive(c, p));
+					else lock (s_Queue) { c.time = p.timestamp; Monitor.PulseAll(s_Queue); }
 				}
 			}
 			catch (Exception) { }
+			lock (s_Queue) { c.ended = true; Monitor.PulseAll(s_Queue); }
 			Enqueue(() => Lost(c));
 		}
 
@@ -239,7 +246,39 @@ namespace UnityEngine
 				lock (s_Queue) { if (s_Queue.Count == 0) break; a = s_Queue.Dequeue(); }
 				a();
 			}
-			if (s_Peer == NetworkPeerType.Server || s_Peer == NetworkPeerType.Client) SendStates();
+			if (Connected) SendStates();
+		}
+
+		static bool Connected => s_Peer == NetworkPeerType.Server || s_Peer == NetworkPeerType.Client;
+		static bool InStep(Conn c) => !c.closed && !c.ended;
+
+		// The frame loop calls this before a frame: it waits until the others have finished the frame this peer last ran.
+		internal static void KeepStep_Internal()
+		{
+			lock (s_Queue)
+				while (Connected && s_Conns.Exists(c => InStep(c) && c.time < time - 1e-3)) Monitor.Wait(s_Queue);
+		}
+
+		// The frame loop calls this at the end of a frame: this peer's time goes to the others.
+		internal static void EndFrame_Internal()
+		{
+			if (!Connected) return;
+			byte[] tick = new NetPacket { type = NetPacket.Tick, sender = s_Index, timestamp = time }.Encode();
+			foreach (Conn c in s_Conns) Send(c, tick);
+		}
+
+		// True when this peer, while its player waits for a typed command, has frames to run: another peer has run past its
+		// time, or, with no peer to keep step with, a message waits (a player joining or leaving).
+		internal static bool Behind_Internal
+		{
+			get
+			{
+				lock (s_Queue)
+				{
+					if (Connected && s_Conns.Exists(InStep)) return s_Conns.Exists(c => InStep(c) && c.time > time + 1e-3);
+					return s_Peer != NetworkPeerType.Disconnected && isMessageQueueRunning && s_Queue.Count > 0;
+				}
+			}
 		}
 
 		// For Runtime.Reset (tests): drop any connection and start again from a fresh state.
@@ -285,16 +324,15 @@ namespace UnityEngine
 				Broadcast("OnDisconnectedFromServer", c.bye ? NetworkDisconnection.Disconnected : NetworkDisconnection.LostConnection);
 		}
 
-		static void Receive(Conn c, byte[] raw)
+		static void Receive(Conn c, NetPacket p)
 		{
 			if (c.closed) return;
-			NetPacket p = NetPacket.Decode(raw);
 			switch (p.type)
 			{
 				case NetPacket.Hello:
 					s_Index = p.target;
 					s_Port = ((IPEndPoint)c.tcp.Client.LocalEndPoint).Port;
-					s_TimeOffset = p.timestamp - Time.realtimeSinceStartup;
+					s_TimeOffset = p.timestamp - Time.s_realtime;
 					s_Peer = NetworkPeerType.Client;
 					Broadcast("OnConnectedToServer");
 					return;
@@ -304,6 +342,7 @@ namespace UnityEngine
 			if (s_Peer == NetworkPeerType.Server) Route(p, c);
 			if (p.prefix < s_LevelPrefix || (p.target >= 0 && p.target != s_Index)) return;  // older level, or relayed to someone else
 			NetworkView view = FindView(p.view);
+			if (view != null) Runtime.StartObject(view.gameObject);
 			if (p.type == NetPacket.Rpc)
 			{
 				if (view != null) Invoke(view, p);

@@ -41,6 +41,7 @@ namespace Player
 				case "type": Type(sArg); break;
 				case "slide": Slide(sArg); break;
 				case "show": m_out.Write(Show()); break;
+				case "where": Where(sArg); break;
 				case "quit": Application.Quit(); break;
 				default: m_out.WriteLine("unknown command: " + sCmd); break;
 			}
@@ -126,6 +127,16 @@ namespace Player
 			else
 				InputFeed.TypeText(sText);
 			Runtime.Frame();
+		}
+
+		// "where NAME": the position of each active object whose name begins with NAME (e.g. a car, the other player's ghost).
+		private void Where(string sName)
+		{
+			foreach (GameObject go in Runtime.SceneObjects())
+			{
+				if (go.activeInHierarchy && go.name.StartsWith(sName, StringComparison.Ordinal))
+					m_out.WriteLine("  " + go.name + ": " + go.transform.position);
+			}
 		}
 
 		// The scene name, then every visible text, button and slider value, then the IMGUI texts.

@@ -61,19 +61,6 @@ public class NetworkTests
 		}
 	}
 
-	// Both run frames in step (game time is simulated: a side running ahead would leave the other's ghost,
-	// which follows the sender's clock, stopped), so that each side's messages arrive while the other runs.
-	static void Both(Peer a, Peer b, int nSteps)
-	{
-		for (int i = 0; i < nSteps; ++i)
-		{
-			a.Send("wait 0.2");
-			b.Send("wait 0.2");
-			Run(a);
-			Run(b);
-		}
-	}
-
 	// Runs the commands and waits until they are done; returns their output.
 	static string Run(Peer p, params string[] commands)
 	{
@@ -83,39 +70,66 @@ public class NetworkTests
 		return p.WaitFor("unknown command: end", n);
 	}
 
-	static string Show(Peer p)
+	// One player's turn: it drives on while the other player, waiting, runs along. Then each side shows its screen and
+	// where its car and its ghost of the other's car are: once both race, each ghost is by the other player's car.
+	static int Turn(Peer p, Peer other, string sWait, ref string sP, ref string sOther)
 	{
-		return Run(p, "show");
+		Run(p, "touch 100 100", "wait " + sWait);
+		sP = Run(p, "show", "where PlayableCar", "where MenuCar");
+		sOther = Run(other, "show", "where PlayableCar", "where MenuCar");
+		if (!sP.Contains("  PlayableCar") || !sP.Contains("  MenuCar") || !sOther.Contains("  PlayableCar") || !sOther.Contains("  MenuCar"))
+			return 0;
+		Assert.InRange(Vector3.Distance(Where(sP, "PlayableCar"), Where(sOther, "MenuCar")), 0f, 5f);
+		Assert.InRange(Vector3.Distance(Where(sOther, "PlayableCar"), Where(sP, "MenuCar")), 0f, 5f);
+		return 1;
 	}
 
-	// Host and join: the race loads on both (car infos and ready exchanged, else no car starts); the server
-	// ends the race at the first arrival and tells the joiner; each end box then compares the two scores.
-	[Fact]
-	public void HostAndJoinRaceTogether()
+	static Vector3 Where(string s, string sName)
 	{
+		string[] xyz = Value(s, "  " + sName).Split('(')[^1].TrimEnd(')').Split(',');
+		return new Vector3(Number(xyz[0]), Number(xyz[1]), Number(xyz[2]));
+	}
+
+	static float Number(string s)
+	{
+		return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	// Host and join: the race loads on both (car infos and ready exchanged, else no car starts). The players take turns
+	// with waits of other sizes, and each ghost stays by the other player's car. The server ends the race at the first
+	// arrival and tells the joiner; each end box then compares the two scores. The host restarts from its end box and
+	// both race again.
+	[Fact]
+	public void HostAndJoinRaceRestartAndRaceAgainWithTheGhostsFollowing()
+	{
+		string[] waits = { "1", "4", "0.2", "2.5" };
 		using (Peer host = new Peer())
 		using (Peer join = new Peer())
 		{
 			host.Send("wait 9", "click 1_Play", "wait 1", "click Multi", "wait 1", "click Host", "wait 1", "click MapStart", "wait 0.5");
 			join.Send("wait 9", "click 1_Play", "wait 1", "click Multi", "wait 1");
 			host.WaitFor("Server initialized and ready");
-			join.Send("click Join");
-			Both(host, join, 40);
+			Run(join, "click Join");
+			for (int nRace = 0; nRace < 2; ++nRace)
+			{
+				string sHost = "", sJoin = "";
+				int nChecks = 0;
+				for (int i = 0; i < 40 && !(sHost.Contains("OtherTotal") && sJoin.Contains("OtherTotal")); ++i)
+				{
+					nChecks += i % 2 == 0 ? Turn(host, join, waits[i % 4], ref sHost, ref sJoin) : Turn(join, host, waits[i % 4], ref sJoin, ref sHost);
+				}
+				Assert.True(nChecks >= 10, nChecks + " turns in the race");
+				Assert.Equal(Value(sJoin, "text Total: "), Value(sHost, "text OtherTotal: "));
+				Assert.Equal(Value(sHost, "text Total: "), Value(sJoin, "text OtherTotal: "));
+				if (nRace == 0)
+				{
+					Run(host, "click RestartEnd", "wait 3");
+					Assert.DoesNotContain("OtherTotal", Run(join, "show"));
+				}
+			}
 			Assert.Contains("Player 1 connected from 127.0.0.1", host.Output);
 			Assert.Contains("Loading level Race with prefix 1", join.Output);
-			Assert.Contains("scene: Race", Show(join));
-
-			string sHost = "", sJoin = "";
-			for (int i = 0; i < 30 && !(sHost.Contains("OtherTotal") && sJoin.Contains("OtherTotal")); ++i)
-			{
-				host.Send("touch 100 100");
-				join.Send("touch 100 100");
-				Both(host, join, 10);
-				sHost = Show(host);
-				sJoin = Show(join);
-			}
-			Assert.Equal(Value(sJoin, "text Total: "), Value(sHost, "text OtherTotal: "));
-			Assert.Equal(Value(sHost, "text Total: "), Value(sJoin, "text OtherTotal: "));
+			Assert.DoesNotContain("inconsistent Network State", host.Output + join.Output);
 		}
 	}
 

@@ -71,12 +71,17 @@ public class NetworkTests
 	}
 
 	// One player's turn: it drives on while the other player, waiting, runs along. Then each side shows its screen and
-	// where its car and its ghost of the other's car are: once both race, each ghost is by the other player's car.
-	static int Turn(Peer p, Peer other, string sWait, ref string sP, ref string sOther)
+	// where its car and its ghost of the other's car are: once both race, each ghost is by the other player's car
+	// (but for 4 s from a crash: the crash cut scene plays the crash again, then the car respawns).
+	static int Turn(Peer p, Peer other, string sWait, ref string sP, ref string sOther, ref float fCalm)
 	{
+		int nP = p.Output.Length, nOther = other.Output.Length;
 		Run(p, "touch 100 100", "wait " + sWait);
 		sP = Run(p, "show", "where PlayableCar", "where MenuCar");
 		sOther = Run(other, "show", "where PlayableCar", "where MenuCar");
+		fCalm = (p.Output.Substring(nP) + other.Output.Substring(nOther)).Contains("crashes into") ? 0f : fCalm + Number(sWait);
+		if (fCalm < 4f)
+			return 0;
 		if (!sP.Contains("  PlayableCar") || !sP.Contains("  MenuCar") || !sOther.Contains("  PlayableCar") || !sOther.Contains("  MenuCar"))
 			return 0;
 		Assert.InRange(Vector3.Distance(Where(sP, "PlayableCar"), Where(sOther, "MenuCar")), 0f, 5f);
@@ -114,9 +119,10 @@ public class NetworkTests
 			{
 				string sHost = "", sJoin = "";
 				int nChecks = 0;
+				float fCalm = 4f;
 				for (int i = 0; i < 40 && !(sHost.Contains("OtherTotal") && sJoin.Contains("OtherTotal")); ++i)
 				{
-					nChecks += i % 2 == 0 ? Turn(host, join, waits[i % 4], ref sHost, ref sJoin) : Turn(join, host, waits[i % 4], ref sJoin, ref sHost);
+					nChecks += i % 2 == 0 ? Turn(host, join, waits[i % 4], ref sHost, ref sJoin, ref fCalm) : Turn(join, host, waits[i % 4], ref sJoin, ref sHost, ref fCalm);
 				}
 				Assert.True(nChecks >= 10, nChecks + " turns in the race");
 				Assert.Equal(Value(sJoin, "text Total: "), Value(sHost, "text OtherTotal: "));

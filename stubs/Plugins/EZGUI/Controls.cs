@@ -34,10 +34,6 @@ public class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 
 	public void SetValueChangedDelegate(EZValueChangedDelegate del) { changeDelegate = del; }
 	public void AddValueChangedDelegate(EZValueChangedDelegate del) { changeDelegate += del; }
-	public void RemoveValueChangedDelegate(EZValueChangedDelegate del) { changeDelegate -= del; }
-	public void SetInputDelegate(EZInputDelegate del) { inputDelegate = del; }
-	public void AddInputDelegate(EZInputDelegate del) { inputDelegate += del; }
-	public void RemoveInputDelegate(EZInputDelegate del) { inputDelegate -= del; }
 
 	protected void FireValueChanged()
 	{
@@ -50,10 +46,7 @@ public class UIButton : AutoSpriteControlBase
 {
 	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
 
-	public MonoBehaviour scriptWithMethodToInvoke;
-	public string methodToInvoke = "";
 	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
-	public float delay;
 	protected CONTROL_STATE m_ctrlState;
 
 	public CONTROL_STATE controlState { get { return m_ctrlState; } }
@@ -94,11 +87,7 @@ public class UIButton : AutoSpriteControlBase
 		}
 		base.OnInput(ref ptr);
 		if (ptr.evt == whenToInvoke)
-		{
-			if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke))
-				scriptWithMethodToInvoke.Invoke(methodToInvoke, delay);
 			FireValueChanged();
-		}
 	}
 }
 
@@ -169,8 +158,6 @@ public class UITextField : AutoSpriteControlBase, IKeyFocusable
 		set { base.Text = (maxLength > 0 && value != null && value.Length > maxLength) ? value.Substring(0, maxLength) : value; }
 	}
 
-	public string Content { get { return Text; } }
-
 	// A tap gives the field the keyboard focus.
 	public override void OnInput(ref POINTER_INFO ptr)
 	{
@@ -180,7 +167,6 @@ public class UITextField : AutoSpriteControlBase, IKeyFocusable
 	}
 
 	public void AddCommitDelegate(EZKeyboardCommitDelegate del) { commitDelegate += del; }
-	public void RemoveCommitDelegate(EZKeyboardCommitDelegate del) { commitDelegate -= del; }
 
 	public void Commit()
 	{

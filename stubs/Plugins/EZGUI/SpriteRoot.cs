@@ -37,14 +37,6 @@ public class SpriteRoot : MonoBehaviour
 		UpdateMesh();
 	}
 
-	public virtual void Hide(bool tf)
-	{
-		m_hidden = tf;
-		Renderer r = GetComponent<Renderer>();
-		if (r != null)
-			r.enabled = !tf;
-	}
-
 	// Hidden by Hide(), by a disabled renderer or by an inactive GameObject: the player shows and clicks only what is visible.
 	public bool IsHidden() { return m_hidden || !UIManager.IsVisible(this); }
 
@@ -107,7 +99,6 @@ public class CSpriteFrame
 public class TextureAnim
 {
 	public string name = "";
-	public float framerate = 15f;
 	public CSpriteFrame[] spriteFrames = new CSpriteFrame[0];
 
 	public TextureAnim() { }
@@ -142,7 +133,6 @@ public class UVAnimation_Auto
 
 public class UVAnimation_Multi
 {
-	public string name = "";
 	public UVAnimation_Auto[] clips = new UVAnimation_Auto[0];
 	public Rect[] frames = new Rect[0];
 

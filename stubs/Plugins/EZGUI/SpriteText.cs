@@ -64,14 +64,6 @@ public class SpriteText : MonoBehaviour
 	// The mesh is not built (nothing is drawn); the layout is computed when read.
 	public void UpdateMesh() { }
 
-	public void Hide(bool tf)
-	{
-		m_hidden = tf;
-		Renderer r = GetComponent<Renderer>();
-		if (r != null)
-			r.enabled = !tf;
-	}
-
 	public bool IsHidden() { return m_hidden || !UIManager.IsVisible(this); }
 
 	public static string StripColorTags(string s) { return s_colorTag.Replace(s ?? "", ""); }
@@ -143,8 +135,4 @@ public struct Rect3D
 	}
 
 	public Rect3D(Rect r) : this(new Vector3(r.xMin, r.yMax, 0f), new Vector3(r.xMax, r.yMax, 0f), new Vector3(r.xMin, r.yMin, 0f)) { }
-
-	public Vector3 bottomRight { get { return topRight + (bottomLeft - topLeft); } }
-	public float width { get { return (topRight - topLeft).magnitude; } }
-	public float height { get { return (topLeft - bottomLeft).magnitude; } }
 }

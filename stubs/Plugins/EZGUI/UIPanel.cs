@@ -11,8 +11,6 @@ public class EZTransition
 {
 	public string name = "";
 	public AnimParams[] animParams = new AnimParams[] { new AnimParams() };
-
-	public EZTransition() { }
 	public EZTransition(string n) { name = n; }
 }
 
@@ -40,5 +38,4 @@ public class UIPanel : MonoBehaviour
 // Places an object at a screen position relative to the camera; the game only reads its transform.
 public class EZScreenPlacement : MonoBehaviour
 {
-	public Vector3 screenPos;
 }

@@ -1,5 +1,5 @@
 // Stand-in for the ASE ChartBoost ad plugin binding: caches interstitials and "more apps" pages per location after Init;
-// a shown interstitial closes at once (InterstitialClosed fires). No network, every step is logged.
+// a shown interstitial closes at once. No network, every step is logged.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,8 +8,6 @@ public static class ASE_ChartBoost
 	static string s_appId;
 	static bool s_bMoreAppsCached;
 	static readonly HashSet<string> s_cached = new HashSet<string>();
-
-	public static event System.Action<string> InterstitialClosed;
 
 	public static void Init(string appId, string appSignature)
 	{
@@ -22,8 +20,6 @@ public static class ASE_ChartBoost
 		s_bMoreAppsCached = s_appId != null;
 		Debug.Log("ASE_ChartBoost.CacheMoreApps " + (s_bMoreAppsCached ? "cached" : "not initialized"));
 	}
-
-	public static bool HasCachedMoreApps() { return s_bMoreAppsCached; }
 
 	public static void ShowMoreApps()
 	{
@@ -50,6 +46,5 @@ public static class ASE_ChartBoost
 			return;
 		}
 		Debug.Log("ASE_ChartBoost.ShowInterstitial " + location + ": shown and closed");
-		if (InterstitialClosed != null) InterstitialClosed(location);
 	}
 }

@@ -7,11 +7,10 @@ namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum AnimationBlendMode { Blend, Additive }
 
     public class AnimationClip : Object
     {
-        public float length = 1f, frameRate = 30f;
+        public float length = 1f;
         public WrapMode wrapMode;
     }
 
@@ -19,10 +18,9 @@ namespace UnityEngine
     {
         public string name;
         public AnimationClip clip;
-        public float speed = 1f, weight = 1f;
+        public float speed = 1f;
         public int layer;
         public WrapMode wrapMode;
-        public AnimationBlendMode blendMode;
         internal Animation m_owner;
         bool m_enabled;
         float m_time, m_last;
@@ -41,13 +39,11 @@ namespace UnityEngine
 
         public bool enabled { get { Sample(); return m_enabled; } set { Sample(); m_enabled = value; } }
         public float time { get { Sample(); return m_time; } set { Sample(); m_time = value; } }
-        public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
     }
 
     public class Animation : Behaviour, IEnumerable
     {
         public AnimationClip clip;
-        public bool playAutomatically = true, animatePhysics;
         public WrapMode wrapMode;
         List<AnimationClip> m_clips = new List<AnimationClip>();
         List<string> m_names = new List<string>();
@@ -74,23 +70,12 @@ namespace UnityEngine
 
         public AnimationState this[string name] { get { AnimationState s; return States.TryGetValue(name, out s) ? s : null; } }
         public IEnumerator GetEnumerator() { return new List<AnimationState>(States.Values).GetEnumerator(); }
-        public int GetClipCount() { return States.Count; }
 
         public void AddClip(AnimationClip clip, string newName)
         {
             m_clips.Add(clip); m_names.Add(newName);
             if (m_states != null) Add(clip, newName);
         }
-
-        public void RemoveClip(string clipName)
-        {
-            int i = m_names.IndexOf(clipName);
-            if (i >= 0) { m_names.RemoveAt(i); m_clips.RemoveAt(i); }
-            States.Remove(clipName);
-        }
-
-        public bool isPlaying { get { foreach (AnimationState s in States.Values) if (s.enabled) return true; return false; } }
-        public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 
         public bool Play(PlayMode mode = PlayMode.StopSameLayer) { return clip != null && Play(clip.name, mode); }
         public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
@@ -102,13 +87,6 @@ namespace UnityEngine
             st.enabled = true;
             return true;
         }
-
-        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); }
-        public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f) { AnimationState s = this[animation]; if (s != null) { s.weight = targetWeight; s.enabled = true; } }
         public void Stop() { foreach (AnimationState s in States.Values) { s.enabled = false; s.time = 0f; } }
-        public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
-        public void Rewind() { foreach (AnimationState s in States.Values) s.time = 0f; }
-        public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
-        public void Sample() { }
     }
 }

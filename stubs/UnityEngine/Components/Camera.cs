@@ -1,17 +1,13 @@
 // Stand-in for UnityEngine's Camera (the real engine is not available here): real perspective and orthographic mapping between world, viewport and screen (Screen.width/height); nothing is rendered.
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
+        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f;
         public bool orthographic;
         public int cullingMask = -1;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public Rect rect = new Rect(0, 0, 1, 1);
-        public RenderTexture targetTexture;
         float m_aspect = -1f;
 
         // The first enabled camera tagged MainCamera.
@@ -36,7 +32,6 @@ namespace UnityEngine
         public float pixelWidth { get { return pixelRect.width; } }
         public float pixelHeight { get { return pixelRect.height; } }
         public float aspect { get { return m_aspect > 0 ? m_aspect : pixelHeight > 0 ? pixelWidth / pixelHeight : 1f; } set { m_aspect = value; } }
-        public void ResetAspect() { m_aspect = -1f; }
 
         // Half extents of the view at depth z in camera space.
         Vector2 HalfExtents(float z)
@@ -52,35 +47,13 @@ namespace UnityEngine
             return new Vector3((l.x / e.x + 1f) * 0.5f, (l.y / e.y + 1f) * 0.5f, l.z);
         }
 
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            Vector2 e = HalfExtents(position.z);
-            return transform.TransformPoint(new Vector3((position.x * 2f - 1f) * e.x, (position.y * 2f - 1f) * e.y, position.z));
-        }
-
         public Vector3 ViewportToScreenPoint(Vector3 position)
         {
             Rect r = pixelRect;
             return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
         }
 
-        public Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            Rect r = pixelRect;
-            return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
-        }
-
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
-
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            Vector3 a = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-            Vector3 b = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane + 1f));
-            return new Ray(a, b - a);
-        }
-
-        public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
 
         public bool RenderToCubemap(RenderTexture cubemap, int faceMask = 63) { return true; }
     }

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public class PhysicMaterial : Object
     {
-        public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
         public PhysicMaterial() { }
         public PhysicMaterial(string name) { this.name = name; }
     }
@@ -38,13 +37,6 @@ namespace UnityEngine
         internal virtual Bounds LocalBounds() { return new Bounds(Vector3.zero, Vector3.one); }
 
         public Bounds bounds { get { return Physics.TransformBounds(transform, LocalBounds()); } }
-
-        public Vector3 ClosestPointOnBounds(Vector3 position)
-        {
-            Bounds b = bounds;
-            Vector3 mn = b.min, mx = b.max;
-            return new Vector3(Mathf.Clamp(position.x, mn.x, mx.x), Mathf.Clamp(position.y, mn.y, mx.y), Mathf.Clamp(position.z, mn.z, mx.z));
-        }
 
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
         {
@@ -84,7 +76,6 @@ namespace UnityEngine
     {
         public Vector3 center;
         public Vector3 size = Vector3.one;
-        public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
         internal override Bounds LocalBounds() { return new Bounds(center, size); }
     }
 
@@ -206,70 +197,6 @@ namespace UnityEngine
             float p0 = Vector3.Dot(axis, a), p1 = Vector3.Dot(axis, b), p2 = Vector3.Dot(axis, d);
             float r = e.x * Mathf.Abs(axis.x) + e.y * Mathf.Abs(axis.y) + e.z * Mathf.Abs(axis.z);
             return Mathf.Min(p0, Mathf.Min(p1, p2)) > r || Mathf.Max(p0, Mathf.Max(p1, p2)) < -r;
-        }
-    }
-
-    public struct JointSpring
-    {
-        public float spring, damper, targetPosition;
-    }
-
-    public struct WheelFrictionCurve
-    {
-        public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness;
-    }
-
-    public struct WheelHit
-    {
-        public Vector3 point, normal, forwardDir, sidewaysDir;
-        public float force, forwardSlip, sidewaysSlip;
-        public Collider collider;
-    }
-
-    // No tyre model: the ground is found by a ray down the suspension; rpm follows the rolling speed.
-    public class WheelCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        public float suspensionDistance = 0.1f;
-        public JointSpring suspensionSpring = new JointSpring { spring = 5500f, damper = 1000f };
-        public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
-        public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
-        public float motorTorque, brakeTorque, steerAngle;
-        public float mass = 1f;
-        internal override Bounds LocalBounds() { return new Bounds(center, Vector3.one * radius * 2f); }
-
-        public bool isGrounded { get { WheelHit h; return GetGroundHit(out h); } }
-
-        public float rpm
-        {
-            get
-            {
-                Rigidbody rb = attachedRigidbody;
-                if (rb == null || radius <= 0) return 0;
-                float v = Vector3.Dot(rb.GetPointVelocity(transform.TransformPoint(center)), transform.forward);
-                return v / (2f * Mathf.PI * radius) * 60f;
-            }
-        }
-
-        public bool GetGroundHit(out WheelHit hit)
-        {
-            hit = new WheelHit();
-            if (!enabled) return false;
-            Vector3 start = transform.TransformPoint(center);
-            Vector3 down = -transform.up;
-            float reach = (suspensionDistance + radius) * transform.lossyScale.y;
-            Rigidbody own = attachedRigidbody;
-            RaycastHit rh;
-            if (!Physics.RaycastFirst(new Ray(start, down), out rh, reach, Physics.DefaultRaycastLayers, c => !(c is WheelCollider) && (own == null || c.attachedRigidbody != own)))
-                return false;
-            hit.point = rh.point;
-            hit.normal = rh.normal;
-            hit.collider = rh.collider;
-            hit.forwardDir = transform.forward;
-            hit.sidewaysDir = transform.right;
-            hit.force = suspensionSpring.spring * Mathf.Max(0, reach - rh.distance);
-            return true;
         }
     }
 }

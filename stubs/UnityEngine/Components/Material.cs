@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
         public static int globalMaximumLOD = int.MaxValue;
-        public int maximumLOD = int.MaxValue;
 
         // The same Shader for the same name, so shaders compare as Unity's do.
         public static Shader Find(string name)
@@ -57,7 +56,6 @@ namespace UnityEngine
 
         public void SetColor(string propertyName, Color color) { m_props[propertyName] = color; }
         public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
-        public void SetFloat(string propertyName, float value) { m_props[propertyName] = value; }
         public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
         public void SetVector(string propertyName, Vector4 vector) { m_props[propertyName] = vector; }
         public Vector4 GetVector(string propertyName)
@@ -67,7 +65,6 @@ namespace UnityEngine
             return Get(propertyName, Vector4.zero);
         }
         public void SetMatrix(string propertyName, Matrix4x4 matrix) { m_props[propertyName] = matrix; }
-        public Matrix4x4 GetMatrix(string propertyName) { return Get(propertyName, Matrix4x4.identity); }
         public void SetTexture(string propertyName, Texture texture) { m_props[propertyName] = texture; }
         public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
         public void SetTextureScale(string propertyName, Vector2 scale) { m_props[propertyName + "@scale"] = scale; }
@@ -78,43 +75,28 @@ namespace UnityEngine
         public void CopyPropertiesFromMaterial(Material mat) { m_props = new Dictionary<string, object>(mat.m_props); }
     }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-
     public class Texture : Object
     {
         protected int m_width, m_height;
         public virtual int width { get { return m_width; } set { m_width = value; } }
         public virtual int height { get { return m_height; } set { m_height = value; } }
-        public FilterMode filterMode = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode;
     }
 
     public class Texture2D : Texture
     {
         Color[] m_pixels;
-        public TextureFormat format = TextureFormat.RGBA32;
 
         public Texture2D(int width, int height) { m_width = width; m_height = height; m_pixels = new Color[width * height]; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { this.format = format; }
-
-        public Color GetPixel(int x, int y) { return m_pixels[Mathf.Clamp(y, 0, m_height - 1) * m_width + Mathf.Clamp(x, 0, m_width - 1)]; }
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_width && y < m_height) m_pixels[y * m_width + x] = color; }
-        public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
     }
 
     public class Cubemap : Texture
     {
-        public TextureFormat format = TextureFormat.RGBA32;
-        public Cubemap(int size, TextureFormat format, bool mipmap) { m_width = m_height = size; this.format = format; }
     }
 
     public class RenderTexture : Texture
     {
         public int depth;
-        public bool isCubemap, isPowerOfTwo, useMipMap;
+        public bool isCubemap, isPowerOfTwo;
         public RenderTexture(int width, int height, int depth) { m_width = width; m_height = height; this.depth = depth; }
     }
 }

@@ -30,12 +30,6 @@ namespace UnityEngine
         public Vector2[] uv1 { get { return uv2; } set { uv2 = value; } }
         public Color[] colors { get { return Copy(m_colors); } set { m_colors = Copy(value); } }
 
-        public Color32[] colors32
-        {
-            get { Color32[] c = new Color32[m_colors.Length]; for (int i = 0; i < c.Length; i++) c[i] = m_colors[i]; return c; }
-            set { m_colors = new Color[value == null ? 0 : value.Length]; for (int i = 0; i < m_colors.Length; i++) m_colors[i] = value[i]; }
-        }
-
         public int vertexCount { get { return m_vertices.Length; } }
         public Bounds bounds { get { return m_bounds; } set { m_bounds = value; } }
 
@@ -57,7 +51,6 @@ namespace UnityEngine
         }
 
         public int[] GetTriangles(int submesh) { return Copy(m_submeshes[submesh]); }
-        public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
 
         public void SetTriangles(int[] triangles, int submesh)
         {

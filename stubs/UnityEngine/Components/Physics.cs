@@ -11,8 +11,6 @@ namespace UnityEngine
         public Vector3 point, normal;
         public float distance;
         public Collider collider;
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public struct ContactPoint
@@ -33,10 +31,9 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
+        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer;
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         public static int solverIterationCount = 7;
-        public static float sleepVelocity = 0.15f, bounceThreshold = 2f;
 
         static readonly bool[,] s_ignoreLayers = new bool[32, 32];
         static readonly HashSet<long> s_ignorePairs = new HashSet<long>();
@@ -55,13 +52,6 @@ namespace UnityEngine
         {
             s_ignoreLayers[layer1, layer2] = ignore;
             s_ignoreLayers[layer2, layer1] = ignore;
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return s_ignoreLayers[layer1, layer2]; }
-
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-            if (ignore) s_ignorePairs.Add(Key(collider1, collider2)); else s_ignorePairs.Remove(Key(collider1, collider2));
         }
 
         // Box holding the 8 corners taken to world space (or back to local space).
@@ -124,7 +114,7 @@ namespace UnityEngine
             if (distance < 0) return hits;
             foreach (Collider c in LiveColliders())
             {
-                if ((layerMask & (1 << c.gameObject.layer)) == 0 || c is WheelCollider || (filter != null && !filter(c))) continue;
+                if ((layerMask & (1 << c.gameObject.layer)) == 0 || (filter != null && !filter(c))) continue;
                 float t0; int ax;
                 Bounds b = c.bounds;
                 if (!RayBox(ray.origin, dir, b.min, b.max, distance, out t0, out ax, true)) continue;
@@ -142,61 +132,9 @@ namespace UnityEngine
             return hits.Count > 0;
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return RaycastFirst(ray, out hitInfo, distance, layerMask, null);
-        }
-
-        public static bool Raycast(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit h;
-            return RaycastFirst(ray, out h, distance, layerMask, null);
-        }
-
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return RaycastFirst(new Ray(origin, direction), out hitInfo, distance, layerMask, null);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit h;
-            return RaycastFirst(new Ray(origin, direction), out h, distance, layerMask, null);
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return RaycastList(ray, distance, layerMask, null).ToArray();
-        }
-
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return RaycastList(new Ray(origin, direction), distance, layerMask, null).ToArray();
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit h;
-            return Linecast(start, end, out h, layerMask);
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
-        {
-            return RaycastFirst(new Ray(start, end - start), out hitInfo, (end - start).magnitude, layerMask, null);
-        }
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-        {
-            List<Collider> list = new List<Collider>();
-            foreach (Collider c in LiveColliders())
-                if ((layerMask & (1 << c.gameObject.layer)) != 0 && (c.ClosestPointOnBounds(position) - position).sqrMagnitude <= radius * radius)
-                    list.Add(c);
-            return list.ToArray();
-        }
-
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
-        {
-            return OverlapSphere(position, radius, layerMask).Length > 0;
         }
 
         // Called by the frame loop once per fixed step, after FixedUpdate.
@@ -212,7 +150,6 @@ namespace UnityEngine
             foreach (Object o in joints) ((Joint)o).Follow(dt);
 
             List<Collider> all = LiveColliders();
-            all.RemoveAll(c => c is WheelCollider);
             Bounds[] bounds = new Bounds[all.Count];
             Rigidbody[] bodies = new Rigidbody[all.Count];
             for (int i = 0; i < all.Count; i++) { bounds[i] = all[i].bounds; bodies[i] = all[i].attachedRigidbody; }

@@ -4,8 +4,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public bool castShadows = true, receiveShadows = true;
-        public int lightmapIndex = -1;
         Material[] m_materials = new Material[0];
         int m_ownerId;
 
@@ -54,12 +52,9 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
-    public class ParticleRenderer : Renderer { }
 
     public class TrailRenderer : Renderer
     {
-        public float time = 5f, startWidth = 1f, endWidth = 1f;
-        public bool autodestruct;
     }
 
     public enum LightType { Spot, Directional, Point }
@@ -68,38 +63,21 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public LightType type = LightType.Point;
-        public Color color = Color.white;
-        public float intensity = 1f, range = 10f, spotAngle = 30f, shadowStrength = 1f;
+        public float shadowStrength = 1f;
         public LightShadows shadows;
         public int cullingMask = -1;
-        public Flare flare;
     }
-
-    public class Flare : Object { }
 
     public class LensFlare : Behaviour
     {
-        public Flare flare;
-        public float brightness = 1f;
-        public Color color = Color.white;
     }
-
-    public class FlareLayer : Behaviour { }
 
     public class Projector : Behaviour
     {
-        public float nearClipPlane = 0.1f, farClipPlane = 100f, fieldOfView = 60f, aspectRatio = 1f, orthographicSize = 10f;
-        public bool orthographic;
-        public int ignoreLayers;
-        public Material material;
     }
 
     public class Terrain : Behaviour
     {
-        public static Terrain activeTerrain { get { return (Terrain)Object.FindObjectOfType(typeof(Terrain)); } }
-        public float heightmapPixelError = 5f, basemapDistance = 1000f, treeDistance = 5000f, detailObjectDistance = 80f;
-        public bool castShadows = true;
-        public int lightmapIndex = -1;
     }
 
     public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
@@ -116,7 +94,7 @@ namespace UnityEngine
 
     public class LightmapData
     {
-        public Texture2D lightmapFar, lightmapNear;
+        public Texture2D lightmapFar;
     }
 
     public static class LightmapSettings

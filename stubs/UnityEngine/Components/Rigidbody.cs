@@ -6,8 +6,6 @@ namespace UnityEngine
         None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
         FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
     }
-
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
     public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
 
     public class Rigidbody : Component
@@ -16,9 +14,7 @@ namespace UnityEngine
         public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
         public bool isKinematic, useGravity = true, detectCollisions = true;
         public RigidbodyConstraints constraints;
-        public RigidbodyInterpolation interpolation;
         public CollisionDetectionMode collisionDetectionMode;
-        public int solverIterationCount = 7;
         Vector3 m_centerOfMass, m_accel, m_angAccel;
         bool m_sleeping;
 
@@ -33,12 +29,6 @@ namespace UnityEngine
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-        public void MovePosition(Vector3 position) { transform.position = position; }
-        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-        public void Sleep() { velocity = angularVelocity = Vector3.zero; m_sleeping = true; }
-        public void WakeUp() { m_sleeping = false; }
-        public bool IsSleeping() { return m_sleeping; }
-
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             m_sleeping = false;
@@ -51,8 +41,6 @@ namespace UnityEngine
             }
         }
 
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
-
         // Inertia taken as the mass.
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
@@ -64,14 +52,6 @@ namespace UnityEngine
                 case ForceMode.Impulse: angularVelocity += torque / mass; break;
                 default: angularVelocity += torque; break;
             }
-        }
-
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(transform.TransformDirection(torque), mode); }
-
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
-        {
-            AddForce(force, mode);
-            AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
         }
 
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
@@ -120,8 +100,7 @@ namespace UnityEngine
 
     public class Joint : Component
     {
-        public Vector3 anchor, connectedAnchor, axis = Vector3.right;
-        public float breakForce = float.PositiveInfinity, breakTorque = float.PositiveInfinity;
+        public Vector3 anchor;
         Rigidbody m_connected;
         bool m_captured;
         Vector3 m_relPos, m_stepStart;

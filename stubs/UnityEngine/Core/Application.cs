@@ -14,17 +14,13 @@ namespace UnityEngine
 	{
 		internal static int s_level = -1;
 		internal static string s_levelName = "";
-		static string s_dataPath, s_persistentPath;
-
-		public static int loadedLevel => s_level;
+		static string s_dataPath;
 		public static string loadedLevelName => s_levelName;
 		public static bool isLoadingLevel => Runtime.LoadPending;
-		public static int levelCount => Runtime.s_scenes.Count;
 		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static bool isEditor => false;
 		public static bool isPlaying => true;
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
 		internal static int SceneIndex(string name)
@@ -48,9 +44,6 @@ namespace UnityEngine
 			if (i < 0) Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
 			return i;
 		}
-
-		// Loads happen at the end of the current frame, as in Unity.
-		public static void LoadLevel(int index) { Request(index, null); }
 		public static void LoadLevel(string name) { int i = Index(name); if (i >= 0) Request(i, null); }
 		public static AsyncOperation LoadLevelAsync(int index)
 		{
@@ -73,7 +66,6 @@ namespace UnityEngine
 				foreach (Component c in go.m_components.ToArray())
 					if (c is MonoBehaviour mb && !mb.m_destroyed) Messages.Call(mb, "OnApplicationQuit");
 		}
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
 		// The repo's Assets folder: UNITY_DATA_PATH, else the first folder upward holding Assets/Resources.
 		public static string dataPath
@@ -88,17 +80,6 @@ namespace UnityEngine
 						if (Directory.Exists(Path.Combine(d.FullName, "Assets", "Resources")))
 							return s_dataPath = Path.Combine(d.FullName, "Assets").Replace('\\', '/');
 				return s_dataPath = Path.Combine(Directory.GetCurrentDirectory(), "Assets").Replace('\\', '/');
-			}
-		}
-		public static string persistentDataPath
-		{
-			get
-			{
-				if (s_persistentPath != null) return s_persistentPath;
-				string env = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_PATH");
-				string p = Path.GetFullPath(!string.IsNullOrEmpty(env) ? env : "PersistentData");
-				Directory.CreateDirectory(p);
-				return s_persistentPath = p.Replace('\\', '/');
 			}
 		}
 	}

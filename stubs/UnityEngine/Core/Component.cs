@@ -13,7 +13,6 @@ namespace UnityEngine
 		public Transform transform => m_gameObject?.transform;
 		internal override string GetName() => m_gameObject != null ? m_gameObject.name : base.GetName();
 		internal override void SetName(string s) { if (m_gameObject != null) m_gameObject.name = s; else base.SetName(s); }
-		public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
 		public bool CompareTag(string t) => m_gameObject.tag == t;
 
 		// Hooks for engine components (renderers, physics, audio...): first activation in the scene, and destruction.
@@ -22,16 +21,10 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
 		public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-		public Component GetComponent(string type) => m_gameObject.GetComponent(type);
-		public Component[] GetComponents(Type type) => m_gameObject.GetComponents(type);
 		public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
-		public Component GetComponentInChildren(Type type) => m_gameObject.GetComponentInChildren(type);
 		public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_gameObject.GetComponentsInChildren(type, includeInactive);
 		public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
-		public Component GetComponentInParent(Type type) => m_gameObject.GetComponentInParent(type);
-		public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
 
 		public Renderer renderer => m_gameObject.renderer;
 		public Rigidbody rigidbody => m_gameObject.rigidbody;
@@ -40,19 +33,7 @@ namespace UnityEngine
 		public AudioSource audio => m_gameObject.audio;
 		public NetworkView networkView => m_gameObject.networkView;
 		public Animation animation => m_gameObject.animation;
-		public Light light => m_gameObject.light;
-		public ParticleEmitter particleEmitter => m_gameObject.particleEmitter;
-		public ConstantForce constantForce => m_gameObject.constantForce;
-
-		public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { m_gameObject.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object value) { m_gameObject.BroadcastMessage(methodName, value); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, value, options); }
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_gameObject.SendMessageUpwards(methodName, value, options); }
 	}
 
 	public class Behaviour : Component

@@ -18,9 +18,6 @@ namespace UnityEngine
 	{
 		internal bool m_done;
 		public bool isDone => m_done;
-		public float progress => m_done ? 1f : 0f;
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public sealed class Coroutine : YieldInstruction

@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		public static bool Echo = true;
 		public static event Action<LogType, string> Logged;
-		public static bool isDebugBuild => false;
 
 		static void Write(LogType type, string prefix, object message)
 		{
@@ -20,13 +19,10 @@ namespace UnityEngine
 		public static void Log(object message) { Write(LogType.Log, "", message); }
 		public static void Log(object message, Object context) { Write(LogType.Log, "", message); }
 		public static void LogWarning(object message) { Write(LogType.Warning, "WARNING: ", message); }
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, "WARNING: ", message); }
 		public static void LogError(object message) { Write(LogType.Error, "ERROR: ", message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, "ERROR: ", message); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, "EXCEPTION: ", exception); }
 		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, "EXCEPTION: ", exception); }
-		public static void Break() { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
 	}
 }

@@ -9,8 +9,6 @@ namespace UnityEngine
 		internal readonly List<Component> m_components = new List<Component>();
 		internal bool m_active = true, m_isAsset, m_dontDestroy, m_dying;
 		Transform m_transform;
-
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true, null) { }
 		public GameObject(string name, params Type[] components) : this(name, true, components) { }
 		GameObject(string name, bool active, Type[] components)
@@ -23,8 +21,6 @@ namespace UnityEngine
 			if (components != null) foreach (Type t in components) AddComponent(t);
 		}
 		internal static GameObject Make(string name, bool active) => new GameObject(name, active, null);
-
-		public GameObject gameObject => this;
 		public Transform transform => m_transform;
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
@@ -33,7 +29,6 @@ namespace UnityEngine
 
 		// Unity 4 model: an object runs only while it and all its parents are active.
 		public bool active { get => activeInHierarchy; set => SetActive(value); }
-		public bool activeSelf => m_active;
 		public bool activeInHierarchy => m_active && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy);
 		public void SetActive(bool value)
 		{
@@ -68,7 +63,6 @@ namespace UnityEngine
 		}
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-		public Component AddComponent(string className) => AddComponent(Runtime.FindType(className));
 		public Component AddComponent(Type type)
 		{
 			if (type == null || type.IsAbstract || !typeof(Component).IsAssignableFrom(type))
@@ -96,29 +90,11 @@ namespace UnityEngine
 			foreach (Component c in m_components) if (c.GetType().Name == type) return c;
 			return null;
 		}
-		public Component[] GetComponents(Type type) => Typed(type, Collect(type, false, false, true));
 		public T[] GetComponents<T>() => Collect(typeof(T), false, false, true).ConvertAll(c => (T)(object)c).ToArray();
 		public Component GetComponentInChildren(Type type) { var l = Collect(type, true, false, false); return l.Count > 0 ? l[0] : null; }
 		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T));
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Typed(type, Collect(type, true, includeInactive, true));
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => Collect(typeof(T), true, includeInactive, true).ConvertAll(c => (T)(object)c).ToArray();
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = m_transform; t != null; t = t.parent)
-				if (t.gameObject.activeInHierarchy) { Component c = t.gameObject.GetComponent(type); if (c != null) return c; }
-			return null;
-		}
-		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
-
-		// Runtime-typed array so `as T[]` works.
-		static Component[] Typed(Type type, List<Component> list)
-		{
-			if (!typeof(Component).IsAssignableFrom(type)) return list.ToArray();
-			var arr = (Component[])Array.CreateInstance(type, list.Count);
-			list.CopyTo(arr);
-			return arr;
-		}
 		// Self first, then children depth first; only active objects unless asked.
 		List<Component> Collect(Type type, bool children, bool includeInactive, bool all)
 		{
@@ -147,32 +123,11 @@ namespace UnityEngine
 		public AudioSource audio => GetComponent<AudioSource>();
 		public NetworkView networkView => GetComponent<NetworkView>();
 		public Animation animation => GetComponent<Animation>();
-		public Light light => GetComponent<Light>();
-		public ParticleEmitter particleEmitter => GetComponent<ParticleEmitter>();
-		public ConstantForce constantForce => GetComponent<ConstantForce>();
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool any = false;
-			foreach (Component t in GetComponentsInChildren(typeof(Transform))) any |= Messages.Send(t.gameObject, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (Transform t = m_transform; t != null; t = t.parent) any |= Messages.Send(t.gameObject, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
 
 		public static GameObject Find(string name)
@@ -194,8 +149,6 @@ namespace UnityEngine
 			foreach (GameObject go in Runtime.SceneObjects()) if (go.activeInHierarchy && go.name == name) return go;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { var a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			var list = new List<GameObject>();

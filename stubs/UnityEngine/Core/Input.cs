@@ -23,11 +23,7 @@ namespace UnityEngine
 		internal int m_FingerId, m_TapCount;
 		internal Vector2 m_Position, m_PositionDelta;
 		internal TouchPhase m_Phase;
-		public int fingerId => m_FingerId;
 		public Vector2 position => m_Position;
-		public Vector2 deltaPosition => m_PositionDelta;
-		public float deltaTime => Time.deltaTime;
-		public int tapCount => m_TapCount;
 		public TouchPhase phase => m_Phase;
 	}
 
@@ -73,42 +69,15 @@ namespace UnityEngine
 			TouchScreenKeyboard.s_open = null;
 		}
 
-		static KeyCode Parse(string name)
-		{
-			string n = name.Trim().ToLowerInvariant();
-			switch (n)
-			{
-				case "up": return KeyCode.UpArrow;
-				case "down": return KeyCode.DownArrow;
-				case "left": return KeyCode.LeftArrow;
-				case "right": return KeyCode.RightArrow;
-				case "enter": return KeyCode.KeypadEnter;
-				case "[+]": return KeyCode.KeypadPlus;
-				case "[-]": return KeyCode.KeypadMinus;
-			}
-			if (n.Length == 1 && char.IsDigit(n[0])) return KeyCode.Alpha0 + (n[0] - '0');
-			if (n.StartsWith("[") && n.Length == 3 && char.IsDigit(n[1])) return KeyCode.Keypad0 + (n[1] - '0');
-			if (n.StartsWith("mouse ")) n = "mouse" + n.Substring(6);
-			if (Enum.TryParse(n.Replace(" ", ""), true, out KeyCode k)) return k;
-			throw new ArgumentException("Input Key named: " + name + " is unknown");
-		}
-
 		public static bool GetKey(KeyCode key) => key >= KeyCode.Mouse0 ? GetMouseButton(key - KeyCode.Mouse0) : s_keys.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => key >= KeyCode.Mouse0 ? GetMouseButtonDown(key - KeyCode.Mouse0) : s_keys.Contains(key) && !s_prevKeys.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => key >= KeyCode.Mouse0 ? GetMouseButtonUp(key - KeyCode.Mouse0) : !s_keys.Contains(key) && s_prevKeys.Contains(key);
-		public static bool GetKey(string name) => GetKey(Parse(name));
-		public static bool GetKeyDown(string name) => GetKeyDown(Parse(name));
-		public static bool GetKeyUp(string name) => GetKeyUp(Parse(name));
 
 		public static bool GetButton(string name) => s_buttons.Contains(name);
 		public static bool GetButtonDown(string name) => s_buttons.Contains(name) && !s_prevButtons.Contains(name);
-		public static bool GetButtonUp(string name) => !s_buttons.Contains(name) && s_prevButtons.Contains(name);
 		public static float GetAxis(string name) => s_axes.TryGetValue(name, out float v) ? v : 0f;
-		public static float GetAxisRaw(string name) => GetAxis(name);
 
 		public static bool GetMouseButton(int button) => button == 0 && s_mouse;
 		public static bool GetMouseButtonDown(int button) => button == 0 && s_mouse && !s_prevMouse;
-		public static bool GetMouseButtonUp(int button) => button == 0 && !s_mouse && s_prevMouse;
 		public static Vector3 mousePosition => s_mousePosition;
 
 		public static bool anyKey => s_keys.Count > 0 || s_buttons.Count > 0 || s_mouse;
@@ -117,7 +86,6 @@ namespace UnityEngine
 		public static int touchCount => s_touches.Count;
 		public static Touch[] touches => s_touches.ToArray();
 		public static Touch GetTouch(int index) => s_touches[index];
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static Vector3 acceleration => s_acceleration;
 		public static string inputString => s_inputString;
 	}
@@ -129,9 +97,6 @@ namespace UnityEngine
 		public static void HoldKey(KeyCode key) { Input.s_nextKeys.Add(key); Input.s_autoKeys.Remove(key); }
 		public static void ReleaseKey(KeyCode key) { Input.s_nextKeys.Remove(key); }
 		public static void PressButton(string name) { Input.s_nextButtons.Add(name); Input.s_autoButtons.Add(name); }
-		public static void HoldButton(string name) { Input.s_nextButtons.Add(name); Input.s_autoButtons.Remove(name); }
-		public static void ReleaseButton(string name) { Input.s_nextButtons.Remove(name); }
-		public static void SetAxis(string name, float value) { Input.s_axes[name] = value; }
 		public static void SetAcceleration(Vector3 value) { Input.s_acceleration = value; }
 		public static void Touch(float x, float y) { Input.s_newTouches.Add(new Vector2(x, y)); }
 		public static void TypeText(string text) { Input.s_typed += text; }
@@ -147,9 +112,6 @@ namespace UnityEngine
 		public string text { get; set; }
 		public bool done { get; private set; }
 		public bool active { get; set; }
-		public bool wasCanceled => false;
-		public static bool hideInput { get; set; }
-		public static bool visible => s_open != null && s_open.active;
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true,
 			bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")

@@ -6,14 +6,12 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute
 	{
 		public AddComponentMenu(string menuName) { }
-		public AddComponentMenu(string menuName, int order) { }
 	}
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)] public sealed class RequireComponent : Attribute
 	{
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
 	}
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
@@ -41,22 +39,16 @@ namespace UnityEngine
 	{
 		public static int width { get; private set; } = 1024;
 		public static int height { get; private set; } = 768;
-		public static float dpi => 160f;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 		public static bool showCursor { get; set; } = true;
-		public static bool lockCursor { get; set; }
-		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
 
 	public static class SystemInfo
 	{
 		public static string deviceName => Environment.MachineName;
-		public static string deviceModel => "stand-in";
-		public static string operatingSystem => Environment.OSVersion.ToString();
 		public static int systemMemorySize => 1024;
 		public static int graphicsMemorySize => 256;
-		public static string deviceUniqueIdentifier => "0000000000000000";
 	}
 
 	public static class QualitySettings

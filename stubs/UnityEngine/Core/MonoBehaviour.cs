@@ -10,11 +10,7 @@ namespace UnityEngine
 	{
 		internal bool m_started, m_enableCalled;
 
-		public bool useGUILayout { get; set; } = true;
-		public static void print(object message) { Debug.Log(message); }
-
 		public Coroutine StartCoroutine(IEnumerator routine) => Coroutine.Start(this, routine, null);
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
@@ -24,16 +20,7 @@ namespace UnityEngine
 			return r is IEnumerator e ? Coroutine.Start(this, e, methodName) : null;
 		}
 		public void StopCoroutine(string methodName) { Coroutine.Stop(this, c => c.m_name == methodName); }
-		public void StopCoroutine(IEnumerator routine) { Coroutine.Stop(this, c => c.m_root == routine); }
-		public void StopCoroutine(Coroutine routine) { Coroutine.Stop(this, c => c == routine); }
 		public void StopAllCoroutines() { Coroutine.Stop(this, c => true); }
-
-		public void Invoke(string methodName, float time) { Runtime.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Runtime.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Runtime.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { Runtime.CancelInvoke(this, methodName); }
-		public bool IsInvoking() => Runtime.IsInvoking(this, null);
-		public bool IsInvoking(string methodName) => Runtime.IsInvoking(this, methodName);
 	}
 
 	// Methods are looked up as Unity does: by name, public or private, on the type or its bases (cached per type).
@@ -81,15 +68,6 @@ namespace UnityEngine
 			if (m == null) return false;
 			object r = Invoke(target, m, arg);
 			if (r is IEnumerator e && target is MonoBehaviour mb) Coroutine.Start(mb, e, name);
-			return true;
-		}
-
-		// For RPCs and the like: a method with exactly args.Length parameters.
-		internal static bool CallWithArgs(MonoBehaviour target, string name, object[] args)
-		{
-			MethodInfo m = Find(target.GetType(), name, args.Length);
-			if (m == null) return false;
-			if (InvokeArgs(target, m, args) is IEnumerator e) Coroutine.Start(target, e, name);
 			return true;
 		}
 

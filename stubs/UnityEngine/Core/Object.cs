@@ -38,7 +38,6 @@ namespace UnityEngine
 			Runtime.QueueDestroy(obj, Time.time + t);
 		}
 		public static void DestroyImmediate(Object obj) { Runtime.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Runtime.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -85,8 +84,6 @@ namespace UnityEngine
 			Object[] all = FindObjectsOfType(type);
 			return all.Length > 0 ? all[0] : null;
 		}
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static T[] FindObjectsOfType<T>() where T : Object => (T[])FindObjectsOfType(typeof(T));
 		public static Object[] FindObjectsOfType(Type type) => Runtime.FindObjects(type, false);
 	}
 

@@ -9,10 +9,8 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] m_bytes;
-		public TextAsset() : this(new byte[0]) { }
 		public TextAsset(byte[] bytes) { m_bytes = bytes; }
 		public string text => Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF');
-		public byte[] bytes => m_bytes;
 		public override string ToString() => text;
 	}
 
@@ -22,7 +20,6 @@ namespace UnityEngine
 		static readonly string[] s_textExt = { ".txt", ".xml", ".bytes", ".csv", ".json" };
 
 		public static Object Load(string path) => Load(path, typeof(Object));
-		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 		public static Object Load(string path, Type type)
 		{
 			Object o = Find(path);
@@ -48,16 +45,6 @@ namespace UnityEngine
 				}
 			if (o != null) s_loaded[path] = o;
 			return o;
-		}
-
-		public static Object[] LoadAll(string path, Type type)
-		{
-			var list = new List<Object>();
-			foreach (string key in new List<string>(Runtime.s_resources.Keys))
-				if (key.StartsWith(path.TrimEnd('/') + "/") || key == path) { Object o = Load(key, type); if (o != null) list.Add(o); }
-			var arr = (Object[])Array.CreateInstance(type, list.Count);
-			list.CopyTo(arr);
-			return arr;
 		}
 
 		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { m_done = true };

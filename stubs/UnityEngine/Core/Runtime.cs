@@ -100,7 +100,6 @@ namespace UnityEngine
 		// ---- registry ----
 		internal static void Register(GameObject go) { s_objects.Add(go); }
 		internal static void RegisterBehaviour(MonoBehaviour mb) { if (!mb.gameObject.m_isAsset) s_behaviours.Add(mb); }
-		internal static IEnumerable<GameObject> AllObjects() => s_objects.ToArray();
 
 		internal static Object[] FindObjects(Type type, bool all)
 		{
@@ -114,18 +113,6 @@ namespace UnityEngine
 			var arr = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), list.Count);
 			list.CopyTo(arr);
 			return arr;
-		}
-
-		static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
-		internal static Type FindType(string name)
-		{
-			if (s_types.TryGetValue(name, out Type t)) return t;
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				t = asm.GetType(name) ?? asm.GetType("UnityEngine." + name);
-				if (t != null) break;
-			}
-			return s_types[name] = t;
 		}
 
 		// ---- lifecycle ----
@@ -268,14 +255,7 @@ namespace UnityEngine
 			go.transform.AttachTo(null);
 			s_objects.RemoveAll(x => ReferenceEquals(x, go));
 		}
-
-		// ---- Invoke ----
-		internal static void AddInvoke(MonoBehaviour mb, string name, float delay, float repeat)
-		{
-			s_invokes.Add(new Invocation { mb = mb, name = name, time = Time.time + delay, repeat = repeat });
-		}
 		internal static void CancelInvoke(MonoBehaviour mb, string name) { s_invokes.RemoveAll(i => i.mb == (object)mb && (name == null || i.name == name)); }
-		internal static bool IsInvoking(MonoBehaviour mb, string name) => s_invokes.Exists(i => i.mb == (object)mb && (name == null || i.name == name));
 		static void RunInvokes()
 		{
 			foreach (Invocation inv in s_invokes.ToArray())

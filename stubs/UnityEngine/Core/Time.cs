@@ -12,13 +12,9 @@ namespace UnityEngine
 
 		public static float time => s_inFixed ? s_fixedTime : s_time;
 		public static float deltaTime => s_inFixed ? fixedDeltaTime : s_delta;
-		public static float fixedTime => s_fixedTime;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 		public static float timeScale { get => s_scale; set => s_scale = Math.Max(0f, value); }
-		public static float unscaledTime => s_unscaledTime;
-		public static float unscaledDeltaTime => s_unscaledDelta;
-		public static float smoothDeltaTime => s_delta;
 		public static float realtimeSinceStartup => (float)s_realtime;
 		public static float timeSinceLevelLoad => time - s_levelLoadTime;
 		public static int frameCount { get; private set; }

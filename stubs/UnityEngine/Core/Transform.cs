@@ -41,58 +41,29 @@ namespace UnityEngine
 				return m_parent != null ? m_parent.localToWorldMatrix * m : m;
 			}
 		}
-		public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 v = m_rot * Vector3.Scale(m_scale, p) + m_pos;
 			return m_parent != null ? m_parent.TransformPoint(v) : v;
 		}
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 v = m_parent != null ? m_parent.InverseTransformPoint(p) : p;
 			return Unscale(Quaternion.Inverse(m_rot) * (v - m_pos));
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-		public Vector3 InverseTransformDirection(float x, float y, float z) => InverseTransformDirection(new Vector3(x, y, z));
-		public Vector3 TransformVector(Vector3 v)
-		{
-			Vector3 r = m_rot * Vector3.Scale(m_scale, v);
-			return m_parent != null ? m_parent.TransformVector(r) : r;
-		}
-		public Vector3 InverseTransformVector(Vector3 v)
-		{
-			Vector3 r = m_parent != null ? m_parent.InverseTransformVector(v) : v;
-			return Unscale(Quaternion.Inverse(m_rot) * r);
-		}
 		Vector3 Unscale(Vector3 v) => new Vector3(m_scale.x != 0f ? v.x / m_scale.x : 0f, m_scale.y != 0f ? v.y / m_scale.y : 0f, m_scale.z != 0f ? v.z / m_scale.z : 0f);
-
-		public void Translate(Vector3 t) { Translate(t, Space.Self); }
 		public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.Self ? TransformDirection(t) : t; }
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
 		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-		public void Translate(Vector3 t, Transform relativeTo) { position += relativeTo != null ? relativeTo.TransformDirection(t) : t; }
-
-		public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
 		public void Rotate(Vector3 euler, Space relativeTo) { Rotate(Quaternion.Euler(euler), relativeTo); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo) { Rotate(Quaternion.AngleAxis(angle, axis), relativeTo); }
 		void Rotate(Quaternion q, Space relativeTo)
 		{
 			if (relativeTo == Space.Self) m_rot = m_rot * q;
 			else rotation = q * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
@@ -104,7 +75,6 @@ namespace UnityEngine
 		}
 
 		public Transform parent { get => m_parent; set => SetParent(value, true); }
-		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (p == m_parent) return;
@@ -134,9 +104,6 @@ namespace UnityEngine
 		public int childCount => m_children.Count;
 		public int GetChildCount() => m_children.Count;
 		public Transform GetChild(int index) => m_children[index];
-		public void DetachChildren() { foreach (Transform c in m_children.ToArray()) c.parent = null; }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
-		public int GetSiblingIndex() => m_parent != null ? m_parent.m_children.IndexOf(this) : 0;
 
 		// Finds a child by name or by a path of names separated by '/', inactive children included.
 		public Transform Find(string name)

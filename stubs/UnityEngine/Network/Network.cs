@@ -26,7 +26,6 @@ namespace UnityEngine
 		}
 
 		public static float sendRate = 15f;
-		public static int minimumAllocatableViewIDs = 100;
 		public static bool isMessageQueueRunning = true;
 
 		static NetworkPeerType s_Peer = NetworkPeerType.Disconnected;
@@ -134,10 +133,6 @@ namespace UnityEngine
 		public static void SetLevelPrefix(int prefix) { s_LevelPrefix = prefix; }
 		public static void SetSendingEnabled(int group, bool enabled) { if (enabled) s_Disabled.Remove(group); else s_Disabled.Add(group); }
 		public static NetworkViewID AllocateViewID() => new NetworkViewID(s_NextViewId++, s_Index, false);
-
-		// Buffered RPCs live on the server only.
-		public static void RemoveRPCs(NetworkPlayer player) { s_Buffered.RemoveAll(p => p.sender == player.index); }
-		public static void RemoveRPCs(NetworkViewID viewID) { s_Buffered.RemoveAll(p => p.view == viewID); }
 		public static void RemoveRPCsInGroup(int group) { s_Buffered.RemoveAll(p => p.group == group); }
 
 		// --- sending ---

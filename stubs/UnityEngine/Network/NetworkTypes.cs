@@ -26,8 +26,6 @@ namespace UnityEngine
 		public override string ToString() => index.ToString();
 		public override bool Equals(object o) => o is NetworkPlayer p && p.index == index;
 		public override int GetHashCode() => index;
-		public static bool operator ==(NetworkPlayer a, NetworkPlayer b) => a.index == b.index;
-		public static bool operator !=(NetworkPlayer a, NetworkPlayer b) => a.index != b.index;
 	}
 
 	// Allocated ids are (counter, owner); scene ids (views never given an id) come from the view's hierarchy path and belong to the server.
@@ -36,8 +34,6 @@ namespace UnityEngine
 		internal int m_Id, m_Owner;
 		internal bool m_Scene;
 		internal NetworkViewID(int id, int owner, bool scene) { m_Id = id; m_Owner = owner; m_Scene = scene; }
-		public static NetworkViewID unassigned => default(NetworkViewID);
-		public NetworkPlayer owner => new NetworkPlayer(m_Owner);
 		public bool isMine => m_Id != 0 && Network.peerType != NetworkPeerType.Disconnected && m_Owner == Network.player.index;
 		public override string ToString() => m_Scene ? "SceneID: " + m_Id + " Level Prefix: 0" : "AllocatedID: " + m_Id;
 		public override bool Equals(object o) => o is NetworkViewID v && v == this;
@@ -53,7 +49,5 @@ namespace UnityEngine
 		NetworkView m_View;
 		internal NetworkMessageInfo(double timestamp, NetworkPlayer sender, NetworkView view) { m_TimeStamp = timestamp; m_Sender = sender; m_View = view; }
 		public double timestamp => m_TimeStamp;
-		public NetworkPlayer sender => m_Sender;
-		public NetworkView networkView => m_View;
 	}
 }

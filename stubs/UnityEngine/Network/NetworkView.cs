@@ -14,11 +14,9 @@ namespace UnityEngine
 			get => m_ViewID.m_Id != 0 ? m_ViewID : new NetworkViewID(SceneId(), 0, true);
 			set => m_ViewID = value;
 		}
-		public NetworkPlayer owner => viewID.owner;
 		public bool isMine => viewID.isMine;
 
 		public void RPC(string name, RPCMode mode, params object[] args) { Network.SendRpc(this, name, mode, -1, args); }
-		public void RPC(string name, NetworkPlayer target, params object[] args) { Network.SendRpc(this, name, RPCMode.Server, target.index, args); }
 
 		int SceneId()
 		{

@@ -109,7 +109,7 @@ public class NetworkCar : MonoBehaviour
 				{
 					velocity = m_Rigidbody.velocity;
 				}
-				else if (m_fLastTime > 0.0f)
+				else if (m_fLastTime > 0.0f && senderlocaltime > m_fLastTime)
 				{
 				  velocity = (v3Pos - m_v3LastPos) / (senderlocaltime - m_fLastTime);
 				}

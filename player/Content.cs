@@ -63,6 +63,15 @@ namespace Player
 			return text;
 		}
 
+		// A GUI camera: orthographic, its half height the 384 units of half the screen the controls are laid out on.
+		public static Camera GuiCamera(string sName, Transform parent = null)
+		{
+			Camera camera = Add<Camera>(sName, parent);
+			camera.orthographic = true;
+			camera.orthographicSize = 384f;
+			return camera;
+		}
+
 		// An EZ GUI sprite with its renderer.
 		public static T Sprite<T>(string sName, Transform parent) where T : Component
 		{

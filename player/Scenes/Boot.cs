@@ -32,9 +32,7 @@ namespace Player
 		{
 			GameObject go = Obj("Loading", parent);
 			Loading loading = go.AddComponent<Loading>();
-			Camera camera = Obj("LoadingCamera", go.transform).AddComponent<Camera>();
-			camera.orthographic = true;
-			camera.orthographicSize = 384f;
+			GuiCamera("LoadingCamera", go.transform);
 			loading.m_slider = Sprite<UISlider>("Gauge", go.transform);
 			loading.m_loadingText = Text("Title", go.transform);
 			loading.m_percentText = Text("Percent", go.transform);

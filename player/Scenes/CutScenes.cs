@@ -48,9 +48,7 @@ namespace Player
 			sky.m_sceneObjectArray = new GameObject[] { Obj("SkyDome"), Obj("Clouds") };
 
 			GameObject gui = Obj("GUI");
-			Camera guiCam = Obj("CameraGUI", gui.transform).AddComponent<Camera>();
-			guiCam.orthographic = true;
-			guiCam.orthographicSize = 384f;
+			Camera guiCam = GuiCamera("CameraGUI", gui.transform);
 			SpriteText label = Text("StoryText", gui.transform);
 			label.characterSize = 24f;
 			TextAppearance text = label.gameObject.AddComponent<TextAppearance>();

@@ -66,10 +66,7 @@ namespace Player
 
 		static void BuildMenu()
 		{
-			GameObject cam = Obj("MenuCamera");
-			Camera camera = cam.AddComponent<Camera>();
-			camera.orthographic = true;
-			camera.orthographicSize = 384f;
+			GameObject cam = GuiCamera("MenuCamera").gameObject;
 			cam.AddComponent<Camera2D>();
 			cam.AddComponent<AudioListener>();
 			AudioSource music = cam.AddComponent<AudioSource>();	// GameContext.AUDIOSRC_AMB
@@ -78,10 +75,7 @@ namespace Player
 			music.playOnAwake = true;
 			cam.AddComponent<AudioSource>();						// GameContext.AUDIOSRC_SFX
 			// The popups' camera: the menu puts the name and controls popups at (-200, 2000), scaled to the screen
-			Camera popupCamera = Obj("PopupCamera").AddComponent<Camera>();
-			popupCamera.transform.position = new Vector3(-200f, 2000f, 0f);
-			popupCamera.orthographic = true;
-			popupCamera.orthographicSize = 384f;
+			GuiCamera("PopupCamera").transform.position = new Vector3(-200f, 2000f, 0f);
 
 			GameObject root = Obj("Menu");
 			Transform tr = root.transform;

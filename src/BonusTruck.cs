@@ -65,7 +65,7 @@ public class BonusTruck : TrafficVehicleBase
 				{
                     audio.Play();
                 }
-				else
+				else if (!bIsVisible)
 				{
 					audio.Stop();
 				}

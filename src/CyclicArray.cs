@@ -77,7 +77,7 @@ public struct CyclicArray<T>: IEnumerable, IEnumerable<T>
 
 	int InternalToCyclicIndex(int index)
 	{
-		return Length > 0 ? (index - Offset + Length) % Length : index;
+		return Length > 0 && index >= 0 ? (index - Offset + Length) % Length : index;
 	}
 
 	public static explicit operator CyclicArray<T>(T[] array)

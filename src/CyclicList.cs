@@ -54,7 +54,8 @@ public struct CyclicList<T> : IEnumerable, ICollection<T>, IList<T>, IEnumerable
 
 	public void Add(T item)
 	{
-		Insert(Count > 0 ? Count - 1 : 0, item);
+		List.Insert(Offset, item);
+		MoveNext();
 	}
 
 	public void Clear()
@@ -144,7 +145,7 @@ public struct CyclicList<T> : IEnumerable, ICollection<T>, IList<T>, IEnumerable
 
 	int InternalToCyclicIndex(int index)
 	{
-		return Count > 0 ? (index - Offset + Count) % Count : index;
+		return Count > 0 && index >= 0 ? (index - Offset + Count) % Count : index;
 	}
 
 	public T[] ToArray()

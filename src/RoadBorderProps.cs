@@ -186,12 +186,15 @@ public class RoadBorderProps : MonoBehaviour {
 		// Create Instances from pool
 		for (int i = 0; i < m_nPropsCount; ++i) {
 
+			while (m_nLastIndexArray[typeIndex] < m_nFirstIndexArray[typeIndex]) {
+				typeIndex++;
+			}
+
 			if (i == m_nFirstIndexArray[typeIndex]) {
 				Props type = data.m_treeTypeDataArray[typeIndex].type;
 				pool = GetPool(type);
 				if (pool ==  null) {
 					Debug.LogError("No pool for " + type);
-					continue;
 				}
 			}
 			
@@ -199,7 +202,7 @@ public class RoadBorderProps : MonoBehaviour {
 				typeIndex++;
 			}
 			
-			propInstance = pool.GetInstance();
+			propInstance = pool != null ? pool.GetInstance() : null;
 			
 			if (propInstance == null)
 			{
@@ -386,6 +389,10 @@ public class RoadBorderProps : MonoBehaviour {
 
 				for (; i < nPlaced; ++i)  {
 					
+					if (m_propsArray[i] == null) {
+						continue;
+					}
+					
 					nIndex = ChooseIndexForProps(rnd, nLowerBound, nUpperBound);
 					
 					v3P0 = vertices[3 * nIndex  ];
@@ -408,6 +415,9 @@ public class RoadBorderProps : MonoBehaviour {
 				// desactivate remaining items
 				
 				for (; i < m_nPropsCount; ++i) {
+					if (m_propsArray[i] == null) {
+						continue;
+					}
 					m_propsArray[i].transform.localPosition = m_v3HidedPos;
 					m_propsArray[i].renderer.enabled = false;
 				}

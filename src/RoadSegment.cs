@@ -153,7 +153,7 @@ public class RoadSegment : MonoBehaviour {
 			// textures repeated over 3m-long continuous road sections :(
 			if (i == 0)
 			{
-				if (wallsVertices == null)
+				if (wallsVertices == null || wallsVertices.Length != vertexCount)
 				{
 					wallsVertices = new Vector3[vertexCount];
 					wallsUV = new Vector2[vertexCount];

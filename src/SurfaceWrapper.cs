@@ -23,7 +23,7 @@ public class SurfaceWrapper : ISurface
 		Vector3 localPosition = point - origin;
 		int nPathIndex = -1;
 		PathPoint pathPoint = PathService.MapLocalPositionToPathPoint(localPosition, pathPoints, ref nPathIndex);
-		if(returnMode && (nPathIndex == -1 || pathPoint == null))
+		if(nPathIndex == -1 || pathPoint == null)
 			return false;
 		
 		PathPoint nextPathPoint = pathPoints[nPathIndex+1];

@@ -111,7 +111,7 @@ public class PathWayWrapper : IPathway
 	public bool IsInsidePath (Vector3 point) {
 		PathRelativePosition pathPosition = new PathRelativePosition();
 		MapPointToPath(point, ref pathPosition);
-		return pathPosition.outside < 0.0f;
+		return pathPosition.outside <= 0.0f;
 	}
 
 	public float HowFarOutsidePath (Vector3 point) {

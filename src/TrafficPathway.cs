@@ -58,7 +58,7 @@ public class TrafficPathway : IPathway
 	{
 		PathRelativePosition tStruct = new PathRelativePosition();
 		MapPointToPath(point, ref tStruct);
-		return tStruct.outside < 0;
+		return tStruct.outside <= 0;
 	}
 
 	public float HowFarOutsidePath(Vector3 point)

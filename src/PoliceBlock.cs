@@ -252,7 +252,7 @@ public class PoliceBlock : MonoBehaviour, IObstacle, ISphericalObstacle
 				EnableGravity(true);
 			}
         }
-        else if (Mathf.Abs(fPathDelta) < 4f)
+        else if (fPathDelta < 4f)
 		{
             if (State != DistanceState.Close)
 			{

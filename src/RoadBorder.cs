@@ -34,7 +34,7 @@ public class RoadBorder : MonoBehaviour
 		
 		if(bGenerate)
 		{
-			m_mesh.uv = ComputeBorderUV(pathPoints.Count, textureRepeatU/pathPoints.Count, textureRepeatV);
+			m_mesh.uv = ComputeBorderUV(pathPoints.Count, (float)textureRepeatU/pathPoints.Count, textureRepeatV);
 			
 			GetComponent<MeshFilter>().sharedMesh = m_mesh;
 			

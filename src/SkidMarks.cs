@@ -95,12 +95,12 @@ public class Skidmarks : MonoBehaviour {
 			mark.posr = mark.pos - newsidedir * width * 0.5f;
 			mark.tangent = new Vector4(newsidedir.x, newsidedir.y, newsidedir.z, 1);
 			// A mark that began a track had no predecessor to give it a direction, so its tangent
-			// and sides are filled in now from this mark's.
+			// and sides are filled in now from this mark's direction, around its own position.
 			if( lastMark.lastIndex == -1 ) {
 				// no side offset info for previous mark, can set it up now
 				lastMark.tangent = mark.tangent;
-				lastMark.posl = mark.pos + newsidedir * width * 0.5f;
-				lastMark.posr = mark.pos - newsidedir * width * 0.5f;
+				lastMark.posl = lastMark.pos + newsidedir * width * 0.5f;
+				lastMark.posr = lastMark.pos - newsidedir * width * 0.5f;
 			}
 		}
 		

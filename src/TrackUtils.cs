@@ -32,7 +32,7 @@ public static class TrackUtils
 		}
 		
 		fRollAngle = pathPoints[pathPointCount - 1].fRollAngle;
-		v3Tangent = (pathPoints[pathPointCount - 1].v3Position - pathPoints[pathPointCount - 1 - 2].v3Position).normalized;
+		v3Tangent = (pathPoints[pathPointCount - 1].v3Position - pathPoints[pathPointCount - 2].v3Position).normalized;
 		v3Left = Vector3.Cross (v3Tangent, Vector3.up).normalized;
 		v3Left = Quaternion.AngleAxis(fRollAngle, v3Tangent) * v3Left;
 		v3Normal = Vector3.Cross (v3Left, v3Tangent);

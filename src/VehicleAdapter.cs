@@ -126,17 +126,19 @@ public class VehicleAdapter : MonoBehaviour, IDetectableObject, IVehicle {
     public float ArrivalRadius { get { return 0; } }
     
     private float m_lastPathIndex;
+    private float m_lastTime;
     private float m_speed;
     public float Speed { 
 	    get { 
 	    	NeverEndingPath path = GameSingleton.Instance.pathAdapter;
-			// Speed is recomputed only when the path index has moved since the last read;
-			// otherwise the previous value is returned. A jump from index 40 to 42 with a 0.02 s
-			// delta gives 100.
-			if(path.currentPathPointIndex != m_lastPathIndex)
+			// Speed is recomputed once time has moved since the last read, over the time elapsed;
+			// otherwise the previous value is returned. A jump from index 40 to 42 over 0.02 s
+			// gives 100, and a car that stayed on its index gives 0.
+			if(Time.time != m_lastTime)
 			{
-				m_speed = (path.currentPathPointIndex - m_lastPathIndex)/Time.deltaTime;
+				m_speed = (path.currentPathPointIndex - m_lastPathIndex)/(Time.time - m_lastTime);
 				m_lastPathIndex = path.currentPathPointIndex;
+				m_lastTime = Time.time;
 			}
 			
 			return m_speed;

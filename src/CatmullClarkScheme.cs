@@ -13,7 +13,7 @@ public static class CatmullClarkScheme
 		List<PathPoint> p = new List<PathPoint>(values);
 		List<PathPoint> q = new List<PathPoint>();
 		
-		for(int i = 0; i < nSubdivisionCount; ++i)
+		for(int i = 0; i < nSubdivisionCount && p.Count >= 2; ++i)
 		{
 			q.Clear();
 			DoCatmullClarkStep_PathPoint(p, ref q);
@@ -60,7 +60,7 @@ public static class CatmullClarkScheme
 		List<Vector3> p = new List<Vector3>(values);
 		List<Vector3> q = new List<Vector3>();
 		
-		for(int i = 0; i < nSubdivisionCount; ++i)
+		for(int i = 0; i < nSubdivisionCount && p.Count >= 2; ++i)
 		{
 			q.Clear();
 			DoCatmullClarkStep_Vector3(p, ref q);
@@ -90,7 +90,7 @@ public static class CatmullClarkScheme
 		List<float> p = new List<float>(values);
 		List<float> q = new List<float>();
 		
-		for(int i = 0; i < nSubdivisionCount; ++i)
+		for(int i = 0; i < nSubdivisionCount && p.Count >= 2; ++i)
 		{
 			q.Clear();
 			DoCatmullClarkStep_Float(p, ref q);

@@ -38,6 +38,11 @@ public class MeshCombineUtility
     static private List<Vector2> s_uv1;
     static private List<Color> s_colors;
     /// <summary>
+    /// Whether any piece has tangents, uv or uv1: pieces without them are then padded so each
+    /// channel stays aligned with the vertices.
+    /// </summary>
+    static private bool s_bFillTangents, s_bFillUV, s_bFillUV1;
+    /// <summary>
     /// Remap table indexed by source vertex number across all pieces (piece offset plus local
     /// index); -1 means not yet copied, otherwise it holds the vertex's position in the output
     /// lists.
@@ -109,11 +114,15 @@ public class MeshCombineUtility
         for( int n = 0; n < iVertexCount; n++ ) s_nNewVerticeIndex[n] = -1;
         
         bool bFillColors = false;
+        s_bFillTangents = s_bFillUV = s_bFillUV1 = false;
         foreach( MeshInstance combine in combines )
         {
            // If any piece has vertex colors, pieces without them are padded with Color.clear so
            // the color array stays aligned with the vertices.
            if( combine.mesh && combine.mesh.colors != null && combine.mesh.colors.Length > 0 ) bFillColors = true;
+           if( combine.mesh && combine.mesh.tangents.Length > 0 ) s_bFillTangents = true;
+           if( combine.mesh && combine.mesh.uv.Length > 0 ) s_bFillUV = true;
+           if( combine.mesh && combine.mesh.uv1.Length > 0 ) s_bFillUV1 = true;
         }        
         
         int iTriangleCounter = 0;
@@ -240,7 +249,8 @@ public class MeshCombineUtility
             s_vertices.Add( transform.MultiplyPoint( mesh.vertices[ nVisibleIndex ] ) );
             s_normals.Add( invTranspose.MultiplyVector( mesh.normals[ nVisibleIndex ] ).normalized );
             
-            // Each optional channel is copied only when the source mesh has it for this vertex.
+            // Each optional channel is copied when the source mesh has it for this vertex, else
+            // padded when another piece has it.
             if( nVisibleIndex < mesh.tangents.Length )
             {
                 Vector4 tangent = mesh.tangents[ nVisibleIndex ];
@@ -253,6 +263,10 @@ public class MeshCombineUtility
                 tangent.z = CurTangent.z;
                 
                 s_tangents.Add( tangent );
+            }
+            else
+            {
+                if( s_bFillTangents ) s_tangents.Add( Vector4.zero );
             }
             
             if( nVisibleIndex < mesh.colors.Length )
@@ -268,10 +282,18 @@ public class MeshCombineUtility
             {    
                 s_uv.Add( mesh.uv[ nVisibleIndex ] );
             }
+            else
+            {
+                if( s_bFillUV ) s_uv.Add( Vector2.zero );
+            }
             
             if( nVisibleIndex < mesh.uv1.Length )
             {
                 s_uv1.Add( mesh.uv1[ nVisibleIndex ] );
+            }
+            else
+            {
+                if( s_bFillUV1 ) s_uv1.Add( Vector2.zero );
             }
         
             // Record the mapping before incrementing, so the returned index equals the position

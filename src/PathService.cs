@@ -127,6 +127,9 @@ public class PathService : MonoBehaviour
 	
 	public bool RemoveTrack(TrackConfig trackConfig)
 	{
+		if(!m_initDone)
+			Init();
+		
 		int nIndex = tracks.IndexOf(trackConfig);
 		if(nIndex == -1)
 			return false;

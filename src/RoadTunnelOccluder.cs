@@ -42,6 +42,7 @@ public class RoadTunnelOccluder : MonoBehaviour
 			{
 				for(int i = 0; i < 3 ; ++i)
 				{
+					Destroy(m_flareOcculders[i].sharedMesh);
 					m_flareOcculders[i].sharedMesh = null;
 				}
 			}

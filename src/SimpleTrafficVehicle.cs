@@ -68,11 +68,13 @@ public class SimpleTrafficVehicle : TrafficVehicleBase
 			else
 			{
                 m_visuals = null;
+                m_bIsVisible = false;
 			}
 		}
         else
         {
             m_visuals = null;
+            m_bIsVisible = false;
         }
 
         // If hidden, don't bother to update the wheels rotation:

@@ -61,6 +61,7 @@ public class FF_EnemyBase : MonoBehaviour
 		}
 		if (GameContext.USE_LATE_DESTROY && gameObject.active) {
 			StartCoroutine(LateDestroy());
+			enabled = false;	// no Update (which would destroy it again) until the late destroy
 		} else {
 			DestroyNow();
 		}

@@ -6,6 +6,7 @@ public class FF_EnemyMoving : FF_EnemyBase
 {
     protected override void Start()
     {
+        base.Start();
         m_type = FF_EnemyType.MOVING;
         SetSkirtObstacles(false);
     }

@@ -152,22 +152,11 @@ public class FF_ExplosionTypeManager : MonoBehaviour
 		{
 			if ( parentTr != null )
 			{
-				// The system is reparented only when the parent changes, and is then parked 1000
-				// units below the parent.
-				if ( m_system.transform.parent != parentTr )
-				{
-					m_system.transform.parent        = parentTr;
-					m_system.transform.localPosition = Vector3.down * 1000.0f;
-					m_system.transform.localRotation = Quaternion.identity;
-				}
-				
-				// The world position is taken before the offset below and is used only for the
-				// sound distance.
+				// The shared system stays under this manager (a parent destroyed later would take it
+				// along), so the explosion is emitted at the parent's point in world space, which
+				// is also used for the sound distance.
 				v3WorldPos = parentTr.TransformPoint( position );
-				
-				// Raises the emit point by the same 1000 units, divided by the system's vertical
-				// scale, to counter the system's lowered local position.
-				position += Vector3.up * 1000.0f/m_system.transform.localScale.y;
+				position = v3WorldPos;
 			}
 			
 			Emit( position, v3Velocity );

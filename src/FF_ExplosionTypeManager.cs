@@ -1,8 +1,8 @@
 /*
  * Shows and voices explosions of one type in one of two modes, chosen when Type is set. If the
  * type's prefab has a ParticleSystem, one copy is instantiated with emission off and very long
- * lifetimes. Each explosion then overwrites one slot of a ring of hand-placed particles, and
- * Update pushes that ring to the system at most once per frame. Otherwise each explosion
+ * lifetimes. Each explosion then takes the slot after the live particles (when all are live,
+ * the oldest one's), and Update pushes them at most once per frame. Otherwise each explosion
  * instantiates the prefab and is tracked in a list that is capped in size and spacing and pruned
  * in Update. In both modes a sound plays through the player's FX component, quieter the farther
  * the explosion is from the camera.
@@ -20,7 +20,7 @@ public class FF_ExplosionTypeManager : MonoBehaviour
 	private const float MinCreationRange = 2;
 	
 	/// <summary>
-	/// Sets both the length of the particle ring and the limit on live instanced explosions.
+	/// Sets both the number of particle slots and the limit on live instanced explosions.
 	/// </summary>
 	private int m_nMaxExplosions = 10;
 	
@@ -87,8 +87,8 @@ public class FF_ExplosionTypeManager : MonoBehaviour
 				{
 					Debug.Log("FF_ExplosionTypeManager m_bMustUpdateParticles 1 " + m_nMaxExplosions);
 				}
-				// Several Emit calls in one frame lead to only one upload of the whole ring.
-				m_system.SetParticles( m_particles, m_nMaxExplosions );
+				// Several Emit calls in one frame lead to only one upload of the particles.
+				m_system.SetParticles( m_particles, m_nNumParticle );
 				if ( GameContext.DEBUG_ANDROID_CRASH )
 				{
 					Debug.Log("FF_ExplosionTypeManager m_bMustUpdateParticles 2 " + m_nMaxExplosions);
@@ -351,22 +351,38 @@ public class FF_ExplosionTypeManager : MonoBehaviour
 	{
 		if ( m_system != null )
 		{
-			// Reads the live particles first so the state the system has advanced is kept, and
-			// only one slot is overwritten.
-			m_system.GetParticles( m_particles );
-			
-			m_particles[m_nNumParticle].position      = v3Position;
-			m_particles[m_nNumParticle].lifetime      = m_system.duration;
-			m_particles[m_nNumParticle].startLifetime = m_system.duration;
-			m_particles[m_nNumParticle].velocity      = v3Velocity;
-			m_particles[m_nNumParticle].size          = m_system.startSize;
-			
-			++m_nNumParticle;
-			// The ring wraps around: with a cap of 15, the sixteenth explosion overwrites slot 0,
-			// replacing the oldest one.
-			if ( m_nNumParticle >= m_nMaxExplosions )
+			// Reads the live particles first so the state the system has advanced is kept (unless
+			// this frame's upload is still pending). They come back packed at the front, and their
+			// count is the number of particles to upload.
+			if ( !m_bMustUpdateParticles )
 			{
-				m_nNumParticle = 0;
+				m_nNumParticle = m_system.GetParticles( m_particles );
+			}
+			
+			// The new explosion takes the slot after the live ones. With every slot live, it
+			// replaces the oldest one: all start with the same lifetime, so the least left.
+			int nSlot = m_nNumParticle;
+			if ( nSlot >= m_nMaxExplosions )
+			{
+				nSlot = 0;
+				for ( int i = 1 ; i < m_nMaxExplosions ; ++i )
+				{
+					if ( m_particles[i].lifetime < m_particles[nSlot].lifetime )
+					{
+						nSlot = i;
+					}
+				}
+			}
+			
+			m_particles[nSlot].position      = v3Position;
+			m_particles[nSlot].lifetime      = m_system.duration;
+			m_particles[nSlot].startLifetime = m_system.duration;
+			m_particles[nSlot].velocity      = v3Velocity;
+			m_particles[nSlot].size          = m_system.startSize;
+			
+			if ( nSlot == m_nNumParticle )
+			{
+				++m_nNumParticle;
 			}
 			
 			m_bMustUpdateParticles = true;

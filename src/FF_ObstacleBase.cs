@@ -136,7 +136,7 @@ public class FF_ObstacleBase : MonoBehaviour
     /// The projectile damage the obstacle
     /// </summary>
     /// <param name="obj">The element concerned with the resulting contact with the projectile</param>
-    /// <returns>returns whether the obstacle notifies the shot </returns>
+    /// <returns>returns whether the element was already shot: false on its first shot, which the callers notify </returns>
     public virtual bool ShootElement( GameObject obj )
     {
         bool bCanNotifyObstacle = true;

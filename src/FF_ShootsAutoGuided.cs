@@ -11,6 +11,8 @@ public class FF_ShootsAutoGuided : MonoBehaviour {
 
     void Start () {
         m_transform = transform;
+        if(m_targetTransform != null)
+            m_v3LastTargetPosition = m_targetTransform.position + m_targetTransform.TransformDirection(m_v3TargetOffset);
 
         if(!rigidbody.isKinematic) {
             m_fInitialSpeed = rigidbody.velocity.magnitude;

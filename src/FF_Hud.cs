@@ -341,7 +341,7 @@ public class FF_Hud : Hud
 					ChangeFlyButtonState(false);
 				}
 			}
-			if (m_flyDownButton != null && m_flyDownButton.gameObject.active)
+			else if (m_flyDownButton != null && m_flyDownButton.gameObject.active)
 			{
 				m_bIsUsingFlyButton = ((m_flyDownButton.controlState != UIButton.CONTROL_STATE.ACTIVE) ? false : true);
 				if (bIsUsingFlyButton && !m_bIsUsingFlyButton)

@@ -70,6 +70,8 @@ public class RaceTests
 		Assert.InRange(flight[0], 6, 8);					// flying uses the flight time
 		Assert.Equal(0, flight[1]);						// used up: the car lands though the button is held
 		Assert.True(flight[2] >= 1);						// it comes back on the ground
+		Assert.Contains("button FlyDown", Shows(output)[2]);	// let go, the up button gives way to the down button
+		Assert.DoesNotContain("button FlyUp", Shows(output)[2]);
 		int[] distance = Values(output, "DistanceToBoss").Select(Number).ToArray();
 		Assert.Equal(distance[3], distance[4]);			// braked to a stop
 	}

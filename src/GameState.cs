@@ -1853,7 +1853,7 @@ public class GameState : MonoBehaviour
         
         if (hud != null)
         {
-            yield return StartCoroutine(hud.ShowEndingMessage(ArrivalRaceTime[0], fLife, data, fPrecision, m_CZCamera));
+            yield return StartCoroutine(hud.ShowEndingMessage(ArrivalRaceTime[Ranking[0] - 1], fLife, data, fPrecision, m_CZCamera));
         }
     }
 
@@ -2291,7 +2291,7 @@ public class GameState : MonoBehaviour
 		otherRb.drag = 0.5f;
 		otherRb.angularDrag = 10f;
 		
-		if(balanceEnergy)
+		if(balanceEnergy && otherRb.velocity.sqrMagnitude > 0.0f)
 		{
 			otherRb.mass = (playerRb.velocity.sqrMagnitude * playerRb.mass) / (otherRb.velocity.sqrMagnitude * 4.0f);
 		}

@@ -42,6 +42,7 @@ public class FF_DifficultyPreset : MonoBehaviour
 		m_nScoreByTimeBonusInSecond = preset.m_nScoreByTimeBonusInSecond;
 		m_nScoreMaxForBonusTime = preset.m_nScoreMaxForBonusTime;
 		m_nScoreByRemainingMissiles = preset.m_nScoreByRemainingMissiles;
+		m_nScoreForDistanceToBossReached = preset.m_nScoreForDistanceToBossReached;
 		m_nScoreBonusPrecisionPercent = preset.m_nScoreBonusPrecisionPercent;
 		
 		m_fDamageCoefForEnemyContact = preset.m_fDamageCoefForEnemyContact;

@@ -386,7 +386,7 @@ public class Hud : MonoBehaviour
     string sDistance = string.Empty;
     if (m_context.bShowMph)
     {
-      sDistance = (fDistance * 0.001f).ToString("#0.00") + "mi";
+      sDistance = (fDistance / 1609.344f).ToString("#0.00") + "mi";
     }
     else
     {

@@ -54,15 +54,13 @@ public class LookAtBillboard : MonoBehaviour
 	
 	void PollCamera()
 	{
-		if (lookAt == null)
+		if (Camera.main != null)
 		{
-			if (Camera.main != null)
-			{
+			if (lookAt == null)
 				lookAt = Camera.main.transform;
 			
-				m_fSqrDistanceMax = Camera.main.farClipPlane;
-				m_fSqrDistanceMax *= m_fSqrDistanceMax;
-			}
+			m_fSqrDistanceMax = Camera.main.farClipPlane;
+			m_fSqrDistanceMax *= m_fSqrDistanceMax;
 		}
 	}
 }

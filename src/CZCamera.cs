@@ -33,7 +33,7 @@ public class CZCamera : MonoBehaviour
 			{
 				m_CameraMode = value;        
 			}
-			SetPlayerCarVisible( CameraMode >= 0 );
+			SetPlayerCarVisible( m_bCutScenePlaying || CameraMode >= 0 );
 		}
 	}
 

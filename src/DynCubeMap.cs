@@ -114,7 +114,7 @@ public class DynCubeMap : MonoBehaviour
 
     void OnDisable()
     {
-        DestroyImmediate(cam);
+        DestroyImmediate(CamObj);
         DestroyImmediate(rtex);
     }
 

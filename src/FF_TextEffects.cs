@@ -34,7 +34,7 @@ public class FF_TextEffects : MonoBehaviour
 		}
 		if ( m_instance != null )
 		{
-			Destroy( m_instance );
+			Destroy( m_instance.gameObject );
 		}
 		m_instance = null;
 	}

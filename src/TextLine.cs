@@ -75,12 +75,13 @@ public class TextLine : MonoBehaviour
 			}
 			
 			float fScreenWidth = m_fScreenWidth;
+			float fMargin = m_fMargin;
 			
 			// negative margin means "stay in widget", then just treat widget as a 'screen'
-			if (m_fMargin < 0)
+			if (fMargin < 0)
 			{
 				fScreenWidth = m_fWidthMax;
-				m_fMargin = 0;
+				fMargin = 0;
 			}
 			
 	        if (fScreenWidth < m_fTextLength)
@@ -139,7 +140,7 @@ public class TextLine : MonoBehaviour
 					{
 						// The text swings by plus or minus half the overflow including margins,
 						// e.g. screen 512, text 700, margin 30 gives about ±124.
-						localPosition.x = (m_fTextLength < m_fScreenWidth) ? 0.0f : (fSin * (m_fScreenWidth * 0.5f - (m_fTextLength + 2.0f * m_fMargin) * 0.5f));
+						localPosition.x = (m_fTextLength < fScreenWidth) ? 0.0f : (fSin * (fScreenWidth * 0.5f - (m_fTextLength + 2.0f * fMargin) * 0.5f));
 					}
 					
 					transform.localPosition = localPosition;

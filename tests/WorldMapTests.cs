@@ -41,6 +41,17 @@ public class WorldMapTests
 	}
 
 	[Fact]
+	public void TheTopTenLineSwingsWithinItsPanel()
+	{
+		// the line (about 100 wide) is wider than its 60-wide panel but narrower than the screen: it swings by up to ±21
+		string output = Map(PlayerRun.NewPrefs(), "where TopTen", "wait 1", "where TopTen", "wait 1", "where TopTen");
+		float[] xs = Regex.Matches(output, "TopTen: \\((-?[0-9.]+),").Select(m => float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+		Assert.Equal(3, xs.Length);
+		Assert.All(xs, x => Assert.InRange(System.Math.Abs(x), 0.5f, 21.5f));
+		Assert.NotEqual(xs[0], xs[2]);
+	}
+
+	[Fact]
 	public void IntroCutSceneTellsItsStoryThenLeadsToTheRace()
 	{
 		string output = Map(PlayerRun.NewPrefs(), "click MapStart", "wait 8", "show", "click Next", "wait 4", "show");

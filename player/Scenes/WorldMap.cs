@@ -45,7 +45,9 @@ namespace Player
 			map.m_highScoreValue = Text("HighScore", tr);
 			map.m_starValue = Text("StarScore", tr);
 			map.m_defilHighScore = Text("TopTen", tr);
-			map.m_defilHighScore.gameObject.AddComponent<TextLine>();
+			TextLine topTen = map.m_defilHighScore.gameObject.AddComponent<TextLine>();
+			topTen.m_fMargin = -1f;	// scrolls within its panel (negative margin), narrower than the line
+			topTen.m_fWidthMax = 60f;
 			rootMenu.m_WorldMap = map;
 		}
 

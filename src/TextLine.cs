@@ -170,6 +170,7 @@ public class TextLine : MonoBehaviour
 		
 		// Set the new text
 		m_Text.Text = text;
+		m_fInitialText = m_Text.DisplayString;
 		m_fTextLength = m_Text.GetWidth(m_Text.Text);
 	}
 	

@@ -13,7 +13,7 @@ public class MoneyBar : MonoBehaviour {
 	{
 		float oldDuration = m_fTransitionDuration;
 		m_fTransitionDuration = 0;
-		Show();
+		StartCoroutine(Show());
 		m_fTransitionDuration = oldDuration;
 	}
 	

@@ -273,7 +273,8 @@ public class TopBar : MonoBehaviour {
 			btn.SetControlState(UIButton.CONTROL_STATE.ACTIVE);
 			
 			m_nSelectedRace = data.m_nGlobalRaceIndex;
-			m_nSelectedCup = data.m_nCupIndex;
+			if (data.m_nCupIndex != -1)
+				m_nSelectedCup = data.m_nCupIndex;
 			m_nSelectedCupRaceIdx = data.m_nCupRaceIndex;
 		}
 		else if (m_nSelectedRace == data.m_nGlobalRaceIndex)
@@ -285,7 +286,8 @@ public class TopBar : MonoBehaviour {
 			m_RaceButtonArray[m_nSelectedRace].SetControlState(UIButton.CONTROL_STATE.NORMAL);
 			
 			m_nSelectedRace = data.m_nGlobalRaceIndex;
-			m_nSelectedCup = data.m_nCupIndex;
+			if (data.m_nCupIndex != -1)
+				m_nSelectedCup = data.m_nCupIndex;
 			m_nSelectedCupRaceIdx = data.m_nCupRaceIndex;
 		}
 		

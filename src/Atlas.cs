@@ -57,7 +57,7 @@ public class Atlas
 	{
 		Debug.Log("======================================" + MaterialsMe);
 		int[] triangleStrip = MeshMat.sharedMesh.GetTriangleStrip(nSubMeshIdx);
-		if (triangleStrip == null)
+		if (triangleStrip.Length == 0)
 		{
 			triangleStrip = MeshMat.sharedMesh.GetTriangles(nSubMeshIdx);
 		}

@@ -177,6 +177,8 @@ public class Atlas
 		if (m_NewTextureOfAtlas != null)
 		{
 			m_NewMaterialOfAtlas.mainTexture = m_NewTextureOfAtlas;
+			// A mesh shared by several recorded objects has its UVs remapped once per submesh.
+			HashSet<KeyValuePair<Mesh, int>> remapped = new HashSet<KeyValuePair<Mesh, int>>();
 			foreach (MeshInfo mMeshInfo in m_MeshInfoList)
 			{
 				// While playing, the renderer's materials and mesh are edited; in the editor, the
@@ -193,7 +195,10 @@ public class Atlas
 					Material[] sharedMaterials = mMeshInfo.m_Mesh.renderer.sharedMaterials;
 					sharedMaterials[mMeshInfo.m_SubMeshIdx] = m_NewMaterialOfAtlas;
 					mMeshInfo.m_Mesh.renderer.sharedMaterials = sharedMaterials;
-					RecomputeUV(mMeshInfo.m_Mesh.sharedMesh, mMeshInfo.m_SubMeshIdx, mMeshInfo.m_nAtlasPart);
+					if (remapped.Add(new KeyValuePair<Mesh, int>(mMeshInfo.m_Mesh.sharedMesh, mMeshInfo.m_SubMeshIdx)))
+					{
+						RecomputeUV(mMeshInfo.m_Mesh.sharedMesh, mMeshInfo.m_SubMeshIdx, mMeshInfo.m_nAtlasPart);
+					}
 				}
 			}
 		}

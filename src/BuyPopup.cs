@@ -236,6 +236,7 @@ public class BuyPopup : MonoBehaviour
     {
         m_Notice.Text = m_langMng.GetString("str_menu_cost") + " $" + nCost;
         m_textButton[1].Text = m_langMng.GetString("str_menu_buy");
+        m_textButton[2].Text = m_langMng.GetString("str_menu_cancel").ToUpper();
 
         m_bResponded = false;
         SetEnabled(true);
@@ -244,6 +245,8 @@ public class BuyPopup : MonoBehaviour
         {
             lwUtils.SetLayerRecursively(m_facebookSprite.transform, m_nHiddenLayer);
         }
+
+        ResizeButtons();
 
         while (!m_bResponded)
         {
@@ -256,6 +259,7 @@ public class BuyPopup : MonoBehaviour
     public IEnumerator CantBuy(int nCost)
     {
         m_Notice.Text = m_langMng.GetString("str_menu_cantbuy") + " $" + nCost;
+        m_textButton[0].Text = m_langMng.GetString("str_menu_ok").ToUpper();
 
         m_bResponded = false;
         SetEnabled(true);
@@ -279,6 +283,7 @@ public class BuyPopup : MonoBehaviour
     public IEnumerator CantUnlockCup()
     {
         m_Notice.Text = m_langMng.GetString("str_menu_cantunlockcup");
+        m_textButton[0].Text = m_langMng.GetString("str_menu_ok").ToUpper();
 
         m_bResponded = false;
         SetEnabled(true);
@@ -288,6 +293,8 @@ public class BuyPopup : MonoBehaviour
         {
             lwUtils.SetLayerRecursively(m_facebookSprite.transform, m_nHiddenLayer);
         }
+
+        ResizeButtons();
 
         while (!m_bResponded)
         {
@@ -301,6 +308,7 @@ public class BuyPopup : MonoBehaviour
     {
         string sText = m_langMng.GetString("str_menu_unlockCar");
         m_Notice.Text = sText.Replace("%CUP%", sCupName);
+        m_textButton[0].Text = m_langMng.GetString("str_menu_ok").ToUpper();
 
         m_bResponded = false;
         SetEnabled(true);
@@ -310,6 +318,8 @@ public class BuyPopup : MonoBehaviour
         {
             lwUtils.SetLayerRecursively(m_facebookSprite.transform, m_nHiddenLayer);
         }
+
+        ResizeButtons();
 
         while (!m_bResponded)
         {
@@ -323,6 +333,7 @@ public class BuyPopup : MonoBehaviour
     {
         string sText = m_langMng.GetString("str_menu_unlockUpgrade");
         m_Notice.Text = sText.Replace("%STARCOUNT%", nStarCount.ToString());
+        m_textButton[0].Text = m_langMng.GetString("str_menu_ok").ToUpper();
 
         m_bResponded = false;
         SetEnabled(true);
@@ -332,6 +343,8 @@ public class BuyPopup : MonoBehaviour
         {
             lwUtils.SetLayerRecursively(m_facebookSprite.transform, m_nHiddenLayer);
         }
+
+        ResizeButtons();
 
         while (!m_bResponded)
         {
@@ -345,6 +358,7 @@ public class BuyPopup : MonoBehaviour
     {
         string sText = m_langMng.GetString("str_net_no_internet");
         m_Notice.Text = sText;
+        m_textButton[0].Text = m_langMng.GetString("str_menu_ok").ToUpper();
 
         m_bResponded = false;
         SetEnabled(true);
@@ -354,6 +368,8 @@ public class BuyPopup : MonoBehaviour
         {
             lwUtils.SetLayerRecursively(m_facebookSprite.transform, m_nHiddenLayer);
         }
+
+        ResizeButtons();
 
         while (!m_bResponded)
         {

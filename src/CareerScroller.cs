@@ -56,7 +56,7 @@ public class CareerScroller : MonoBehaviour
         public void ScrollUp()
         {
             // Incompatible with disabled arrow background when at top.
-            if (m_nTopButtonCupIdx < 0)
+            if (m_nTopButtonCupIdx <= 0)
             {
                 return;
             }

@@ -545,8 +545,8 @@ public class EndBoxTexts : MonoBehaviour {
 		
 		int n1 = nScore;
 		
-		long nKey = (long)Mathf.Pow(7, n10000) * (long)Mathf.Pow(5, n1000) * (long)Mathf.Pow(11, n100) * (long)Mathf.Pow(13, n10) * (long)Mathf.Pow(3, n1);
-		return "(" + nKey.ToString("X") + ")";
+		System.Numerics.BigInteger nKey = System.Numerics.BigInteger.Pow(7, n10000) * System.Numerics.BigInteger.Pow(5, n1000) * System.Numerics.BigInteger.Pow(11, n100) * System.Numerics.BigInteger.Pow(13, n10) * System.Numerics.BigInteger.Pow(3, n1);
+		return "(" + nKey.ToString("X").TrimStart('0') + ")";
 	}
 	
 	public void OnLeaderBoardPress(IUIObject obj)

@@ -138,14 +138,16 @@ public class Menu : MonoBehaviour {
 					while (fTime < fTimer && !m_bCreditsActive) {
 						color.a = Random.Range(0.1f, 1.0f);
 						btn.SetColor(color);
-						text.SetColor(color);
+						if (text != null)
+							text.SetColor(color);
 						fTime += Time.deltaTime;
 						yield return null;
 					}
 
 					if (!m_bCreditsActive) {
 						btn.SetColor(Color.white);
-						text.SetColor(Color.white);
+						if (text != null)
+							text.SetColor(Color.white);
 					}
 				}
 				yield return null;

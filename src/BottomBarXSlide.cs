@@ -119,6 +119,8 @@ public class BottomBarXSlide : MonoBehaviour
 			btnArray[i].transform.localPosition = Vector3.zero;
 		}
 
+		m_nCurrentOpenedUpgrade = -1;
+		m_fCurrentOpenedLength = 0;
 		ComputeSlideBounds(btnArray[0].width);
 	}
 	

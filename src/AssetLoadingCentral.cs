@@ -490,7 +490,14 @@ public class SaveLoad
             reader.Normalization = true;
             reader.XmlResolver = null;
 
-            sData = (SaveData)serialize.Deserialize(reader);
+            try
+            {
+                sData = (SaveData)serialize.Deserialize(reader);
+            }
+            catch (System.InvalidOperationException)
+            {
+                sData = null; // corrupt or older save: a new one is made below
+            }
         }
         else
         {
@@ -595,7 +602,7 @@ public class ShaderLister : UnityEngine.MonoBehaviour
             }
             else
             {
-                tmpName = renderer.sharedMaterial.shader.name;
+                tmpName = (renderer.sharedMaterial != null) ? renderer.sharedMaterial.shader.name : null;
 
                 if (tmpName != null)
                 {

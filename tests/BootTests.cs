@@ -22,6 +22,17 @@ public class BootTests
 		Assert.Contains("LangId=\"0\" Name=\"Player1\"", File.ReadAllText(prefs));
 	}
 
+	// A save that does not read (cut short, or of another format) gives way to a new save: the game still reaches the menu.
+	[Fact]
+	public void CorruptSaveBootsToTheMenuWithANewSave()
+	{
+		string prefs = PlayerRun.NewPrefs();
+		File.WriteAllText(prefs, "s\tFF_SaveData\t<?xml version=\"1.0\"?><SaveData><Player\n");
+		string output = PlayerRun.RunWith(prefs, null, "wait 15", "show", "quit");
+		Assert.Contains("text Label: Play", output);
+		Assert.Contains("Name=\"Player1\"", File.ReadAllText(prefs));
+	}
+
 	// The Loading screen hides the race info box for the menu pass and shows it again for a race (conflict, high score, star score).
 	[Fact]
 	public void LoadingShowsTheRaceBoxAgainAfterTheMenuPass()

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class NetRcpMsg : MonoBehaviour
@@ -91,7 +92,8 @@ public class NetRcpMsg : MonoBehaviour
 	private void OnRcpMsgNetVehicle(int nPlayerId, NetworkViewID viewId)
 	{
 		GameContext context = GameSingleton.Instance.context;
-		GameObject gameObject = (GameObject)Resources.Load("Network/NetVehicle", typeof(GameObject));
+		GameObject prefab = (GameObject)Resources.Load("Network/NetVehicle", typeof(GameObject));
+		GameObject gameObject = prefab;
 		GameContext.NetDebugLog = string.Concat(new object[]
 		{
 			"OnRcpMsgNetVehicle nPlayerId ",
@@ -163,6 +165,10 @@ public class NetRcpMsg : MonoBehaviour
 					}
 				}
 			}
+		}
+		if (gameObject == prefab)
+		{
+			return;
 		}
 		gameObject.networkView.viewID = viewId;
 		GameContext.NetDebugLog = "Affect viewId " + viewId.ToString();
@@ -247,7 +253,7 @@ public class NetRcpMsg : MonoBehaviour
 		string text = string.Empty;
 		for (int i = 0; i < 7; i++)
 		{
-			text += data.m_data[i].fValue.ToString();
+			text += data.m_data[i].fValue.ToString(CultureInfo.InvariantCulture);
 			text += "#";
 			text += data.m_data[i].nScore.ToString();
 			text += "#";
@@ -276,7 +282,7 @@ public class NetRcpMsg : MonoBehaviour
 			context.otherScoreData = new EndScoreData();
 			for (int i = 0; i < 7; i++)
 			{
-				context.otherScoreData.m_data[i].fValue = (float)Convert.ToDouble(array[i * 2]);
+				context.otherScoreData.m_data[i].fValue = (float)Convert.ToDouble(array[i * 2], CultureInfo.InvariantCulture);
 				context.otherScoreData.m_data[i].nScore = (int)Convert.ToUInt32(array[i * 2 + 1]);
 				GameContext.NetDebugLog = "OnRcpMsgEndConflict i " + i + " value " + context.otherScoreData.m_data[i].fValue + " score " + context.otherScoreData.m_data[i].nScore;
 			}

@@ -311,7 +311,7 @@ public class NetworkCar : MonoBehaviour
 					float timeDiff = (float)(interpolationTime - latest.senderlocaltime);           
 
 		            Vector3 extrapolatePosition = latest.pos + latest.velocity * timeDiff;
-		            Quaternion extrapolateRotation = Quaternion.Euler(latest.rot.eulerAngles + latest.angularVelocity * timeDiff);
+		            Quaternion extrapolateRotation = Quaternion.Euler(latest.rot.eulerAngles + latest.angularVelocity * Mathf.Rad2Deg * timeDiff);
 					
 		            if(bInterpolation)
 					{

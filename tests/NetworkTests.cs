@@ -188,6 +188,73 @@ public class NetworkTests
 		Assert.True(context.AreAllOthersReady());
 	}
 
+	// The end-of-conflict scores cross between peers with other number formats: a French peer sends and reads
+	// "12.5", the same text an English one does.
+	[Fact]
+	public void EndConflictScoresReadTheSameInAnyCulture()
+	{
+		GameContext context = Context();
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+		try
+		{
+			Call(new GameObject("Net").AddComponent<NetRcpMsg>(), "OnRcpMsgEndConflict", "12.5#100#1#10#0.25#20#0#0#0#0#0#0#0#0#");
+			Assert.Equal(12.5f, context.otherScoreData.m_data[0].fValue);
+			Assert.Equal(0.25f, context.otherScoreData.m_data[2].fValue);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	// A vehicle message for a player whose ghost is not there makes no vehicle, and leaves the loaded prefab's view id alone.
+	[Fact]
+	public void NetVehicleForAMissingGhostLeavesThePrefabAlone()
+	{
+		GameContext context = Context();
+		context.nNetPlayerId = 0;
+		GameObject prefab = (GameObject)Resources.Load("Network/NetVehicle", typeof(GameObject));
+		NetworkViewID before = prefab.networkView.viewID;
+		Call(new GameObject("Net").AddComponent<NetRcpMsg>(), "OnRcpMsgNetVehicle", 1, Network.AllocateViewID());
+		Assert.Equal(before, prefab.networkView.viewID);
+	}
+
+	// A ghost whose last state is 0.2 s old is played on from it: turning at 1 rad/s, it has turned on by 0.2 rad (11.5 degrees).
+	[Fact]
+	public void GhostExtrapolatesItsTurnInDegrees()
+	{
+		Context();
+		GameObject ghost = new GameObject("Ghost");
+		GameObject body = new GameObject("TM_Body_Default");
+		body.transform.parent = ghost.transform;
+		foreach (string sWheel in new string[] { "FL", "FR", "RL", "RR" })
+		{
+			GameObject pivot = new GameObject("Pivot_" + sWheel);
+			pivot.transform.parent = body.transform;
+			new GameObject("Wheel_" + sWheel).transform.parent = pivot.transform;
+		}
+		GameObject vehicle = new GameObject("NetVehicle");
+		vehicle.transform.parent = ghost.transform;
+		NetworkCar car = vehicle.AddComponent<NetworkCar>();
+		Call(car, "Start");
+		car.m_Rigidbody = ghost.AddComponent<Rigidbody>();
+		car.m_bUpdateRigidbody = true;
+		FieldInfo buffer = typeof(NetworkCar).GetField("m_BufferedState", BindingFlags.Instance | BindingFlags.NonPublic);
+		Array states = (Array)buffer.GetValue(car);
+		for (int i = 0; i < 3; ++i)
+		{
+			object state = states.GetValue(i);
+			foreach (var (sField, value) in new (string, object)[] { ("timestamp", (double)(Time.time - 0.2f - 0.1f * i)),
+				("senderlocaltime", Time.time - 0.2f - 0.1f * i), ("rot", Quaternion.identity), ("angularVelocity", new Vector3(0f, 1f, 0f)) })
+				state.GetType().GetField(sField, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(state, value);
+			states.SetValue(state, i);
+		}
+		typeof(NetworkCar).GetField("m_TimestampCount", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(car, 3);
+		Call(car, "FixedUpdate");
+		Assert.InRange(car.m_Rigidbody.rotation.eulerAngles.y, 10f, 15f);
+	}
+
 	// The server's end of race ("id#time#...", in player ids) seen by player 1: its own car is car 0 here, so
 	// the server's player 0 who arrived first ranks first and the own car second with its own time.
 	[Fact]

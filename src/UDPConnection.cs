@@ -98,6 +98,7 @@ public class UDPConnection : MonoBehaviour
         Network.Disconnect();
 		
         youServer = false;
+        connected = false;
 		
         if(server!=null)
         {
@@ -197,6 +198,7 @@ public class UDPConnection : MonoBehaviour
 	
 	void OnDisconnectedFromServer(NetworkDisconnection info)
 	{	
+		connected = false;
 		if(Network.isServer)
 		{
 			Host();

@@ -130,6 +130,21 @@ public class NetworkLevelLoad : MonoBehaviour
 	void OnPlayerDisconnected(NetworkPlayer player)
 	{
 		Debug.Log("Clean up after player " + player);
+		
+		if(!m_bIsRaceLaunched)
+		{
+			// drop the departed player's "ip#port#player" entry and count
+			string[] infos = m_sPlayerInfos.Split('#');
+			m_sPlayerInfos = string.Empty;
+			for(int i = 0; i + 2 < infos.Length; i += 3)
+			{
+				if(infos[i + 2] != player.ToString())
+				{
+					m_sPlayerInfos += (m_sPlayerInfos.Length > 0 ? "#" : "") + infos[i] + "#" + infos[i + 1] + "#" + infos[i + 2];
+				}
+			}
+			GameSingleton.Instance.context.nOtherCount -= 1;
+		}
 	}
 	
 	void OnServerInitialized()

@@ -105,7 +105,7 @@ public struct CareerData : ISerializable
         int nConflictCount = 0;
         nConflictCount = 10;
 
-		for(int i = 0 ; i < 3 ; ++i)
+		for(int i = 0 ; i < nDifficultyCount ; ++i)
 		{
         	CareerConflictStates[i] = new ConflictState[nConflictCount];
 	        for (int ii = 0; ii < nConflictCount; ++ii)

@@ -41,6 +41,9 @@ public class GameSingleton : MonoBehaviour
 
 	private void Awake () 
 	{
+		s_instance = this;
+		DontDestroyOnLoad(gameObject);
+		
 		UIManager.UseAlignTexel = false;
 		
 		QualitySettings.SetQualityLevel( 0, true ); // 0 : LowFastest

@@ -592,7 +592,7 @@ public class GameContext : MonoBehaviour
             Time.timeScale = 0.5f;
             break;
         case CheatCodeType.BLUR :
-	   		Camera cam = gst.GetCZCamera();
+	   		Camera cam = (gst != null) ? gst.GetCZCamera() : null;
 			if(cam != null)
 			{
 	 		MotionBlur motion = cam.GetComponent<MotionBlur > ();

@@ -86,7 +86,7 @@ public class GameTuning
 	public float GetValue( int nVariableIdx )
 	{
 		if( m_variables != null && 
-			nVariableIdx < m_nMaxVariableCount )
+			nVariableIdx >= 0 && nVariableIdx < m_nVariableCount )
 		{
 			return m_variables[ nVariableIdx ].fValue;
 		}
@@ -96,7 +96,7 @@ public class GameTuning
 	public void SetValue( int nVariableIdx, float fOrigin, float fValue )
 	{
 		if( m_variables != null && 
-			nVariableIdx < m_nMaxVariableCount )
+			nVariableIdx >= 0 && nVariableIdx < m_nVariableCount )
 		{
 			m_variables[ nVariableIdx ].fOrigin	= fOrigin;
 			m_variables[ nVariableIdx ].fValue	= fValue;
@@ -106,7 +106,7 @@ public class GameTuning
 	public int GetValueInt( int nVariableIdx )
 	{
 		if( m_variables != null && 
-			nVariableIdx < m_nMaxVariableCount )
+			nVariableIdx >= 0 && nVariableIdx < m_nVariableCount )
 		{
 			// Floors toward negative infinity: 2.7 gives 2, -0.5 gives -1.
 			return Mathf.FloorToInt( m_variables[ nVariableIdx ].fValue );

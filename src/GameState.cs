@@ -1664,7 +1664,7 @@ public class GameState : MonoBehaviour
                         string sRankData = string.Empty;
                         for (int i = 0; i < m_nArrivedCount; ++i)
                         {
-                            sRankData += ArrivalOrder[i] + "#" + ArrivalRaceTime[i] + "#";
+                            sRankData += ArrivalOrder[i] + "#" + ArrivalRaceTime[i].ToString(System.Globalization.CultureInfo.InvariantCulture) + "#";
                         }
                         m_context.netRcpMsg.SendRcpMsgEndGame(sRankData);
 

@@ -221,7 +221,7 @@ public class NetRcpMsg : MonoBehaviour
 			for (int i = 0; i < num; i++)
 			{
 				uint num2 = Convert.ToUInt32(array[i * 2]);
-				float num3 = (float)Convert.ToDouble(array[i * 2 + 1]);
+				float num3 = (float)Convert.ToDouble(array[i * 2 + 1], CultureInfo.InvariantCulture);
 				// the server sends player ids; here 0 is the own car and others[idx] is car idx+1
 				int nId = (int)num2, nOwnId = GameSingleton.Instance.context.nNetPlayerId;
 				gameState.Racing_OnFinishLine((nId == nOwnId) ? 0 : ((nId > nOwnId) ? nId : nId + 1), num3);

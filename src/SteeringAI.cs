@@ -495,13 +495,13 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 		if (m_enemyBase != null)
 		{
 			m_enemyBase.m_v3RoadDirection = vector;
-			// Turns the visual, not this transform, reusing the normal that UpdateWorldPosition
-			// stored, so position must be updated first.
-			visual.transform.rotation = Quaternion.LookRotation(vector, m_enemyBase.m_v3RoadNormal);
+			// Turns this transform, which the visual is jointed to, reusing the normal that
+			// UpdateWorldPosition stored, so position must be updated first.
+			_transform.rotation = Quaternion.LookRotation(vector, m_enemyBase.m_v3RoadNormal);
 		}
 		else
 		{
-			visual.transform.rotation = Quaternion.LookRotation(vector, Vector3.Lerp(m_prevPoint.v3Normal, m_nextPoint.v3Normal, t));
+			_transform.rotation = Quaternion.LookRotation(vector, Vector3.Lerp(m_prevPoint.v3Normal, m_nextPoint.v3Normal, t));
 		}
 	}
 

@@ -16,7 +16,7 @@ public class lwCar_Stats : MonoBehaviour
 
 	void Awake()
 	{
-		m_stats = new float[ 8 ];
+		m_stats = new float[ (int)Stats.nStatsCount ];
 		CrashCount = 0;
 		PoliceAvoidedCount = 0;
 	}

@@ -225,14 +225,20 @@ public class lwCar_Telemetry : MonoBehaviour
     /// </summary>
     void UpdateStabBarCurves()
     {
-        // Stabilizer bar curve
-        m_graphStabF.Restore();
-        m_graphStabF.BiasCurve(Vector2.zero, Vector2.one, Target.AntiRollFront.AntiRollBias, Color.green);
-        SavedStabBarFront = Target.AntiRollFront.AntiRollBias;
+        // Stabilizer bar curve; an axle without a bar keeps its blank grid.
+        if (Target.AntiRollFront)
+        {
+            m_graphStabF.Restore();
+            m_graphStabF.BiasCurve(Vector2.zero, Vector2.one, Target.AntiRollFront.AntiRollBias, Color.green);
+            SavedStabBarFront = Target.AntiRollFront.AntiRollBias;
+        }
 
-        m_graphStabR.Restore();
-        m_graphStabR.BiasCurve(Vector2.zero, Vector2.one, Target.AntiRollRear.AntiRollBias, Color.green);
-        SavedStabBarRear = Target.AntiRollRear.AntiRollBias;
+        if (Target.AntiRollRear)
+        {
+            m_graphStabR.Restore();
+            m_graphStabR.BiasCurve(Vector2.zero, Vector2.one, Target.AntiRollRear.AntiRollBias, Color.green);
+            SavedStabBarRear = Target.AntiRollRear.AntiRollBias;
+        }
     }
 
     // Update is called once per frame
@@ -263,7 +269,7 @@ public class lwCar_Telemetry : MonoBehaviour
         }
 
         // Stabilizer bar curve
-        if (Target.AntiRollFront.AntiRollBias != SavedStabBarFront || Target.AntiRollRear.AntiRollBias != SavedStabBarRear)
+        if ((Target.AntiRollFront && Target.AntiRollFront.AntiRollBias != SavedStabBarFront) || (Target.AntiRollRear && Target.AntiRollRear.AntiRollBias != SavedStabBarRear))
         {
             UpdateStabBarCurves();
         }

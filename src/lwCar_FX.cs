@@ -220,8 +220,14 @@ public class lwCar_FX : MonoBehaviour
         
         float center = Mathf.Sin(Time.timeSinceLevelLoad * 300f) / 1.5f + 2f;
         float scale = center + 2f;
-        m_BoostExhaust.transform.localScale = new Vector3(1f, 1f, scale);
-        m_BoostParticles.emit = true;
+        if (m_BoostExhaust != null)
+        {
+            m_BoostExhaust.transform.localScale = new Vector3(1f, 1f, scale);
+        }
+        if (m_BoostParticles != null)
+        {
+            m_BoostParticles.emit = true;
+        }
     }
 
     public void ShowHideVehicle(bool bIsVisible)
@@ -242,11 +248,14 @@ public class lwCar_FX : MonoBehaviour
         {
             m_BoostExhaustRenderer.enabled = bIsVisible;
         }
-        foreach (Transform brakeLight in m_brakeLightsTrArray)
+        if (m_brakeLightsTrArray != null)
         {
-            if (brakeLight.renderer != null)
+            foreach (Transform brakeLight in m_brakeLightsTrArray)
             {
-                brakeLight.renderer.enabled = bIsVisible;
+                if (brakeLight.renderer != null)
+                {
+                    brakeLight.renderer.enabled = bIsVisible;
+                }
             }
         }
         if (m_hardShadowObj != null)
@@ -268,7 +277,7 @@ public class lwCar_FX : MonoBehaviour
             }
         }
 
-        if (m_BoostParticles.renderer != null)
+        if (m_BoostParticles != null && m_BoostParticles.renderer != null)
         {
             m_BoostParticles.renderer.enabled = bUseParticles && bIsVisible;
         }
@@ -828,7 +837,7 @@ public class lwCar_FX : MonoBehaviour
 
         if (m_car.bUsedInCutScene)
         {
-            if (m_sparks.sparksEmitter != null)
+            if (m_sparks != null && m_sparks.sparksEmitter != null)
             {
                 m_sparks.sparksEmitter.ClearParticles();
             }

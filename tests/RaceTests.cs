@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -43,6 +44,20 @@ public class RaceTests
 		Assert.Equal(distance[0], distance[1]);
 		Assert.True(distance[2] < distance[1] - 50, string.Join(" / ", distance));
 		Assert.True(Number(Values(output, "Damages")[0]) >= 19);	// 0.2 on easy
+	}
+
+	// At the best quality (sparks and smoke on), the effects of a car with no sparks object, and of the last car, whose
+	// prefab has no boost parts, run without a fault through the race and the crash cut scene.
+	[Fact]
+	public void CarEffectsRunWithoutSparksOrBoostPartsThroughTheCrash()
+	{
+		string prefs = PlayerRun.NewPrefs();
+		PlayerRun.RunWith(prefs, null, "wait 12", "click 4_Options", "wait 1", "slide slider_quality 1", "wait 3", "quit");
+		// every car unlocked and the last one chosen, as a long career would leave the save
+		File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("isCarUnlocked=\"false\"", "isCarUnlocked=\"true\"").Replace("CurrentCar=\"0\"", "CurrentCar=\"4\""));
+		string output = PlayerRun.RunWith(prefs, "Race", "wait 21", "quit");
+		Assert.Contains("FF_CarGameplay: the car crashes into Enemy_MOVING", output);
+		Assert.DoesNotContain("lwCar_FX.Update", output);
 	}
 
 	[Fact]

@@ -157,8 +157,11 @@ namespace Player
 			car.transform.Find("CoM").localPosition = Vector3.up * 0.6f;
 
 			lwCar_FX fx = car.AddComponent<lwCar_FX>();
-			fx.m_BoostExhaust = Blank("BoostExhaust", interpolateRoot).transform;
-			fx.m_BoostParticles = Obj("BoostParticles", interpolateRoot).AddComponent<ParticleEmitter>();
+			if (nCar < GameContext.CAR_COUNT - 1)	// the last car has no boost exhaust nor boost particles
+			{
+				fx.m_BoostExhaust = Blank("BoostExhaust", interpolateRoot).transform;
+				fx.m_BoostParticles = Obj("BoostParticles", interpolateRoot).AddComponent<ParticleEmitter>();
+			}
 			lwCar_Visuals visuals = car.AddComponent<lwCar_Visuals>();
 			visuals.PivotFL = Wheel("Pivot_FL", interpolateRoot, -0.8f, 1.3f, out visuals.MeshFL);
 			visuals.PivotFR = Wheel("Pivot_FR", interpolateRoot, 0.8f, 1.3f, out visuals.MeshFR);

@@ -751,7 +751,7 @@ public class lwCar_FX : MonoBehaviour
             bool bNeedLights = pa.NeedLights;
             if (bNeedLights)
             {
-                fFlyingHeight = Mathf.Max(pa.HeightTunnel, GameSingleton.Instance.config.flyingHeightMaxInTunnel);
+                fFlyingHeight = Mathf.Min(pa.HeightTunnel, GameSingleton.Instance.config.flyingHeightMaxInTunnel);
             }
             else
             {

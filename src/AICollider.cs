@@ -238,7 +238,8 @@ public class AICollider : MonoBehaviour, ICutSceneable
                     explosion.transform.localScale = Vector3.one * 5.0f;
               
                 // Splash damage around the contact point uses this enemy's own preset.
-                exploMng.DamageAllVehiclesInRange(steering, contactPosition, m_enemyBase.m_enemyPreset);
+                if (m_enemyBase != null)
+                    exploMng.DamageAllVehiclesInRange(steering, contactPosition, m_enemyBase.m_enemyPreset);
             }
         
             if (other != null)

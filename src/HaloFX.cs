@@ -46,6 +46,11 @@ public class HaloFX : MonoBehaviour {
 	
 	void OnDestroy()
 	{
+		// The mesh copy made in Awake belongs to this component alone.
+		if( m_haloMesh != null )
+		{
+			UnityEngine.Object.Destroy(m_haloMesh);
+		}
 		m_haloVertexColors = null;
 		m_haloMesh = null;
 	}

@@ -31,7 +31,7 @@ public class AIVisual : TrafficVisual
     /// The last world position passed in, reused to place the destroyed animation.
     /// </summary>
     Vector3 m_v3LastVisualPosition = Vector3.zero;
-    TrailRenderer[] trails;
+    TrailRenderer[] trails = new TrailRenderer[0];
 
     public void Init()
     {
@@ -85,6 +85,7 @@ public class AIVisual : TrafficVisual
             //Deleting the trails otherwise we need to disable and enable every time instead of just deleting
             foreach (TrailRenderer t in trails)
                 Destroy(t.gameObject);
+            trails = new TrailRenderer[0];
 
             if (m_lifeSlider != null)
             {

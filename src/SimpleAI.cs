@@ -90,8 +90,8 @@ public class SimpleAI : TrafficVehicleBase, IAI
 
 
             // 57.29578 converts radians to degrees; the result is the yaw difference between the
-            // visual and this transform, measured in the XZ plane.
-            float angle = 57.29578f * (Mathf.Atan2(carFwd.z, carFwd.x) - Mathf.Atan2(steerFwd.z, steerFwd.x));
+            // visual and this transform, measured in the XZ plane and wrapped into -180..180.
+            float angle = Mathf.Repeat(57.29578f * (Mathf.Atan2(carFwd.z, carFwd.x) - Mathf.Atan2(steerFwd.z, steerFwd.x)) + 180f, 360f) - 180f;
 
             if (m_prevPoint != null && m_nextPoint != null)
             {

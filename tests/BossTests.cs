@@ -131,7 +131,7 @@ public class BossTests
 	{
 		string prefs = PlayerRun.NewPrefs();
 		PlayerRun.RunWith(prefs, "Race", "wait 3", "quit");
-		File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("<CareerNumCurrentdifficulty>0<", "<CareerNumCurrentdifficulty>2<"));
+		PlayerRun.EditSave(prefs, "<CareerNumCurrentdifficulty>0<", "<CareerNumCurrentdifficulty>2<");
 		string output = PlayerRun.RunWith(prefs, "Race", "wait 3", "key Return", "wait 60", "show", "key Return", "wait 5", "show", "quit");
 		string[] shows = output.Split("scene: ");
 		Assert.Contains("the player car is destroyed", output);

@@ -11,13 +11,6 @@ public class MenuTests
 
 	static string Save(string prefs) { return File.ReadAllText(prefs); }
 
-	// Rewrites the save between two runs (what a long career would have left in it).
-	static void EditSave(string prefs, string from, string to, int count)
-	{
-		string s = Save(prefs);
-		File.WriteAllText(prefs, new Regex(Regex.Escape(from)).Replace(s, to, count));
-	}
-
 	// J2, J19, J18: each button leads to its panel and back; Escape goes back a panel, and quits at the title; the
 	// garage bar slides off screen, out of reach; More games shows its page on each press.
 	[Fact]
@@ -91,7 +84,7 @@ public class MenuTests
 		Assert.Contains("text Notice: You need 5 stars to unlock this item.", shows[2]);
 		Assert.Contains("nBrakeLightsId=\"0\"", Save(prefs));
 
-		EditSave(prefs, "<ConflictState>LOCKED</ConflictState>", "<ConflictState>STAR</ConflictState>", 5);
+		PlayerRun.EditSave(prefs, "<ConflictState>LOCKED</ConflictState>", "<ConflictState>STAR</ConflictState>", 5);
 		output = PlayerRun.RunWith(prefs, null, BOOT, "click 3_Garage", "wait 1", "click Paintings", "wait 2", "click BrakeLights2",
 			"click Upgrades", "wait 3", "click Upgrade0", "click Upgrade3", "show", "click OkButton", "wait 3", "quit");
 		Assert.Matches("button Upgrade0\\s+text Label: Rims upgrade\\s+text ItemSelected: Selected", Shows(output)[1]);
@@ -137,7 +130,7 @@ public class MenuTests
 	{
 		string prefs = PlayerRun.NewPrefs();
 		PlayerRun.RunWith(prefs, null, BOOT, "quit");
-		EditSave(prefs, "<ScoreEntryData><sName>", "<ScoreEntryData><sName>Zed</sName><nScore>12345</nScore><bIsPlayerScore>true</bIsPlayerScore></ScoreEntryData><ScoreEntryData><sName>", 1);
+		PlayerRun.EditSave(prefs, "<ScoreEntryData><sName>", "<ScoreEntryData><sName>Zed</sName><nScore>12345</nScore><bIsPlayerScore>true</bIsPlayerScore></ScoreEntryData><ScoreEntryData><sName>", 1);
 		string[] shows = Shows(PlayerRun.RunWith(prefs, null, BOOT, "click 2_Records", "wait 1", "show", "click TrackRight", "click DifficultyLeft", "show", "quit"));
 		Assert.Contains("text TrackName: Wasteland", shows[1]);
 		Assert.Contains("text DifficultyName: Easy", shows[1]);

@@ -2,6 +2,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -42,6 +43,12 @@ public static class PlayerRun
 	public static string Run(params string[] commands)
 	{
 		return RunWith(NewPrefs(), null, commands);
+	}
+
+	// Rewrites the save between two runs (what a long career would have left in it): count matches of from, or all.
+	public static void EditSave(string prefs, string from, string to, int count = -1)
+	{
+		File.WriteAllText(prefs, new Regex(Regex.Escape(from)).Replace(File.ReadAllText(prefs), to, count));
 	}
 
 	public static string NewPrefs()

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -54,7 +53,8 @@ public class RaceTests
 		string prefs = PlayerRun.NewPrefs();
 		PlayerRun.RunWith(prefs, null, "wait 12", "click 4_Options", "wait 1", "slide slider_quality 1", "wait 3", "quit");
 		// every car unlocked and the last one chosen, as a long career would leave the save
-		File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("isCarUnlocked=\"false\"", "isCarUnlocked=\"true\"").Replace("CurrentCar=\"0\"", "CurrentCar=\"4\""));
+		PlayerRun.EditSave(prefs, "isCarUnlocked=\"false\"", "isCarUnlocked=\"true\"");
+		PlayerRun.EditSave(prefs, "CurrentCar=\"0\"", "CurrentCar=\"4\"");
 		string output = PlayerRun.RunWith(prefs, "Race", "wait 21", "quit");
 		Assert.Contains("FF_CarGameplay: the car crashes into Enemy_MOVING", output);
 		Assert.DoesNotContain("lwCar_FX.Update", output);

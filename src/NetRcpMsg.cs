@@ -7,7 +7,7 @@ public class NetRcpMsg : MonoBehaviour
 	public void SendRcpMsgCarInfos(int nPlayerId, int nCarId, int nBrakeLightsId, int nStickerId, bool bIsBodyUpgraded, bool bIsMotorUpgraded, bool bAreRimsUpgraded, bool bAreWingsUpgraded, string sName)
 	{
 		GameContext.NetDebugLog = "SendRcpMsgCarInfos " + nCarId;
-		base.networkView.RPC("OnRcpMsgCarInfos", RPCMode.OthersBuffered, new object[]
+		networkView.RPC("OnRcpMsgCarInfos", RPCMode.OthersBuffered, new object[]
 		{
 			nPlayerId,
 			nCarId,
@@ -25,31 +25,31 @@ public class NetRcpMsg : MonoBehaviour
 	private void OnRcpMsgCarInfos(int nPlayerId, int nCarId, int nBrakeLightsId, int nStickerId, bool bIsBodyUpgraded, bool bIsMotorUpgraded, bool bAreRimsUpgraded, bool bAreWingsUpgraded, string sName)
 	{
 		GameContext context = GameSingleton.Instance.context;
-		int num = nPlayerId;
+		int nIdx = nPlayerId;
 		if (nPlayerId > context.nNetPlayerId)
 		{
-			num--;
+			nIdx--;
 		}
-		GameContext.NetDebugLog = "OnRcpMsgCarInfos nPlayerId " + nPlayerId + " nIdx = " + num;
-		if (context.others == null || num < 0 || num >= context.others.Length)
+		GameContext.NetDebugLog = "OnRcpMsgCarInfos nPlayerId " + nPlayerId + " nIdx = " + nIdx;
+		if (context.others == null || nIdx < 0 || nIdx >= context.others.Length)
 		{
 			return;
 		}
-		context.others[num].nId = nPlayerId;
-		context.others[num].nCarId = nCarId;
-		context.others[num].nBrakeLightsId = nBrakeLightsId;
-		context.others[num].nStickerId = nStickerId;
-		context.others[num].bIsBodyUpgraded = bIsBodyUpgraded;
-		context.others[num].bIsMotorUpgraded = bIsMotorUpgraded;
-		context.others[num].bAreRimsUpgraded = bAreRimsUpgraded;
-		context.others[num].bAreWingsUpgraded = bAreWingsUpgraded;
-		context.others[num].sName = sName;
+		context.others[nIdx].nId = nPlayerId;
+		context.others[nIdx].nCarId = nCarId;
+		context.others[nIdx].nBrakeLightsId = nBrakeLightsId;
+		context.others[nIdx].nStickerId = nStickerId;
+		context.others[nIdx].bIsBodyUpgraded = bIsBodyUpgraded;
+		context.others[nIdx].bIsMotorUpgraded = bIsMotorUpgraded;
+		context.others[nIdx].bAreRimsUpgraded = bAreRimsUpgraded;
+		context.others[nIdx].bAreWingsUpgraded = bAreWingsUpgraded;
+		context.others[nIdx].sName = sName;
 	}
 
 	public void SendRcpMsgReady(int nPlayerId)
 	{
 		GameContext.NetDebugLog = "SendRcpMsgReady";
-		base.networkView.RPC("OnRcpMsgReady", RPCMode.OthersBuffered, new object[]
+		networkView.RPC("OnRcpMsgReady", RPCMode.OthersBuffered, new object[]
 		{
 			nPlayerId
 		});
@@ -59,29 +59,23 @@ public class NetRcpMsg : MonoBehaviour
 	private void OnRcpMsgReady(int nPlayerId)
 	{
 		GameContext context = GameSingleton.Instance.context;
-		int num = nPlayerId;
+		int nIdx = nPlayerId;
 		if (nPlayerId > context.nNetPlayerId)
 		{
-			num--;
+			nIdx--;
 		}
-		GameContext.NetDebugLog = "OnRcpMsgReady nPlayerId " + nPlayerId + " nIdx = " + num;
-		if (context.others == null || num < 0 || num >= context.others.Length)
+		GameContext.NetDebugLog = "OnRcpMsgReady nPlayerId " + nPlayerId + " nIdx = " + nIdx;
+		if (context.others == null || nIdx < 0 || nIdx >= context.others.Length)
 		{
 			return;
 		}
-		context.others[num].bIsReady = true;
+		context.others[nIdx].bIsReady = true;
 	}
 
 	public void SendRcpMsgNetVehicle(int nPlayerId, NetworkViewID viewId)
 	{
-		GameContext.NetDebugLog = string.Concat(new object[]
-		{
-			"OnRcpMsgNetVehicle nPlayerId ",
-			nPlayerId,
-			" viewId ",
-			viewId.ToString()
-		});
-		base.networkView.RPC("OnRcpMsgNetVehicle", RPCMode.AllBuffered, new object[]
+		GameContext.NetDebugLog = "OnRcpMsgNetVehicle nPlayerId " + nPlayerId + " viewId " + viewId.ToString();
+		networkView.RPC("OnRcpMsgNetVehicle", RPCMode.AllBuffered, new object[]
 		{
 			nPlayerId,
 			viewId
@@ -93,26 +87,18 @@ public class NetRcpMsg : MonoBehaviour
 	{
 		GameContext context = GameSingleton.Instance.context;
 		GameObject prefab = (GameObject)Resources.Load("Network/NetVehicle", typeof(GameObject));
-		GameObject gameObject = prefab;
-		GameContext.NetDebugLog = string.Concat(new object[]
-		{
-			"OnRcpMsgNetVehicle nPlayerId ",
-			nPlayerId,
-			" viewId ",
-			viewId.ToString(),
-			" test with me : ",
-			context.nNetPlayerId
-		});
+		GameObject netVehicleObj = prefab;
+		GameContext.NetDebugLog = "OnRcpMsgNetVehicle nPlayerId " + nPlayerId + " viewId " + viewId.ToString() + " test with me : " + context.nNetPlayerId;
 		if (nPlayerId == context.nNetPlayerId)
 		{
 			GameContext.NetDebugLog = "It s me !";
 			GameObject playerObj = GameSingleton.Instance.gameState.playerObj;
 			if (playerObj != null)
 			{
-				Transform transform = playerObj.transform;
-				gameObject = (GameObject)GameObject.Instantiate(gameObject, transform.localPosition, transform.localRotation);
-				gameObject.transform.parent = transform;
-				NetworkCar networkCar = gameObject.GetComponent<NetworkCar>();
+				Transform playerTransform = playerObj.transform;
+				netVehicleObj = (GameObject)GameObject.Instantiate(netVehicleObj, playerTransform.localPosition, playerTransform.localRotation);
+				netVehicleObj.transform.parent = playerTransform;
+				NetworkCar networkCar = netVehicleObj.GetComponent<NetworkCar>();
 				if (networkCar != null)
 				{
 					networkCar.m_Rigidbody = playerObj.rigidbody;
@@ -124,60 +110,59 @@ public class NetRcpMsg : MonoBehaviour
 		else
 		{
 			GameContext.NetDebugLog = "It s other !";
-			GameObject[] array = GameObject.FindGameObjectsWithTag("Ghost");
-			if (array != null)
+			GameObject[] ghostArray = GameObject.FindGameObjectsWithTag("Ghost");
+			if (ghostArray != null)
 			{
-				GameObject[] array2 = array;
-				for (int i = 0; i < array2.Length; i++)
+				for (int i = 0; i < ghostArray.Length; i++)
 				{
-					GameObject gameObject2 = array2[i];
-					int num = gameObject2.GetComponent<NetVehicleNumber>().nNumPlayerId;
-					GameContext.NetDebugLog = GameContext.NetDebugLog + "Test nId " + num;
-					if (num == nPlayerId)
+					GameObject ghostObj = ghostArray[i];
+					int nGhostId = ghostObj.GetComponent<NetVehicleNumber>().nNumPlayerId;
+					GameContext.NetDebugLog = GameContext.NetDebugLog + "Test nId " + nGhostId;
+					if (nGhostId == nPlayerId)
 					{
-						Transform transform2 = gameObject2.transform;
-						gameObject = (GameObject)GameObject.Instantiate(gameObject, transform2.localPosition, transform2.localRotation);
-						gameObject.transform.parent = transform2;
-						NetworkCar networkCar2 = gameObject.GetComponent<NetworkCar>();
-						if (networkCar2 != null)
+						Transform ghostTransform = ghostObj.transform;
+						netVehicleObj = (GameObject)GameObject.Instantiate(netVehicleObj, ghostTransform.localPosition, ghostTransform.localRotation);
+						netVehicleObj.transform.parent = ghostTransform;
+						NetworkCar networkCar = netVehicleObj.GetComponent<NetworkCar>();
+						if (networkCar != null)
 						{
-							networkCar2.m_Rigidbody = gameObject2.AddComponent<Rigidbody>();
-							networkCar2.m_playerRigidbody = GameSingleton.Instance.gameState.playerObj.rigidbody;
-							networkCar2.m_Rigidbody.useGravity = false;
-							networkCar2.m_Rigidbody.mass = 1000f;
-							networkCar2.m_Rigidbody.angularDrag = 3f;
-							networkCar2.m_bUpdateRigidbody = true;
-							GameContext.NetDebugLog = "Found nId " + num + " OK";
+							networkCar.m_Rigidbody = ghostObj.AddComponent<Rigidbody>();
+							networkCar.m_playerRigidbody = GameSingleton.Instance.gameState.playerObj.rigidbody;
+							networkCar.m_Rigidbody.useGravity = false;
+							networkCar.m_Rigidbody.mass = 1000f;
+							networkCar.m_Rigidbody.angularDrag = 3f;
+							networkCar.m_bUpdateRigidbody = true;
+							GameContext.NetDebugLog = "Found nId " + nGhostId + " OK";
 						}
-						BoxCollider boxCollider = gameObject2.GetComponent<BoxCollider>();
+						BoxCollider boxCollider = ghostObj.GetComponent<BoxCollider>();
 						if (boxCollider != null)
 						{
-							CapsuleCollider capsuleCollider = gameObject2.AddComponent<CapsuleCollider>();
+							CapsuleCollider capsuleCollider = ghostObj.AddComponent<CapsuleCollider>();
 							capsuleCollider.direction = 2;
 							capsuleCollider.radius = boxCollider.size.x * 0.5f;
 							capsuleCollider.height = boxCollider.size.z + 0.5f;
 							Vector3 center = capsuleCollider.center;
 							center.y = capsuleCollider.radius + 0.01f;
 							capsuleCollider.center = center;
-							UnityEngine.Object.Destroy(boxCollider);
+							Destroy(boxCollider);
 						}
 						break;
 					}
 				}
 			}
 		}
-		if (gameObject == prefab)
+		if (netVehicleObj == prefab)
 		{
 			return;
 		}
-		gameObject.networkView.viewID = viewId;
+		netVehicleObj.networkView.viewID = viewId;
 		GameContext.NetDebugLog = "Affect viewId " + viewId.ToString();
 	}
 
 	public void SendRcpMsgFinishLine(int nPlayerId)
 	{
 		GameContext.NetDebugLog = "SendRcpMsgFinishLine nPlayerId " + nPlayerId;
-		base.networkView.RPC("OnRcpMsgFinishLine", RPCMode.AllBuffered, new object[]
+		networkView.RPC("OnRcpMsgFinishLine", RPCMode.AllBuffered, new object[]
 		{
 			nPlayerId
 		});
@@ -200,7 +185,7 @@ public class NetRcpMsg : MonoBehaviour
 	public void SendRcpMsgEndGame(string sRankData)
 	{
 		GameContext.NetDebugLog = "SendRcpMsgEndGame sRankData " + sRankData;
-		base.networkView.RPC("OnRcpMsgEndGame", RPCMode.OthersBuffered, new object[]
+		networkView.RPC("OnRcpMsgEndGame", RPCMode.OthersBuffered, new object[]
 		{
 			sRankData
 		});
@@ -213,18 +198,15 @@ public class NetRcpMsg : MonoBehaviour
 		if (gameState != null)
 		{
 			GameContext.NetDebugLog = "OnRcpMsgEndGame sRankData " + sRankData;
-			string[] array = sRankData.Split(new char[]
+			string[] rankDataArray = sRankData.Split('#');
+			int nRankCount = rankDataArray.Length / 2;
+			for (int i = 0; i < nRankCount; i++)
 			{
-				'#'
-			});
-			int num = array.Length / 2;
-			for (int i = 0; i < num; i++)
-			{
-				uint num2 = Convert.ToUInt32(array[i * 2]);
-				float num3 = (float)Convert.ToDouble(array[i * 2 + 1], CultureInfo.InvariantCulture);
+				uint nPlayerId = Convert.ToUInt32(rankDataArray[i * 2]);
+				float fTime = (float)Convert.ToDouble(rankDataArray[i * 2 + 1], CultureInfo.InvariantCulture);
 				// the server sends player ids; here 0 is the own car and others[idx] is car idx+1
-				int nId = (int)num2, nOwnId = GameSingleton.Instance.context.nNetPlayerId;
-				gameState.Racing_OnFinishLine((nId == nOwnId) ? 0 : ((nId > nOwnId) ? nId : nId + 1), num3);
+				int nId = (int)nPlayerId, nOwnId = GameSingleton.Instance.context.nNetPlayerId;
+				gameState.Racing_OnFinishLine((nId == nOwnId) ? 0 : ((nId > nOwnId) ? nId : nId + 1), fTime);
 			}
 		}
 	}
@@ -232,7 +214,7 @@ public class NetRcpMsg : MonoBehaviour
 	public void SendRcpMsgScore(int nScore)
 	{
 		GameContext.NetDebugLog = "SendRcpMsgScore";
-		base.networkView.RPC("OnRcpMsgScore", RPCMode.OthersBuffered, new object[]
+		networkView.RPC("OnRcpMsgScore", RPCMode.OthersBuffered, new object[]
 		{
 			nScore,
 		});
@@ -250,18 +232,18 @@ public class NetRcpMsg : MonoBehaviour
 
 	public void SendRcpMsgEndConflict(EndScoreData data)
 	{
-		string text = string.Empty;
-		for (int i = 0; i < 7; i++)
+		string sDataText = string.Empty;
+		for (int i = 0; i < (int)EndScoreType.Count; i++)
 		{
-			text += data.m_data[i].fValue.ToString(CultureInfo.InvariantCulture);
-			text += "#";
-			text += data.m_data[i].nScore.ToString();
-			text += "#";
+			sDataText += data.m_data[i].fValue.ToString(CultureInfo.InvariantCulture);
+			sDataText += "#";
+			sDataText += data.m_data[i].nScore.ToString();
+			sDataText += "#";
 		}
-		GameContext.NetDebugLog = "SendRcpMsgEndConflict sDataText " + text;
-		base.networkView.RPC("OnRcpMsgEndConflict", RPCMode.OthersBuffered, new object[]
+		GameContext.NetDebugLog = "SendRcpMsgEndConflict sDataText " + sDataText;
+		networkView.RPC("OnRcpMsgEndConflict", RPCMode.OthersBuffered, new object[]
 		{
-			text,
+			sDataText,
 		});
 	}
 
@@ -271,19 +253,16 @@ public class NetRcpMsg : MonoBehaviour
 		GameContext context = GameSingleton.Instance.context;
 		if (context != null)
 		{
-			string[] array = sDataText.Split(new char[]
-			{
-				'#'
-			});
-			if (array.Length < 14)
+			string[] dataArray = sDataText.Split('#');
+			if (dataArray.Length < 14)
 			{
 				return;
 			}
 			context.otherScoreData = new EndScoreData();
-			for (int i = 0; i < 7; i++)
+			for (int i = 0; i < (int)EndScoreType.Count; i++)
 			{
-				context.otherScoreData.m_data[i].fValue = (float)Convert.ToDouble(array[i * 2], CultureInfo.InvariantCulture);
-				context.otherScoreData.m_data[i].nScore = (int)Convert.ToUInt32(array[i * 2 + 1]);
+				context.otherScoreData.m_data[i].fValue = (float)Convert.ToDouble(dataArray[i * 2], CultureInfo.InvariantCulture);
+				context.otherScoreData.m_data[i].nScore = (int)Convert.ToUInt32(dataArray[i * 2 + 1]);
 				GameContext.NetDebugLog = "OnRcpMsgEndConflict i " + i + " value " + context.otherScoreData.m_data[i].fValue + " score " + context.otherScoreData.m_data[i].nScore;
 			}
 			context.otherScoreData.ComputeTotalScore();
@@ -293,7 +272,7 @@ public class NetRcpMsg : MonoBehaviour
 	public void SendRcpMsgPause(bool bPause)
 	{
 		GameContext.NetDebugLog = "SendRcpMsgPause " + bPause;
-		base.networkView.RPC("OnRcpMsgPause", RPCMode.OthersBuffered, new object[]
+		networkView.RPC("OnRcpMsgPause", RPCMode.OthersBuffered, new object[]
 		{
 			bPause
 		});
@@ -314,7 +293,7 @@ public class NetRcpMsg : MonoBehaviour
 	public void SendRcpMsgRestart(int nConflict)
 	{
 		GameContext.NetDebugLog = "SendRcpMsgRestart";
-		base.networkView.RPC("OnRcpMsgRestart", RPCMode.OthersBuffered, new object[]
+		networkView.RPC("OnRcpMsgRestart", RPCMode.OthersBuffered, new object[]
 		{
 			nConflict
 		});
@@ -340,7 +319,7 @@ public class NetRcpMsg : MonoBehaviour
 	public void SendRcpMsgMainMenu()
 	{
 		GameContext.NetDebugLog = "SendRcpMsgMainMenu";
-		base.networkView.RPC("OnRcpMsgMainMenu", RPCMode.OthersBuffered, new object[0]);
+		networkView.RPC("OnRcpMsgMainMenu", RPCMode.OthersBuffered, new object[0]);
 	}
 
 	[RPC]

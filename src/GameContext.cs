@@ -1335,12 +1335,12 @@ public class GameContext : MonoBehaviour
 
 		//Ensure there's a valid car being saved
 		int validCar = EnsureCurrentCarValidity();
-		int selectedCar = m_GameSave.playerData.CurrentCar;
-		if(selectedCar != validCar)
+		int nSelectedCar = m_GameSave.playerData.CurrentCar;
+		if(nSelectedCar != validCar)
 		{
 			m_GameSave.playerData.CurrentCar = validCar;
 			SaveLoad.Save(m_GameSave);
-			m_GameSave.playerData.CurrentCar = selectedCar;
+			m_GameSave.playerData.CurrentCar = nSelectedCar;
 		}
 		else
 		{
@@ -1423,7 +1423,7 @@ public class GameContext : MonoBehaviour
     {
       if (nTrack >= 10 || 
           sPlayerName == null || sPlayerName.Length <= 0 ||
-          nScore <= 0 || nDifficulty >= 3 )
+          nScore <= 0 || nDifficulty >= (int)DifficultyLevel.Count )
       {
         return;
       }
@@ -1582,11 +1582,11 @@ public class GameContext : MonoBehaviour
 	  return IsStickerUnlockable(nCar, nSticker);
     }
     //----------------------------------------------
-    public bool IsStickerUnlockable(int nCar, int nUpgrade)
+    public bool IsStickerUnlockable(int nCar, int nSticker)
     {
 		if(m_bUnlockCheat)
 			return true;
-		return GetStarCountForStickerUnlockable( nCar, nUpgrade ) <= GetPlayerStarCount();
+		return GetStarCountForStickerUnlockable( nCar, nSticker ) <= GetPlayerStarCount();
     }
     //----------------------------------------------
     public void UnlockSticker(int nCar, int nSticker)
@@ -1680,16 +1680,16 @@ public class GameContext : MonoBehaviour
 		return m_GameSave.carsData[selectedCar].nBrakeLightsId;
 	}
 	//----------------------------------------------
-	public bool IsBrakeLightsUnlocked(int nCar, int nUpgrade)
+	public bool IsBrakeLightsUnlocked(int nCar, int nBrakeLights)
 	{
-		return IsBrakeLightsUnlockable(nCar, nUpgrade);
+		return IsBrakeLightsUnlockable(nCar, nBrakeLights);
 	}
 	//----------------------------------------------
-	public bool IsBrakeLightsUnlockable(int nCar, int nUpgrade)
+	public bool IsBrakeLightsUnlockable(int nCar, int nBrakeLights)
 	{
 		if(m_bUnlockCheat)
 			return true;
-		return GetStarCountForBrakeLightsUnlockable( nCar, nUpgrade ) <= GetPlayerStarCount();
+		return GetStarCountForBrakeLightsUnlockable( nCar, nBrakeLights ) <= GetPlayerStarCount();
 	}
 	//----------------------------------------------
     public bool IsCarUnlocked(int nCar)
@@ -1763,7 +1763,7 @@ public class GameContext : MonoBehaviour
 	public int GetDifficultyStarCount(int nDifficulty)
 	{
 		int nStarCount = 0;
-		if(nDifficulty >= 0 && nDifficulty < 3)
+		if(nDifficulty >= 0 && nDifficulty < (int)DifficultyLevel.Count)
 		{
 			for(int i = 0; i < m_GameSave.careerData.CareerConflictStates[nDifficulty].Length; ++i)
 			{
@@ -2005,7 +2005,7 @@ public class GameContext : MonoBehaviour
 			if(fTotalDriftDistance < fTDDPInMeter && m_GameSave.successData.fDriftDistance >= fTDDPInMeter)
 			{
 				Debug.Log("Success ! You made a total drift distance of " + fTotalDriftDistanceProject[i] + "km !!!");
-				GameCenterSuccess(GameCenterIdx.GC_DISTANCE1+3+i);
+				GameCenterSuccess(GameCenterIdx.GC_DRIFT1+i);
 			}
 		}
 		WriteSaveData();
@@ -2016,7 +2016,7 @@ public class GameContext : MonoBehaviour
     	if( nConflict >= 0 && nConflict < 10 )
 		{
 			FF_TrackPreset p = GameSingleton.Instance.assetHolder.GetTrackPreset( nConflict);
-			if( nDifficulty >= 0 && nDifficulty < 3 &&
+			if( nDifficulty >= 0 && nDifficulty < (int)DifficultyLevel.Count &&
 				p.m_nScoreToObtainStar != null &&
 				nDifficulty < p.m_nScoreToObtainStar.Length )
 			{
@@ -2230,29 +2230,29 @@ public class GameContext : MonoBehaviour
     //----------------------------------------------
 	public string GetNameOfHighScoreConflict(int nDifficulty, int nNumConflict)
 	{
-		int nArrayIdx = (int)nNumConflict + (int)nDifficulty * 10;
-		string nHighName =m_GameSave.scoreData.entries[nArrayIdx][0].sName;
-		return nHighName;
+		int nArrayIdx = nNumConflict + nDifficulty * 10;
+		string sHighName =m_GameSave.scoreData.entries[nArrayIdx][0].sName;
+		return sHighName;
 	}
     //----------------------------------------------
 	public int GetHighScoreConflict(int nDifficulty, int nNumConflict)
 	{
-		int nArrayIdx = (int)nNumConflict + (int)nDifficulty * 10;
+		int nArrayIdx = nNumConflict + nDifficulty * 10;
 		int nHighScore =m_GameSave.scoreData.entries[nArrayIdx][0].nScore;
 		return nHighScore;
 	}
     //----------------------------------------------
 	public bool IsHighScoreDoneByPlayer(int nDifficulty, int nNumConflict)
 	{
-		int nArrayIdx = (int)nNumConflict + (int)nDifficulty * 10;
-		bool nIsByPlayer = m_GameSave.scoreData.entries[nArrayIdx][0].bIsPlayerScore;
-		return nIsByPlayer;
+		int nArrayIdx = nNumConflict + nDifficulty * 10;
+		bool bIsByPlayer = m_GameSave.scoreData.entries[nArrayIdx][0].bIsPlayerScore;
+		return bIsByPlayer;
 	}
     //----------------------------------------------
 
 	public int GetLowScoreConflict(int nDifficulty, int nNumConflict)
 	{
-		int nArrayIdx = (int)nNumConflict + (int)nDifficulty * 10;
+		int nArrayIdx = nNumConflict + nDifficulty * 10;
 		int nLenghtArr = m_GameSave.scoreData.entries[nArrayIdx].Length-1;
 		int nLowScore = m_GameSave.scoreData.entries[nArrayIdx][nLenghtArr].nScore;
 		return nLowScore;
@@ -2322,7 +2322,7 @@ public class GameContext : MonoBehaviour
 			nDifficulty ++;
 		}
 			
-		if(nDifficulty < 3 && 
+		if(nDifficulty < (int)DifficultyLevel.Count && 
 			m_GameSave.careerData.CareerConflictStates[nDifficulty][nNewConflict] == 0)
 		{
 			m_GameSave.careerData.CareerConflictStates[nDifficulty][nNewConflict] = ConflictState.NEXT;

@@ -38,7 +38,7 @@ public struct ScoreData : ISerializable
         int nLength = nTracks*nDifficulties;
         entries = new ScoreEntryData[nLength][];
 
-        int tmp = 0;
+        int nDifficulty = 0;
         for (int i = 0; i < nLength; i++)
         {
             if (rndArray != null)
@@ -48,11 +48,11 @@ public struct ScoreData : ISerializable
 
             entries[i] = new ScoreEntryData[MAX_ENTRIES];
             FF_TrackPreset trackPreset = GameSingleton.Instance.assetHolder.GetTrackPreset(i% 10);
-            tmp =  UnityEngine.Mathf.FloorToInt(i/10);
+            nDifficulty =  UnityEngine.Mathf.FloorToInt(i/10);
 
             for (int j = 0; j < MAX_ENTRIES; j++)
             {
-                int index = (tmp * MAX_ENTRIES) + j;
+                int index = (nDifficulty * MAX_ENTRIES) + j;
 
                 if (trackPreset.m_nRaceHighScoreName != null && trackPreset.m_nRaceHighScoreName.Length != 0)
                 {
@@ -410,9 +410,9 @@ public class SaveData : ISerializable
 	{
         AssetHolder assetHolder = AssetHolder.get();
 
-		carsData = new CarData[5];
+		carsData = new CarData[GameContext.CAR_COUNT];
 
-		for(int i = 0; i < 5; i++)
+		for(int i = 0; i < GameContext.CAR_COUNT; i++)
 		{
 			carsData[i] = new CarData((i < 1));
 		}
@@ -420,9 +420,9 @@ public class SaveData : ISerializable
 		playerData = new PlayerData(0, 0, DEFAULT_PLAYER_NAME, 0);
 		freeRun = new FreeRunData(assetHolder.GetTrackCount());
 
-		careerData = new CareerData(3);
+		careerData = new CareerData((int)DifficultyLevel.Count);
 		
-		scoreData = new ScoreData(10, 3);
+		scoreData = new ScoreData(10, (int)DifficultyLevel.Count);
 		optionData = new OptionData(0.5f, 0.5f, false, true, 0.5f, 0.25f);
 		successData = new SuccessData(false);
 	}
@@ -463,9 +463,9 @@ public class SaveLoad
         string XMLStr = null;
 
         MemoryStream stream = new MemoryStream();
-        XmlSerializer m = new XmlSerializer(typeof(SaveData));
+        XmlSerializer serializer = new XmlSerializer(typeof(SaveData));
         XmlTextWriter xmlWriter = new XmlTextWriter((stream), System.Text.Encoding.UTF8);        
-        m.Serialize(xmlWriter, data);
+        serializer.Serialize(xmlWriter, data);
 
         stream = (MemoryStream)xmlWriter.BaseStream;
         XMLStr = UTF8ByteArrayToString(stream.ToArray());

@@ -86,11 +86,11 @@ public class NetworkLevelLoad : MonoBehaviour
 		Network.isMessageQueueRunning = true;
 		Network.SetSendingEnabled(0, true);
 		
-		var go = FindObjectsOfType(typeof(Transform)) as Transform[];
-		int go_len = go.Length;
-        for(int i=0;i<go_len;i++)
+		var transformArray = FindObjectsOfType(typeof(Transform)) as Transform[];
+		int nTransformCount = transformArray.Length;
+        for(int i=0;i<nTransformCount;i++)
         {
-            go[i].SendMessage("OnNetworkLoadedLevel", SendMessageOptions.DontRequireReceiver);
+            transformArray[i].SendMessage("OnNetworkLoadedLevel", SendMessageOptions.DontRequireReceiver);
         }
 	}
 	

@@ -121,11 +121,11 @@ public class GameTuning
 		GUI.Box( rcControl, "", GUI.skin.textArea );
 
 		// Compute line count
-		int nNbLinePerScreen = m_nVariableCount;
-		int nLinesPerScreen = nNbLinePerScreen;
+		int nVariableCount = m_nVariableCount;
+		int nLinesPerScreen = nVariableCount;
 		int nLineStart		= 0;
 
-		for( int i = 0; i < nNbLinePerScreen; ++i ) 
+		for( int i = 0; i < nVariableCount; ++i ) 
 		{
 			if( m_variables[ i ].bGroup == true )
 			{
@@ -167,7 +167,7 @@ public class GameTuning
 			if (var.bGroup)
 			{
 				// A group row is drawn only when a partner variable exists after it.
-				if (i + nLineStart + 1 < nNbLinePerScreen)
+				if (i + nLineStart + 1 < nVariableCount)
 				{
 					// Recuperer la var suivante
 					TuningVariable var2 = m_variables[ nVarIdx++ ];

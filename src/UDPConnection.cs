@@ -58,7 +58,7 @@ public class UDPConnection : MonoBehaviour
 
 			if(!GameContext.NET_USE_LOCALCONNECT)
 			{
-				string serverName = Network.player.ipAddress.ToString();
+				string serverName = Network.player.ipAddress;
 				ip = serverName;
 				
 	            if(client!=null)
@@ -81,7 +81,7 @@ public class UDPConnection : MonoBehaviour
 		
 		if(GameContext.NET_USE_LOCALCONNECT)
 		{
-			string serverName = Network.player.ipAddress.ToString();
+			string serverName = Network.player.ipAddress;
 			GameContext.NetDebugLog = "Direct Connection " + serverName;
 			Network.Connect(serverName, listenPort);
 		}
@@ -149,7 +149,7 @@ public class UDPConnection : MonoBehaviour
 			while (!connected && !m_bAbordConnection)
 	        {
 	            ASCIIEncoding encoding = new ASCIIEncoding();
-	            string message = ip.ToString();
+	            string message = ip;
 				Debug.Log("Message : "+message);
 				
 	            byte[] data = encoding.GetBytes(message);

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using UnityEngine;
-using ZNet;
 
 [Serializable]
 public struct CarData : ISerializable

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using TNetSDK;
 
 [AddComponentMenu("Crazy Cars/Core/Game Context")]
 public class GameContext : MonoBehaviour

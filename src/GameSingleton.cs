@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Framework;
 
 [AddComponentMenu("Crazy Cars/Core/Game Singleton")]
 [RequireComponent(typeof(GameContext))]

@@ -3,7 +3,6 @@ using UnityEngine;
 using System;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using ZNet;
 using System.Runtime.Serialization;
 
 [Serializable]

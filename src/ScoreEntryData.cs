@@ -4,7 +4,6 @@ using System;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
 using System.Runtime.Serialization;
-using ZNet;
 
 [Serializable]
 public struct ScoreEntryData : ISerializable

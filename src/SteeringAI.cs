@@ -55,7 +55,7 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 			if (m_pathway != value)
 			{
 				m_pathway = value;
-				if ((bool)m_steerForPath)
+				if (m_steerForPath)
 				{
 					m_steerForPath.Path = m_pathway;
 				}
@@ -121,16 +121,16 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 			TrafficInstance instance = Instance;
 			if (instance != null && instance.bubble != null)
 			{
-				Vector3 vector = value - ScaledCenter;
-				instance.fLaneIndex = vector.x;
-				instance.fBubblePathIndex = vector.z + 1f - (float)instance.bubble.nGlobalBubbleIndex * GameSingleton.Instance.trafficManager.PathIndexPerBubble;
+				Vector3 trafficPosition = value - ScaledCenter;
+				instance.fLaneIndex = trafficPosition.x;
+				instance.fBubblePathIndex = trafficPosition.z + 1f - (float)instance.bubble.nGlobalBubbleIndex * GameSingleton.Instance.trafficManager.PathIndexPerBubble;
 				if (!instance.m_bAreIndexInitialized)
 				{
 					instance.m_fInitLaneIndex = instance.fLaneIndex;
 					instance.m_fInitBubblePathIndex = instance.fBubblePathIndex;
 					instance.m_bAreIndexInitialized = true;
 				}
-				GlobalPathIndex = vector.z;
+				GlobalPathIndex = trafficPosition.z;
 			}
 			else
 			{
@@ -215,9 +215,7 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 				nInitialLaneIndex = 0
 			};
 		}
-		int pathIndexPerBubble = m_trafficManager.PathIndexPerBubble;
-		float fBubblePathIndex = Mathf.Repeat(fGlobalPathIndex, pathIndexPerBubble);
-		Instance.fBubblePathIndex = fBubblePathIndex;
+		Instance.fBubblePathIndex = Mathf.Repeat(fGlobalPathIndex, m_trafficManager.PathIndexPerBubble);
 		Instance.fLaneIndex = fLaneIndex;
 		targetLaneIndex = fLaneIndex;
 		m_fTargetHeight = fHeight;
@@ -231,15 +229,15 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 	/// </summary>
 	private void ProperInit()
 	{
-		Rigidbody obj = base.rigidbody;
-		obj.isKinematic = true;
-		obj.useGravity = false;
+		Rigidbody body = rigidbody;
+		body.isKinematic = true;
+		body.useGravity = false;
 		if (visual != null)
 		{
 			visual.rigidbody.isKinematic = true;
 			FixedUpdate();
-			visual.transform.position = base.transform.position;
-			visual.transform.rotation = base.transform.rotation;
+			visual.transform.position = transform.position;
+			visual.transform.rotation = transform.rotation;
 			visual.rigidbody.isKinematic = false;
 		}
 	}
@@ -281,7 +279,7 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 		if (_drawGizmos)
 		{
 			Gizmos.color = (Color.green + Color.blue) / 2f;
-			Gizmos.DrawWireSphere(base.transform.position, 1f);
+			Gizmos.DrawWireSphere(transform.position, 1f);
 		}
 	}
 
@@ -289,9 +287,9 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 	{
 		// Pushes the car horizontally away from the other vehicle, scaled by the total impact
 		// force, and adds that to the accumulated force.
-		Vector3 a = (base.transform.position - collision.transform.position).normalized * collision.impactForceSum.magnitude;
-		a.y = 0f;
-		m_v3InitialForce += a;
+		Vector3 push = (transform.position - collision.transform.position).normalized * collision.impactForceSum.magnitude;
+		push.y = 0f;
+		m_v3InitialForce += push;
 	}
 
 	/// <summary>
@@ -311,7 +309,7 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 				// Half the road width in lanes minus ScaledLength: a width of 12 with LANE_WIDTH 4
 				// and ScaledLength 0.5 allows offsets from -1 to 1.
 				m_fMaxOffsetLaneIndex = 0.5f * m_nextPoint.fWidth / GameContext.LANE_WIDTH - ScaledLength;
-				m_laneOffset = Mathf.Clamp(m_laneOffset, 0f - m_fMaxOffsetLaneIndex, m_fMaxOffsetLaneIndex);
+				m_laneOffset = Mathf.Clamp(m_laneOffset, -m_fMaxOffsetLaneIndex, m_fMaxOffsetLaneIndex);
 			}
 			// Either move the car straight to the blended lane, or move the path's start sideways
 			// and let path following steer there.
@@ -324,10 +322,10 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 				m_pathway.firstPoint.x = m_laneOffset;
 			}
 		}
-		bool flag = m_trafficManager.IsInsideTraffic(this);
+		bool bInside = m_trafficManager.IsInsideTraffic(this);
 		if (m_isInsideTraffic)
 		{
-			if (!flag)
+			if (!bInside)
 			{
 				m_isInsideTraffic = false;
 				OutsideTrafficUpdate();
@@ -337,7 +335,7 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 				InsideTrafficUpdate();
 			}
 		}
-		else if (flag)
+		else if (bInside)
 		{
 			m_isInsideTraffic = true;
 			m_trafficManager.AddPNJ(this);
@@ -355,9 +353,9 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 		// 50, rounded and kept in 1..8: at distance 230, 4.6 rounds to 5. m_enemyBase must be set.
 		if (GameContext.IPHONE4_PLATFORM && !m_bAmIBoss)
 		{
-			int num = Mathf.RoundToInt(Mathf.Clamp(m_enemyBase.m_fDistanceToPlayerCar / 50f, 1f, 8f));
+			int nUpdateInterval = Mathf.RoundToInt(Mathf.Clamp(m_enemyBase.m_fDistanceToPlayerCar / 50f, 1f, 8f));
 			m_nFixedUpdateCount++;
-			if (m_nFixedUpdateCount >= num)
+			if (m_nFixedUpdateCount >= nUpdateInterval)
 			{
 				OldFixedUpdate();
 				UpdateTrafficVehicle();
@@ -397,22 +395,22 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 		// Without physics the car moves MaxSpeed path indices per second; integer division then
 		// picks its bubble.
 		GlobalPathIndex += MaxSpeed * Time.deltaTime;
-		int num = (int)(GlobalPathIndex / GameSingleton.Instance.trafficManager.PathIndexPerBubble);
-		UpdateTrafficContainment(m_pathway.SegmentCount, num, null);
-		UpdatePathWay(m_pathway.SegmentCount, num);
+		int nGlobalBubbleIndex = (int)(GlobalPathIndex / GameSingleton.Instance.trafficManager.PathIndexPerBubble);
+		UpdateTrafficContainment(m_pathway.SegmentCount, nGlobalBubbleIndex, null);
+		UpdatePathWay(m_pathway.SegmentCount, nGlobalBubbleIndex);
 	}
 
 	private void UpdateTrafficContainment(int nSegmentCount, int nGlobalBubbleIndex, TrafficBubble bubble)
 	{
 		// The containment surface starts nGlobalBubbleIndex × nSegmentCount along forward; outside
 		// traffic it gets no path points.
-		m_steerForContainment.Surface = new TrafficContainment(GameContext.LANE_WIDTH, (bubble == null) ? null : bubble.pathPoints, nSegmentCount, (float)(nGlobalBubbleIndex * nSegmentCount) * Vector3.forward);
+		m_steerForContainment.Surface = new TrafficContainment(GameContext.LANE_WIDTH, (bubble == null) ? null : bubble.pathPoints, nSegmentCount, nGlobalBubbleIndex * nSegmentCount * Vector3.forward);
 	}
 
 	private void UpdatePathWay(int nSegmentCount, int nGlobalBubbleIndex)
 	{
 		// The path starts at the bubble's first index, offset sideways to the target lane.
-		Vector3 firstPoint = (float)(nGlobalBubbleIndex * nSegmentCount) * Vector3.forward;
+		Vector3 firstPoint = nGlobalBubbleIndex * nSegmentCount * Vector3.forward;
 		firstPoint.x = targetLaneIndex;
 		m_pathway.SegmentCount = nSegmentCount;
 		m_pathway.firstPoint = firstPoint;
@@ -428,10 +426,9 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 		{
 			if (visual != null)
 			{
-				Transform transform = visual.transform;
-				Vector3 vector = transform.position - _transform.position;
-				float x = Vector3.Dot(vector, _transform.right) / GameContext.LANE_WIDTH;
-				float z = Vector3.Dot(vector, _transform.forward) * GameSingleton.Instance.pathAdapter.meter2VisualPathIndex;
+				Vector3 offset = visual.transform.position - _transform.position;
+				float x = Vector3.Dot(offset, _transform.right) / GameContext.LANE_WIDTH;
+				float z = Vector3.Dot(offset, _transform.forward) * GameSingleton.Instance.pathAdapter.meter2VisualPathIndex;
 				Center = new Vector3(x, 0f, z);
 			}
 			else
@@ -453,14 +450,14 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 			return;
 		}
 		// The integer part picks the segment; index 0 and the last point are skipped because point
-		// num+1 must exist.
-		int num = (int)Instance.fBubblePathIndex;
-		if (num > 0 && num < pathPoints.Count - 1)
+		// nPathIndex+1 must exist.
+		int nPathIndex = (int)Instance.fBubblePathIndex;
+		if (nPathIndex > 0 && nPathIndex < pathPoints.Count - 1)
 		{
-			m_prevPoint = pathPoints[num];
-			m_nextPoint = pathPoints[num + 1];
-			UpdateWorldPosition(num);
-			UpdateWorldRotation(num);
+			m_prevPoint = pathPoints[nPathIndex];
+			m_nextPoint = pathPoints[nPathIndex + 1];
+			UpdateWorldPosition(nPathIndex);
+			UpdateWorldRotation(nPathIndex);
 		}
 	}
 
@@ -473,7 +470,7 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 		}
 		// The fractional part blends the two points: a bubble path index of 6.25 uses points 6 and
 		// 7 with t = 0.25.
-		float t = Instance.fBubblePathIndex - (float)nPathIndex;
+		float t = Instance.fBubblePathIndex - nPathIndex;
 		Vector3 position = Instance.bubble.v3Position + Vector3.Lerp(ComputeRelativePosition(m_prevPoint), ComputeRelativePosition(m_nextPoint), t);
 		Vector3 normal = Vector3.Lerp(m_prevPoint.v3Normal, m_nextPoint.v3Normal, t);
 		// Lifts the car along the blended road normal by the target height.
@@ -490,18 +487,18 @@ public class SteeringAI : lwSteer_AutonomousVehicle, IAI
 
 	private void UpdateWorldRotation(int nPathIndex)
 	{
-		float t = Instance.fBubblePathIndex - (float)nPathIndex;
-		Vector3 vector = Vector3.Lerp(m_prevPoint.v3Tangent, m_nextPoint.v3Tangent, t);
+		float t = Instance.fBubblePathIndex - nPathIndex;
+		Vector3 tangent = Vector3.Lerp(m_prevPoint.v3Tangent, m_nextPoint.v3Tangent, t);
 		if (m_enemyBase != null)
 		{
-			m_enemyBase.m_v3RoadDirection = vector;
+			m_enemyBase.m_v3RoadDirection = tangent;
 			// Turns this transform, which the visual is jointed to, reusing the normal that
 			// UpdateWorldPosition stored, so position must be updated first.
-			_transform.rotation = Quaternion.LookRotation(vector, m_enemyBase.m_v3RoadNormal);
+			_transform.rotation = Quaternion.LookRotation(tangent, m_enemyBase.m_v3RoadNormal);
 		}
 		else
 		{
-			_transform.rotation = Quaternion.LookRotation(vector, Vector3.Lerp(m_prevPoint.v3Normal, m_nextPoint.v3Normal, t));
+			_transform.rotation = Quaternion.LookRotation(tangent, Vector3.Lerp(m_prevPoint.v3Normal, m_nextPoint.v3Normal, t));
 		}
 	}
 

@@ -89,9 +89,9 @@ public class SimpleAI : TrafficVehicleBase, IAI
             Vector3 carFwd = visual.transform.forward;
 
 
-            // 57.29578 converts radians to degrees; the result is the yaw difference between the
+            // Rad2Deg converts radians to degrees; the result is the yaw difference between the
             // visual and this transform, measured in the XZ plane and wrapped into -180..180.
-            float angle = Mathf.Repeat(57.29578f * (Mathf.Atan2(carFwd.z, carFwd.x) - Mathf.Atan2(steerFwd.z, steerFwd.x)) + 180f, 360f) - 180f;
+            float angle = Mathf.Repeat(Mathf.Rad2Deg * (Mathf.Atan2(carFwd.z, carFwd.x) - Mathf.Atan2(steerFwd.z, steerFwd.x)) + 180f, 360f) - 180f;
 
             if (m_prevPoint != null && m_nextPoint != null)
             {

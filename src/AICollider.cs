@@ -201,7 +201,7 @@ public class AICollider : MonoBehaviour, ICutSceneable
 
             // The boss component is looked up on the parent object, not on this collider's own
             // object.
-            FF_EnemyBoss boss = (FF_EnemyBoss)transform.parent.gameObject.GetComponent<FF_EnemyBoss>();
+            FF_EnemyBoss boss = transform.parent.gameObject.GetComponent<FF_EnemyBoss>();
             
             // Yielding on the started coroutine makes Crash wait until Escape has finished.
             if (boss != null)

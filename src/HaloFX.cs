@@ -2,7 +2,6 @@
  * Tints a mesh by writing one colour into every vertex colour. The colour starts as haloColor in
  * Awake and can be changed later through SetColor or SetAlpha.
  */
-using System;
 using UnityEngine;
 
 [AddComponentMenu("Crazy Cars/FX/Halo")]
@@ -15,7 +14,7 @@ public class HaloFX : MonoBehaviour {
 	
 	void Awake()
 	{
-		MeshFilter meshFilter = base.GetComponent<MeshFilter>();
+		MeshFilter meshFilter = GetComponent<MeshFilter>();
 		
 		if( meshFilter != null && meshFilter.sharedMesh != null )
 		{
@@ -36,7 +35,7 @@ public class HaloFX : MonoBehaviour {
 			Debug.LogError("No mesh filter on this gameObject!");
 			// Without a mesh the component removes itself, so its colour array and mesh are never
 			// filled.
-			UnityEngine.Object.Destroy(this);
+			Destroy(this);
 		}
 	}
 	
@@ -49,7 +48,7 @@ public class HaloFX : MonoBehaviour {
 		// The mesh copy made in Awake belongs to this component alone.
 		if( m_haloMesh != null )
 		{
-			UnityEngine.Object.Destroy(m_haloMesh);
+			Destroy(m_haloMesh);
 		}
 		m_haloVertexColors = null;
 		m_haloMesh = null;

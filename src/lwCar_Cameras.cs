@@ -73,7 +73,7 @@ public class lwCar_Cameras : MonoBehaviour
             // none, 0.
             FixedCameras[m_currentFixedCam++].enabled = false;
             if( m_currentFixedCam < FixedCameras.Length )
-                FixedCameras[m_currentFixedCam].enabled = showFixedCams ? true : false;
+                FixedCameras[m_currentFixedCam].enabled = showFixedCams;
             else
                 m_currentFixedCam = -1;
         }
@@ -81,7 +81,7 @@ public class lwCar_Cameras : MonoBehaviour
         {
             // From no selection the cycle restarts at the first camera.
             m_currentFixedCam = 0;
-            FixedCameras[m_currentFixedCam].enabled = showFixedCams ? true : false;
+            FixedCameras[m_currentFixedCam].enabled = showFixedCams;
         }
     }
 

@@ -25,15 +25,15 @@
 			position = transform.InverseTransformPoint(position);
 
 			// Position jitter is small vertically (±0.02) and wider along local z (±0.1).
-			Vector3 rndv = new Vector3(0, Random.Range(-0.02f, 0.02f), Random.Range(-0.1f, 0.1f));
-			Vector3 rv = sparksEmitter.localVelocity + new Vector3(
+			Vector3 jitter = new Vector3(0, Random.Range(-0.02f, 0.02f), Random.Range(-0.1f, 0.1f));
+			Vector3 emitterVelocity = sparksEmitter.localVelocity + new Vector3(
 				Random.Range(-sparksEmitter.rndVelocity.x, sparksEmitter.rndVelocity.x),
 				Random.Range(-sparksEmitter.rndVelocity.y, sparksEmitter.rndVelocity.y),
 				Random.Range(-sparksEmitter.rndVelocity.z, sparksEmitter.rndVelocity.z)
 			);
-			float rnds = Random.Range(sparksEmitter.minSize, sparksEmitter.maxSize);
-			float rnde = Random.Range(sparksEmitter.minEnergy, sparksEmitter.maxEnergy);
+			float size = Random.Range(sparksEmitter.minSize, sparksEmitter.maxSize);
+			float energy = Random.Range(sparksEmitter.minEnergy, sparksEmitter.maxEnergy);
 			
-			sparksEmitter.Emit(position + rndv, velocity + rv, rnds, rnde, Color.white);
+			sparksEmitter.Emit(position + jitter, velocity + emitterVelocity, size, energy, Color.white);
 		}
 	}

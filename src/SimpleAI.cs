@@ -97,11 +97,11 @@ public class SimpleAI : TrafficVehicleBase, IAI
             {
                 // Speed on curvilinear path is speed * delta(nextPoint, prevPoint)
                 // It's because th InsideTrafficUpate is called by fixed update and we need to swith Update call to Update
-                float tempSpeed = speed * (m_nextPoint.v3Position - m_prevPoint.v3Position).magnitude;
+                float wheelSpeed = speed * (m_nextPoint.v3Position - m_prevPoint.v3Position).magnitude;
                 
                 // Example: a speed of 0.5 index units per second between points 20 units apart
                 // gives a wheel speed of 10.
-                visual.UpdateWheelsRotation(tempSpeed, angle);
+                visual.UpdateWheelsRotation(wheelSpeed, angle);
             }
         }
     }

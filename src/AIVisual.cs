@@ -37,9 +37,8 @@ public class AIVisual : TrafficVisual
     {
         if (visualPrefab != null)
         {
-            Transform instanceTransform = transform;
             Transform visualPrefabTransform = visualPrefab.transform;
-            visualPrefabTransform.parent = instanceTransform;
+            visualPrefabTransform.parent = transform;
             visualPrefabTransform.localPosition = Vector3.zero;
             visualPrefabTransform.localRotation = Quaternion.identity;
 

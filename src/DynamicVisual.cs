@@ -146,10 +146,7 @@ public class DynamicVisual : MonoBehaviour
 			m_visibleSegments[i] = roadSegment;
 		}
 		
-		int iFour = 4;
-		m_nCurrentControlPointIndex = neverEndingPath.startControlPointIndex/
-						iFour*
-						iFour;
+		m_nCurrentControlPointIndex = neverEndingPath.startControlPointIndex / 4 * 4;
 
 		int cpIndex;
 		int segmentIndex = 0;

@@ -454,10 +454,10 @@ public class DynamicRoad : MonoBehaviour
             NeverEndingPath pathAdapter = GameSingleton.Instance.pathAdapter;
 
             // Note: This offset compute is due to the controlpoints collisioncomputation ( see IMPACT )
-            float txt = ((float)(nCurrentPathPointIndex - 1) + fRatio) * pathAdapter.collision2Visual;
+            float fVisualPathIndex = ((nCurrentPathPointIndex - 1) + fRatio) * pathAdapter.collision2Visual;
 
-            pathAdapter.currentDirection = (txt - pathAdapter.currentPathPointIndex < 0f) ? PathDirection.Backwards : PathDirection.Forwards;
-            pathAdapter.currentPathPointIndex = txt;
+            pathAdapter.currentDirection = (fVisualPathIndex - pathAdapter.currentPathPointIndex < 0f) ? PathDirection.Backwards : PathDirection.Forwards;
+            pathAdapter.currentPathPointIndex = fVisualPathIndex;
             
             // We update the direction preview
             PlayerPathPoint.v3Tangent = v3_firstPointOfSegment.v3Tangent;

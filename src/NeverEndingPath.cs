@@ -129,8 +129,7 @@ public class NeverEndingPath : MonoBehaviour
 		Transform[] trackRoots = new Transform[trackCount];
 		for(int i = 0; i < trackCount; ++i)
 		{
-			GameObject obj = new GameObject("Track_" + i);
-			Transform newTransform = obj.transform;
+			Transform newTransform = new GameObject("Track_" + i).transform;
 			
 			newTransform.parent = transform;
 			newTransform.localPosition = Vector3.zero;
@@ -268,8 +267,8 @@ public class NeverEndingPath : MonoBehaviour
 	
 	public SegmentData GetSegmentData(int nControlPointIndex)
 	{
-		int nSegmentDataIndex = GetTrackIndex(ref nControlPointIndex);
-		TrackData data = pathService.GetTrackData(nSegmentDataIndex);
+		int nTrackIndex = GetTrackIndex(ref nControlPointIndex);
+		TrackData data = pathService.GetTrackData(nTrackIndex);
 		return data.segmentDataArray[nControlPointIndex / 4];
 	}
 	

@@ -103,14 +103,14 @@ public class ControlPointInfo : MonoBehaviour {
 		Gizmos.color = Color.blue;
 		
 		Vector3 c = transform.position;
-		Vector3 dir1 = c;
-		Vector3 dir2 = c;
-		Vector3 dir3 = transform.right*data.width*0.5f;
+		Vector3 rightEnd = c;
+		Vector3 leftEnd = c;
+		Vector3 halfWidth = transform.right*data.width*0.5f;
 		Gizmos.DrawSphere(c, 2.0f);
 		
-		dir1 += dir3;
-		dir2 -= dir3;
-		Gizmos.DrawLine(dir1, dir2);
+		rightEnd += halfWidth;
+		leftEnd -= halfWidth;
+		Gizmos.DrawLine(rightEnd, leftEnd);
 	}
 	
 	public void SynchronizeData(){

@@ -33,7 +33,7 @@ public class RoadBorderProps : MonoBehaviour {
 		AssetHolder assetHolder = GameSingleton.Instance.assetHolder;
 		
 		GameObject propsPoolParent = new GameObject ("PropsPool");
-		int valueCount = 11;
+		int valueCount = (int)Props.Count;
 		
 		
 		s_propsPoolArray = new FF_ObjectPool[valueCount];
@@ -151,7 +151,7 @@ public class RoadBorderProps : MonoBehaviour {
 		
 		
 		
-		m_nPropIndiceArray = new int[11];
+		m_nPropIndiceArray = new int[(int)Props.Count];
 		
 		m_nTypeCount = data.m_treeTypeDataArray.Length;
 		

@@ -15,12 +15,12 @@ public class RoadTunnelOccluder : MonoBehaviour
 		m_flareOcculders = new MeshCollider[3];
 		for(int i = 0; i < 3; ++i)
 		{
-			GameObject occludeurGo = new GameObject("FlareOccluder_" + i);
-			Transform ootr = occludeurGo.transform;
-			ootr.parent = transform;
-			ootr.localPosition = Vector3.zero;
-			ootr.localRotation = Quaternion.identity;
-			m_flareOcculders[i] = occludeurGo.AddComponent<MeshCollider>();
+			GameObject occluderGo = new GameObject("FlareOccluder_" + i);
+			Transform occluderTransform = occluderGo.transform;
+			occluderTransform.parent = transform;
+			occluderTransform.localPosition = Vector3.zero;
+			occluderTransform.localRotation = Quaternion.identity;
+			m_flareOcculders[i] = occluderGo.AddComponent<MeshCollider>();
 		}
 	}
 

@@ -73,7 +73,7 @@ public class RoadTunnel : MonoBehaviour
 		MeshCollider meshCollider = gameObject.GetComponent<MeshCollider>();
 		if (meshCollider == null && bGenerate)
 		{
-			meshCollider = gameObject.AddComponent<MeshCollider>();;
+			meshCollider = gameObject.AddComponent<MeshCollider>();
 		}
 
 		if (meshCollider != null)

@@ -28,7 +28,7 @@ public class RoadCollider : MonoBehaviour {
   void Awake() {
     GameObject go				= new GameObject("RoadTrigger");
     go.transform.parent			= transform;
-    trigger						= go.AddComponent<RoadTrigger>() as RoadTrigger;
+    trigger						= go.AddComponent<RoadTrigger>();
     trigger.TriggerEnterEvent	+= RoadTriggerEntered;
     trigger.TriggerExitEvent	+= RoadTriggerExited;
   }
@@ -38,12 +38,12 @@ public class RoadCollider : MonoBehaviour {
     forward.y			= 0.0f;
 
     Quaternion rotation	= Quaternion.LookRotation(forward, upwards);
-    float h2			= 2.0f * Mathf.Max (width, height);
+    float triggerHeight	= 2.0f * Mathf.Max (width, height);
 
     Transform xform			= trigger.transform;
     xform.localPosition		= localPosition;
     xform.localRotation		= rotation;
 
-    trigger.UpdateTrigger(Vector3.zero, width, h2);
+    trigger.UpdateTrigger(Vector3.zero, width, triggerHeight);
   }
 }

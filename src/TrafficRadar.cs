@@ -171,7 +171,7 @@ public class TrafficRadar : MonoBehaviour, IRadar
 			{
 				// Layer test: bit 'layer' of the mask must be set, e.g. an object on layer 9
 				// passes only if ObstacleLayer includes 1 << 9.
-				m_obstacles.Add((IObstacle)detectedObstacle);			
+				m_obstacles.Add(detectedObstacle);			
 			}
 		}
 	}

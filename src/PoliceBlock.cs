@@ -105,7 +105,7 @@ public class PoliceBlock : MonoBehaviour, IObstacle, ISphericalObstacle
 	{
 		if (isVisible && beacons != null && beacons.Length > 0)
 		{
-			float fRandomizedTime = beaconFrequency * Time.time + (float)GetInstanceID();
+			float fRandomizedTime = beaconFrequency * Time.time + GetInstanceID();
 
 			for (int i = beacons.Length; --i >= 0; )
 			{
@@ -168,7 +168,7 @@ public class PoliceBlock : MonoBehaviour, IObstacle, ISphericalObstacle
 
 	void EnableFakeGround (bool bEnable)
 	{
-		if ((bool) fakeGround)
+		if (fakeGround)
 		{
 			fakeGround.isTrigger = !bEnable;
 		}

@@ -42,25 +42,25 @@ public class VehicleAdapter : MonoBehaviour, IDetectableObject, IVehicle {
 			Vector3 v3Delta = transform.position - pathPoint.v3Position;
 			
 			//project destination onto the road
-			float fHeightScalar = Vector3.Dot(v3Delta,pathPoint.v3Tangent);
+			float fTangentScalar = Vector3.Dot(v3Delta,pathPoint.v3Tangent);
 			float fHorizontalSign = -Mathf.Sign(Vector3.Dot(v3Delta, pathPoint.v3Left));
 			// Pythagoras removes the along-road part to leave the perpendicular distance: an
 			// offset of length 5 with 4 along the tangent leaves 3. The value is negated when the
 			// car is on the left side, then expressed in lane widths.
-			float fHorizontalScalar = (fHorizontalSign) * Mathf.Sqrt(v3Delta.sqrMagnitude - (fHeightScalar*fHeightScalar)) / GameContext.LANE_WIDTH;
+			float fHorizontalScalar = (fHorizontalSign) * Mathf.Sqrt(v3Delta.sqrMagnitude - (fTangentScalar*fTangentScalar)) / GameContext.LANE_WIDTH;
 			
 			// Road-space z is the path adapter's current point index, not the projected distance
 			// along the tangent.
-			float fHeight = m_singleton.pathAdapter.currentPathPointIndex;
+			float fTrafficZPosition = m_singleton.pathAdapter.currentPathPointIndex;
 			
 			//calculate the current speed
 			m_fLastTrafficZPosition = m_v3TrafficPosition.z;
 			m_v3TrafficPosition.x = fHorizontalScalar;
-			m_v3TrafficPosition.z = fHeight;
+			m_v3TrafficPosition.z = fTrafficZPosition;
 			
 			// Speed in path points per second; going from index 120 to 121 over a 0.02 s fixed
 			// step gives 50.
-			m_fRoadSpeed = (fHeight - m_fLastTrafficZPosition) / Time.deltaTime;
+			m_fRoadSpeed = (fTrafficZPosition - m_fLastTrafficZPosition) / Time.deltaTime;
 		}
 	}
 	#endregion

@@ -25,9 +25,9 @@ public class FinishLineTrigger : MonoBehaviour
 		}
 		else
 		{
-			AIBrain _aiBrain = other.transform.root.GetComponentInChildren<AIBrain>();
-			if(_aiBrain != null && m_onFinishCbk != null)
-				m_onFinishCbk(_aiBrain.ID);
+			AIBrain aiBrain = other.transform.root.GetComponentInChildren<AIBrain>();
+			if(aiBrain != null && m_onFinishCbk != null)
+				m_onFinishCbk(aiBrain.ID);
 		}
 	}
 }

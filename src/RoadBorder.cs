@@ -107,19 +107,19 @@ public class RoadBorder : MonoBehaviour
 		for (int h = 0 ; h < nPathPointCount; ++h)
 		{
 			float halfWidth = 0.5f * pathPoints[h].fWidth;
-			Vector3 v_3Start = pathPoints[h].v3Position;
+			Vector3 v3Start = pathPoints[h].v3Position;
 			Vector3 v3HalfWidth = (pathPoints[h].v3Left) * halfWidth; 
 			float y = transform.position.y;
 			
-			m_vertices[ h * 3 * 2 ] = v_3Start + v3HalfWidth;
-			Vector3 vertex = v_3Start + v3HalfWidth + ( pathPoints[h].v3Left ) * borderDistance;
+			m_vertices[ h * 3 * 2 ] = v3Start + v3HalfWidth;
+			Vector3 vertex = v3Start + v3HalfWidth + ( pathPoints[h].v3Left ) * borderDistance;
 			m_vertices[ h * 3 * 2 + 1 ] = vertex;
 			vertex += ( pathPoints[h].v3Left ) * borderDistance;
 			vertex.y = -y;
 			m_vertices[ h * 3 * 2 + 2 ] = vertex;
 			
-			m_vertices[ h * 3 * 2 + 3 ] = v_3Start - v3HalfWidth ;
-			vertex = v_3Start - v3HalfWidth - ( pathPoints[h].v3Left ) * borderDistance;
+			m_vertices[ h * 3 * 2 + 3 ] = v3Start - v3HalfWidth ;
+			vertex = v3Start - v3HalfWidth - ( pathPoints[h].v3Left ) * borderDistance;
 			m_vertices[ h * 3 * 2 + 4 ] = vertex;
 			vertex -= ( pathPoints[h].v3Left ) * borderDistance;
 			vertex.y = -y;

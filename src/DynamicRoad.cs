@@ -249,8 +249,8 @@ public class DynamicRoad : MonoBehaviour
 
         int nShredByPieceCount = colliderShredCount;
         int nShredBetweenControlPointStartIndex = pathAdapter.startControlPointIndex - m_nCurrentControlPointIndex;
-        int nColliderShreStartIndex = nShredBetweenControlPointStartIndex * m_nShredBetweenControlPointCount;     // first pt index - last control point index
-        m_nCurrentColliderShredIndex = nColliderShreStartIndex / nShredByPieceCount * nShredByPieceCount;
+        int nColliderShredStartIndex = nShredBetweenControlPointStartIndex * m_nShredBetweenControlPointCount;     // first pt index - last control point index
+        m_nCurrentColliderShredIndex = nColliderShredStartIndex / nShredByPieceCount * nShredByPieceCount;
         
         int nNextControlPointIndex = ComputeControlPointIndex( PathDirection.Backwards, 1 );
         ComputeRoadPiece( m_firstRoadPiece, nNextControlPointIndex );
@@ -326,30 +326,30 @@ public class DynamicRoad : MonoBehaviour
 
         if ( m_roadPieces.Array != null )
         {
-            Color nUsedColor;
+            Color gizmoColor;
             float fAlpha = 0.25f;
 
             if ( m_firstRoadPiece != null )
             {
-                nUsedColor = Color.red;
-                nUsedColor.a = fAlpha;
-                Gizmos.color = nUsedColor;
+                gizmoColor = Color.red;
+                gizmoColor.a = fAlpha;
+                Gizmos.color = gizmoColor;
                 Gizmos.DrawSphere( m_firstRoadPiece.debugPosition, 3 );
             }
 
             if ( m_currentRoadPiece != null )
             {
-                nUsedColor = Color.green;
-                nUsedColor.a = fAlpha;
-                Gizmos.color = nUsedColor;
+                gizmoColor = Color.green;
+                gizmoColor.a = fAlpha;
+                Gizmos.color = gizmoColor;
                 Gizmos.DrawSphere( m_currentRoadPiece.debugPosition, 3 );
             }
 
             if ( m_lastRoadPiece != null )
             {
-                nUsedColor = Color.blue;
-                nUsedColor.a = fAlpha;
-                Gizmos.color = nUsedColor;
+                gizmoColor = Color.blue;
+                gizmoColor.a = fAlpha;
+                Gizmos.color = gizmoColor;
                 Gizmos.DrawSphere( m_lastRoadPiece.debugPosition, 3 );
             }
         }

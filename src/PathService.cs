@@ -162,8 +162,8 @@ public class PathService : MonoBehaviour
 		{
 			int subdivFactor = (int)Mathf.Pow(2, nSubdivisionLevel);
 			int startIndex = nControlPointIndex * subdivFactor;
-			int endIndex = ((nControlPointCount - 1) * subdivFactor) + 3;
-			return new ArrayWrapper<PathPoint>(pathPointCollisionArrays[ValidateTrackIndex(nTrackIndex)], startIndex, endIndex);
+			int pointCount = ((nControlPointCount - 1) * subdivFactor) + 3;
+			return new ArrayWrapper<PathPoint>(pathPointCollisionArrays[ValidateTrackIndex(nTrackIndex)], startIndex, pointCount);
 		}
 		else if(nSubdivisionLevel == visualSubdivisionCount)
 		{

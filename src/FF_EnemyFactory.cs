@@ -15,7 +15,7 @@ public class FF_EnemyFactory
         GameObject parentObj = new GameObject("EnemyPool");
 
         int i;
-        int nEnemyTypeCount = 6;
+        int nEnemyTypeCount = (int)FF_EnemyType.Count;
         s_enemyPoolArray = new FF_ObjectPool[nEnemyTypeCount];
         for (i = 0; i < nEnemyTypeCount; ++i)
         {

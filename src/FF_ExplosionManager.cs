@@ -60,7 +60,7 @@ public class FF_ExplosionManager : MonoBehaviour
 		// Types are the enum values 0 to 7 in order. Setting Type must come before
 		// SetExplosionAlpha because the setter creates the particle system that the alpha is
 		// applied to.
-		for( int i = 0; i < 8; i++ )
+		for( int i = 0; i < (int)FF_ExplosionType.Count; i++ )
 		{
 			m_explosionsManager.Add( gameObject.AddComponent<FF_ExplosionTypeManager>() );
 			

@@ -9,7 +9,7 @@ public class FF_ExplosiveObstacle : FF_TriggerObstacle
 	
 	public static void CreateMineMaterial()
 	{
-		GameObject mineObj = AssetHolder.get().GetObstacle(1);
+		GameObject mineObj = AssetHolder.get().GetObstacle((int)FF_ObstacleType.MINE);
 		
 		if( mineObj != null )
 		{

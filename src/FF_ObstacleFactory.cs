@@ -108,7 +108,7 @@ public class FF_ObstacleFactory
             case FF_ObstacleType.BOSSMINE:
             {
                 v3Position += Vector3.down;
-                go = s_obstaclePoolArray[ 1 ].GetInstance();
+                go = s_obstaclePoolArray[ (int)FF_ObstacleType.MINE ].GetInstance();
                 go.transform.localPosition = v3Position;
                 go.layer = LayerMask.NameToLayer( "Truck" );
                 elementsShot.Add( go , false );

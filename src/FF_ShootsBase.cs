@@ -64,7 +64,7 @@ public class FF_ShootsBase : MonoBehaviour {
         AssetHolder assetHolder = GameSingleton.Instance.assetHolder;
         GameObject poolRoot = new GameObject("ShootPool");
 
-        int nArrayLength = 2;
+        int nArrayLength = (int)FF_ShootMesh.Count;
         s_shootPoolArray = new FF_ObjectPool[nArrayLength];
 
         int nArrayIndex = 0;

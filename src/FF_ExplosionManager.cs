@@ -161,23 +161,23 @@ public class FF_ExplosionManager : MonoBehaviour
 		pool.PoolObject( go );
 	}
 	
-	public bool ComputeDamageExposion( IVehicle selfVehicle, Vector3 explosionPosition, float fRange, float fDamage, float fPlayerVulnerability, FF_ExplosionSource source, FF_ExplosionTarget target )
+	public bool ComputeDamageExplosion( IVehicle selfVehicle, Vector3 explosionPosition, float fRange, float fDamage, float fPlayerVulnerability, FF_ExplosionSource source, FF_ExplosionTarget target )
 	{
 		bool bPlayerHit = false;
 		// Each call runs only the enemy pass or only the player pass, chosen by target, and the
 		// result reports only a player hit.
 		if( target == FF_ExplosionTarget.ENEMY )
 		{
-			ComputeDamageExposionForEnemies( selfVehicle, explosionPosition, fRange, fDamage, source );
+			ComputeDamageExplosionForEnemies( selfVehicle, explosionPosition, fRange, fDamage, source );
 		}
 		if( target == FF_ExplosionTarget.PLAYER && fPlayerVulnerability > 0.0f )
 		{
-			bPlayerHit = ComputeDamageExposionForPlayer( explosionPosition, fRange, fDamage, fPlayerVulnerability, source );
+			bPlayerHit = ComputeDamageExplosionForPlayer( explosionPosition, fRange, fDamage, fPlayerVulnerability, source );
 		}
 		return bPlayerHit;
 	}
 	
-	public void ComputeDamageExposionForEnemies( IVehicle selfVehicle, Vector3 explosionPosition, float fRange, float fDamage, FF_ExplosionSource source )
+	public void ComputeDamageExplosionForEnemies( IVehicle selfVehicle, Vector3 explosionPosition, float fRange, float fDamage, FF_ExplosionSource source )
 	{
 		IList<IVehicle> vehicles = GameSingleton.Instance.trafficManager.GetActiveVehicles();
 		int nVehiclesCount = vehicles.Count;
@@ -237,7 +237,7 @@ public class FF_ExplosionManager : MonoBehaviour
 		}
 	}
 	
-	public bool ComputeDamageExposionForPlayer( Vector3 explosionPosition, float fRange, float fDamage, float fPlayerVulnerability, FF_ExplosionSource source )
+	public bool ComputeDamageExplosionForPlayer( Vector3 explosionPosition, float fRange, float fDamage, float fPlayerVulnerability, FF_ExplosionSource source )
 	{
 		FF_CarGameplay playerVehicle;
 		float fSqrRadius = ( fRange * fRange );
@@ -295,13 +295,13 @@ public class FF_ExplosionManager : MonoBehaviour
 		// Enemies are damaged once, at the first frame. The player is tested every frame through
 		// the start and continue phases.
 		float fTimer = preset.m_fExplosionStartDuration + preset.m_fExplosionContinueDuration;
-		ComputeDamageExposion( selfVehicle, explosionPosition, fRange, fDamage, fPlayerVulnerability, source, target );
+		ComputeDamageExplosion( selfVehicle, explosionPosition, fRange, fDamage, fPlayerVulnerability, source, target );
 		target = FF_ExplosionTarget.PLAYER;
 		while ( fTime < fTimer )
 		{	
 			// The first player hit ends the whole coroutine, so one explosion hurts the player at
 			// most once.
-			if( ComputeDamageExposion( selfVehicle, explosionPosition, fRange, fDamage, fPlayerVulnerability, source, target ) )
+			if( ComputeDamageExplosion( selfVehicle, explosionPosition, fRange, fDamage, fPlayerVulnerability, source, target ) )
 				yield break;
 			fTime += Time.deltaTime;
 			yield return null;
@@ -314,7 +314,7 @@ public class FF_ExplosionManager : MonoBehaviour
 			// End phase: player damage decays linearly. With an end duration of 0.5 s, at t = 0.25
 			// a hit deals half damage.
 			float fInvRatio = 1.0f - fTime / fTimer; 
-			if( ComputeDamageExposion( selfVehicle, explosionPosition, fRange, fDamage * fInvRatio, fPlayerVulnerability, source, target ) )
+			if( ComputeDamageExplosion( selfVehicle, explosionPosition, fRange, fDamage * fInvRatio, fPlayerVulnerability, source, target ) )
 				yield break;
 			fTime += Time.deltaTime;
 			yield return null;

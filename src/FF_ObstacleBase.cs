@@ -139,14 +139,14 @@ public class FF_ObstacleBase : MonoBehaviour
     /// <returns>returns whether the element was already shot: false on its first shot, which the callers notify </returns>
     public virtual bool ShootElement( GameObject obj )
     {
-        bool bCanNotifyObstacle = true;
+        bool bAlreadyShot = true;
         if( m_elementsShot != null )
         {
-            if( m_elementsShot.TryGetValue( obj, out bCanNotifyObstacle ) )
+            if( m_elementsShot.TryGetValue( obj, out bAlreadyShot ) )
             {
                 m_elementsShot[ obj ] = true;
             }
         }
-        return bCanNotifyObstacle;
+        return bAlreadyShot;
     }
 }

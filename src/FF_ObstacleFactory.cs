@@ -257,8 +257,8 @@ public class FF_ObstacleFactory
             }
 
             // space to fill
-            float fREmainingWidth = fObstacleWidth - (nInstanceCount * fInstanceWidth);
-            float fSpaceBetweenInstances = fREmainingWidth / (nInstanceCount + 1);
+            float fRemainingWidth = fObstacleWidth - (nInstanceCount * fInstanceWidth);
+            float fSpaceBetweenInstances = fRemainingWidth / (nInstanceCount + 1);
             float fTotalObstacleWidth = nInstanceCount * (fInstanceWidth + fSpaceBetweenInstances) - fSpaceBetweenInstances;
 
             // align

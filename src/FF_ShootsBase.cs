@@ -252,10 +252,10 @@ public class FF_ShootsBase : MonoBehaviour {
                     emitter = go.GetComponentInChildren<ParticleEmitter>();
                     if(emitter == null)
                     {
-                        GameObject prefab = GameContext.Instantiate(AssetHolder.get().GetSmokeParticlesPrefab());
-                        prefab.transform.parent = go.transform;
-                        prefab.transform.localPosition = Vector3.zero;
-                        emitter = prefab.GetComponent<ParticleEmitter>();
+                        GameObject smokeObj = GameContext.Instantiate(AssetHolder.get().GetSmokeParticlesPrefab());
+                        smokeObj.transform.parent = go.transform;
+                        smokeObj.transform.localPosition = Vector3.zero;
+                        emitter = smokeObj.GetComponent<ParticleEmitter>();
                     }
                     emitter.emit = false;
                     emitter.minEmission = 100;
@@ -545,8 +545,8 @@ public class FF_ShootsBase : MonoBehaviour {
                                 }
 
                                 string sText = "+" + nScore + lwLangManager.GetInstance().GetString("str_mnu_pts");
-                                float fTextMvtSpeed = 10f;
-                                GameObject go = FF_TextEffects.StartInstance(FF_TextEffectType.POINTS, sText, fTextMvtSpeed, Vector3.forward * 10.0f, 1f);
+                                float fTextSize = 10f;
+                                GameObject go = FF_TextEffects.StartInstance(FF_TextEffectType.POINTS, sText, fTextSize, Vector3.forward * 10.0f, 1f);
                                 GameSingleton.Instance.gameState.hud.ApplyWorldTargetToScreenPos(obstacleBase.transform.position, go.transform, 1f);
                             }
                         }

@@ -265,7 +265,7 @@ public class FF_EnemyBase : MonoBehaviour
 
 			// Interpolate Component
 			if (GameContext.USE_NO_JERKS) {
-				m_interpolateMove = (FF_InterpolateMove)gameObject.AddComponent<FF_InterpolateMove>();
+				m_interpolateMove = gameObject.AddComponent<FF_InterpolateMove>();
 				if (m_interpolateMove != null) {
 					m_interpolateMove.m_visualTr = m_interpolateRoot;
 					m_interpolateMove.m_bUpdatePos = true;

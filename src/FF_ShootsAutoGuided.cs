@@ -36,8 +36,7 @@ public class FF_ShootsAutoGuided : MonoBehaviour {
 
             // can NEVER be 1 because we need to keep some speed in the shoot !! Otherwise it looks so wrong !
             float fLerpPower = 0.1f;
-            float fSpeedFactor = fLerpPower;
-            rigidbody.velocity = Vector3.Slerp(rigidbody.velocity, v3NormDir * m_fInitialSpeed, fSpeedFactor);
+            rigidbody.velocity = Vector3.Slerp(rigidbody.velocity, v3NormDir * m_fInitialSpeed, fLerpPower);
 
             // rotation of target
             transform.rotation = Quaternion.LookRotation(rigidbody.velocity, Vector3.up);

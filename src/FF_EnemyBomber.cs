@@ -58,8 +58,7 @@ public class FF_EnemyBomber : FF_EnemyBase
 		}
 
 		// Add Shoot
-		Transform shootOrigin = m_interpolateRoot;
-		m_shoots = shootOrigin.gameObject.AddComponent<FF_ShootsBase>();
+		m_shoots = m_interpolateRoot.gameObject.AddComponent<FF_ShootsBase>();
 		if (m_shoots != null) {
 			m_shoots.m_type						= FF_ShootType.BOMB;
 			m_shoots.m_nShootCountMax			= 1;

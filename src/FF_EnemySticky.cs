@@ -53,8 +53,7 @@ public class FF_EnemySticky : FF_EnemyBase
             m_fFirePrecision = m_shootPreset.m_fFirePrecision;
         }
 
-		Transform parentTr = m_interpolateRoot;
-        m_shoots = parentTr.gameObject.AddComponent<FF_ShootsBase>();
+        m_shoots = m_interpolateRoot.gameObject.AddComponent<FF_ShootsBase>();
         if (m_shoots != null)
         {
             m_shoots.m_type = FF_ShootType.BULLET;

@@ -74,11 +74,11 @@ public class FF_EnemySticky : FF_EnemyBase
         }
 
         m_wheelsTrArray = new Transform[m_nWheelCount];
-        int cpt = 0;
+        int nWheelIdx = 0;
         foreach (Transform wheel in m_interpolateRoot)
         {
-            m_wheelsTrArray[cpt] = wheel;
-            ++cpt;
+            m_wheelsTrArray[nWheelIdx] = wheel;
+            ++nWheelIdx;
         }
     }
 

@@ -63,13 +63,12 @@ public class Atlas
 		}
 		if (triangleStrip != null && triangleStrip.Length > 0)
 		{
-			int[] array = triangleStrip;
 			// UVs above 1 mean the texture repeats and can't fit in a quarter; the submesh is then
 			// left out, yet the call still returns true.
-			foreach (int num in array)
+			foreach (int nVertexIdx in triangleStrip)
 			{
-				Vector2 vector = MeshMat.mesh.uv[num];
-				if (vector.x > 1f || vector.y > 1f)
+				Vector2 v2UV = MeshMat.mesh.uv[nVertexIdx];
+				if (v2UV.x > 1f || v2UV.y > 1f)
 				{
 					Debug.Log("Texture is cycling ! Not added !!!");
 					return true;
@@ -144,9 +143,9 @@ public class Atlas
 		Debug.Log("----------------------------------------------------------");
 		Debug.Log("New material : " + m_NewMaterialOfAtlas.name);
 		Debug.Log("shader " + m_shaderAtlas.name);
-		foreach (Material item in m_MaterialBeforeAtlas)
+		foreach (Material material in m_MaterialBeforeAtlas)
 		{
-			Debug.Log("Material : " + item.name);
+			Debug.Log("Material : " + material.name);
 		}
 		foreach (MeshInfo mMeshInfo in m_MeshInfoList)
 		{
@@ -158,11 +157,11 @@ public class Atlas
 
 	public void AddMesh(MeshFilter MeshMat, int nSubMeshIdx, int nAtlasPart)
 	{
-		MeshInfo item = default(MeshInfo);
-		item.m_Mesh = MeshMat;
-		item.m_SubMeshIdx = nSubMeshIdx;
-		item.m_nAtlasPart = nAtlasPart;
-		m_MeshInfoList.Add(item);
+		MeshInfo meshInfo = default(MeshInfo);
+		meshInfo.m_Mesh = MeshMat;
+		meshInfo.m_SubMeshIdx = nSubMeshIdx;
+		meshInfo.m_nAtlasPart = nAtlasPart;
+		m_MeshInfoList.Add(meshInfo);
 	}
 
 	/// <summary>
@@ -215,48 +214,48 @@ public class Atlas
 		{
 			triangleStrip = mesh.GetTriangles(nSubMesh);
 		}
-		int num = triangleStrip.Length;
-		if (num > 0)
+		int nIndexCount = triangleStrip.Length;
+		if (nIndexCount > 0)
 		{
-			int num2 = mesh.uv.Length;
-			Vector2[] array = new Vector2[num2];
+			int nUVCount = mesh.uv.Length;
+			Vector2[] v2UVArray = new Vector2[nUVCount];
 			// Flags each vertex once remapped, since triangles share vertices and a second pass
 			// would halve them again.
-			bool[] array2 = new bool[num2];
-			for (int i = 0; i < num2; i++)
+			bool[] bRemappedArray = new bool[nUVCount];
+			for (int i = 0; i < nUVCount; i++)
 			{
-				array[i] = mesh.uv[i];
-				array2[i] = false;
+				v2UVArray[i] = mesh.uv[i];
+				bRemappedArray[i] = false;
 			}
-			Vector2 zero = Vector2.zero;
+			Vector2 v2Offset = Vector2.zero;
 			// Part 0 keeps the origin quarter; 1 shifts right, 2 up, 3 both.
 			switch (nAtlasPart)
 			{
 			case 1:
-				zero.x = 0.5f;
+				v2Offset.x = 0.5f;
 				break;
 			case 2:
-				zero.y = 0.5f;
+				v2Offset.y = 0.5f;
 				break;
 			case 3:
-				zero.x = 0.5f;
-				zero.y = 0.5f;
+				v2Offset.x = 0.5f;
+				v2Offset.y = 0.5f;
 				break;
 			}
-			Debug.Log("RecomputeUV( " + mesh + " Part " + nAtlasPart + " ) - UV Count : " + num2 + " - Offset " + zero);
-			for (int j = 0; j < num; j++)
+			Debug.Log("RecomputeUV( " + mesh + " Part " + nAtlasPart + " ) - UV Count : " + nUVCount + " - Offset " + v2Offset);
+			for (int j = 0; j < nIndexCount; j++)
 			{
-				int num3 = triangleStrip[j];
-				if (!array2[num3])
+				int nVertexIdx = triangleStrip[j];
+				if (!bRemappedArray[nVertexIdx])
 				{
 					// Halving then offsetting maps (0.8, 0.4) in part 3 to (0.9, 0.7); only
 					// vertices of this submesh change.
-					array[num3] *= 0.5f;
-					array[num3] += zero;
-					array2[num3] = true;
+					v2UVArray[nVertexIdx] *= 0.5f;
+					v2UVArray[nVertexIdx] += v2Offset;
+					bRemappedArray[nVertexIdx] = true;
 				}
 			}
-			mesh.uv = array;
+			mesh.uv = v2UVArray;
 		}
 		else
 		{

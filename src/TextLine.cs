@@ -11,7 +11,7 @@ using UnityEngine;
 public class TextLine : MonoBehaviour 
 {
     private SpriteText m_Text;
-	private string m_fInitialText = "";
+	private string m_sInitialText = "";
 	
     private float m_fScreenWidth;
     private float m_fTextLength;
@@ -38,7 +38,7 @@ public class TextLine : MonoBehaviour
 		// Get sprite text
 		m_Text = GetComponent<SpriteText>();
 		
-		m_fInitialText = m_Text.DisplayString;
+		m_sInitialText = m_Text.DisplayString;
 		
 		// Get screen width
         m_fScreenWidth = Screen.width;
@@ -51,7 +51,7 @@ public class TextLine : MonoBehaviour
         }
 		
 		// Get text length
-		m_fTextLength = m_Text.GetWidth(m_fInitialText);
+		m_fTextLength = m_Text.GetWidth(m_sInitialText);
 		
 		// Position
 		m_v3LocalPos = transform.localPosition;
@@ -95,24 +95,24 @@ public class TextLine : MonoBehaviour
 					float fStart = (fSin * 0.5f + 0.5f) * (m_fTextLength - fScreenWidth + 2.0f);
 					
 					int i = 0;
-					sText = m_fInitialText.Substring(0, i+1);
+					sText = m_sInitialText.Substring(0, i+1);
 					// This finds the first character whose end reaches fStart, and fOffset is how
 					// far into that character the window begins.
 					while (m_Text.GetWidth(sText) < fStart)
 					{
 						i++;
-						sText = m_fInitialText.Substring(0, i+1);
+						sText = m_sInitialText.Substring(0, i+1);
 					}
 					
-					float fOffset = fStart - m_Text.GetWidth(m_fInitialText.Substring(0, i));
+					float fOffset = fStart - m_Text.GetWidth(m_sInitialText.Substring(0, i));
 					
 					// Crop the end of the text
-					sText = m_fInitialText.Substring(i);
+					sText = m_sInitialText.Substring(i);
 					// Characters are dropped from the end until the piece fits within the width
 					// plus 4.
 					while (m_Text.GetWidth(sText) > fScreenWidth + 4.0f)
 					{
-						sText = m_fInitialText.Substring(i, sText.Length-1);
+						sText = m_sInitialText.Substring(i, sText.Length-1);
 					}
 					
 					m_Text.Text = sText;
@@ -170,7 +170,7 @@ public class TextLine : MonoBehaviour
 		
 		// Set the new text
 		m_Text.Text = text;
-		m_fInitialText = m_Text.DisplayString;
+		m_sInitialText = m_Text.DisplayString;
 		m_fTextLength = m_Text.GetWidth(m_Text.Text);
 	}
 	
@@ -183,20 +183,20 @@ public class TextLine : MonoBehaviour
 	{
 		m_Text = GetComponent<SpriteText>();
 		
-		m_fInitialText = m_Text.DisplayString;
+		m_sInitialText = m_Text.DisplayString;
 		
 		if (m_bIsContinueScroll)
 		{
 			if (m_bCutTextToFit)
 			{
-				string sText = m_fInitialText;
+				string sText = m_sInitialText;
 				// In cut mode, the prefix that fits m_fWidthMax is appended, so the crop window
 				// can run past the end of the text into its start again.
 				while (m_Text.GetWidth(sText) > m_fWidthMax + 1.6f)
 				{
-					sText = m_fInitialText.Substring(0, sText.Length-1);
+					sText = m_sInitialText.Substring(0, sText.Length-1);
 				}
-				m_fInitialText = m_fInitialText + sText;
+				m_sInitialText = m_sInitialText + sText;
 			}
 			else
 			{
@@ -212,6 +212,6 @@ public class TextLine : MonoBehaviour
             m_fScreenWidth *= 0.5f;
         }
 		
-		m_fTextLength = m_Text.GetWidth(m_fInitialText);
+		m_fTextLength = m_Text.GetWidth(m_sInitialText);
 	}
 }

@@ -59,7 +59,7 @@ public class RecordsPopup : MonoBehaviour
                 go.transform.parent    = m_titleTextArray[nCol].transform;
                 go.transform.localPosition    = Vector3.down * ((nRow+1)*40 + 20);
                 SpriteText         text =    go.AddComponent<SpriteText>();
-                text.characterSize      = (uint)30;
+                text.characterSize      = 30;
                 text.offsetZ            = -1.0f;
                 text.Anchor             = SpriteText.Anchor_Pos.Middle_Center;
                 text.SetFont(m_fontText, m_fontMat);
@@ -173,10 +173,10 @@ public class RecordsPopup : MonoBehaviour
         GameConfig      cfg = GameSingleton.Instance.config;
         ScoreData       data = m_context.GetSaveGame().scoreData;
 
-        int nodeNum    = 0;
-        int nodelCount = 10;
+        int nConflict    = 0;
+        int nConflictCount = (int)Conflict.Count;
 
-        nodeNum        = m_trackChoice.nNumChoice;
+        nConflict        = m_trackChoice.nNumChoice;
                 
         int nDifficulty = m_difficultyChoice.nNumChoice;
 
@@ -184,13 +184,13 @@ public class RecordsPopup : MonoBehaviour
         int     nEntryCount = ScoreData.MAX_ENTRIES;
         int     nValueCount = nColCount * nEntryCount;
         
-        int     i = nodeNum + (nDifficulty * nodelCount);
+        int     nEntryIdx = nConflict + (nDifficulty * nConflictCount);
         
         for(int j=0 ; j<nValueCount ; j++)
         {
             int     nCol = j % nColCount;
-            int     n = j / nColCount;
-            bool isPlayerScore = data.entries[i][n].bIsPlayerScore;
+            int     nRow = j / nColCount;
+            bool isPlayerScore = data.entries[nEntryIdx][nRow].bIsPlayerScore;
             SpriteText text = m_valueTextArray[j];
             
             text.SetColor(isPlayerScore ? cfg.m_userScoreColor : cfg.m_aiScoreColor);
@@ -198,14 +198,14 @@ public class RecordsPopup : MonoBehaviour
             switch (nCol)
             {
             case 0:
-                text.Text   = (n+1).ToString();
+                text.Text   = (nRow+1).ToString();
                 break;
             case 1:
-                text.Text   = data.entries[i][n].sName;
+                text.Text   = data.entries[nEntryIdx][nRow].sName;
                 break;
                 
             case 2:
-                text.Text   = GameContext.ValToScore(data.entries[i][n].nScore);
+                text.Text   = GameContext.ValToScore(data.entries[nEntryIdx][nRow].nScore);
                 break;
             }
         }

@@ -6,7 +6,7 @@ using System.Collections;
 public class EndScoreData
 {
 	public int				m_nTotalScore;
-	public EndScoreByTypeData[] m_data = new EndScoreByTypeData[7];
+	public EndScoreByTypeData[] m_data = new EndScoreByTypeData[(int)EndScoreType.Count];
 	
 	public void ComputeTotalScore()
 	{
@@ -19,7 +19,7 @@ public class EndScoreData
 		float		fRatePrecision = m_data[(int)EndScoreType.PRECISION].fValue;
 		float		fDistance = m_data[(int)EndScoreType.DISTANCE].fValue;
 		int 		nLifeInRatio = Mathf.RoundToInt(fLifePercent * 100);
-		m_data[(int)EndScoreType.PLAYERLIFE].nScore = (int)(nLifeInRatio) * preset.m_nScoreByLifePercent;
+		m_data[(int)EndScoreType.PLAYERLIFE].nScore = nLifeInRatio * preset.m_nScoreByLifePercent;
 		m_data[(int)EndScoreType.MISSILES].nScore = nNbRemainingMissile * preset.m_nScoreByRemainingMissiles;
 		m_data[(int)EndScoreType.DISTANCE].nScore = Mathf.RoundToInt(fDistance * preset.m_nScoreForDistanceToBossReached);
 		
@@ -132,7 +132,7 @@ public class EndBoxTexts : MonoBehaviour {
 		
 		if(GameContext.IPHONE_VERSION)
 		{
-			lwLeaderBoard.ReportScore((long)m_nTotal, GameSingleton.GetLeaderBoardID(m_context.selectedConflict, (int)m_context.m_difficulty));
+			lwLeaderBoard.ReportScore(m_nTotal, GameSingleton.GetLeaderBoardID(m_context.selectedConflict, (int)m_context.m_difficulty));
 		}
 		
 		if(bIsInMulti)
@@ -417,9 +417,9 @@ public class EndBoxTexts : MonoBehaviour {
 		{
 			float fLifePercent = data.m_data[(int)EndScoreType.PLAYERLIFE].fValue;
 			float fDistance = data.m_data[(int)EndScoreType.DISTANCE].fValue;
-			int nTime = Mathf.RoundToInt(data.m_data[(int)EndScoreType.BONUS].fValue);
-			int nRank = Mathf.RoundToInt(data.m_data[(int)EndScoreType.OBSTACLES].fValue);
-			int nDestroy = Mathf.RoundToInt(data.m_data[(int)EndScoreType.ENEMIES].fValue);
+			int nBonus = Mathf.RoundToInt(data.m_data[(int)EndScoreType.BONUS].fValue);
+			int nObstacles = Mathf.RoundToInt(data.m_data[(int)EndScoreType.OBSTACLES].fValue);
+			int nEnemies = Mathf.RoundToInt(data.m_data[(int)EndScoreType.ENEMIES].fValue);
 			
 			int nLifeInRatio = Mathf.RoundToInt(fLifePercent * 100);
 			int nDistance = Mathf.RoundToInt(fDistance * 100);
@@ -428,11 +428,11 @@ public class EndBoxTexts : MonoBehaviour {
 			
 			int nNbRemainingMissile = Mathf.RoundToInt(data.m_data[(int)EndScoreType.MISSILES].fValue);
 			
-			valuesText[(int)EndScoreType.BONUS].Text = nTime.ToString();
+			valuesText[(int)EndScoreType.BONUS].Text = nBonus.ToString();
 			valuesText[(int)EndScoreType.PLAYERLIFE].Text = nLifeInRatio.ToString() + "%";
 			valuesText[(int)EndScoreType.PRECISION].Text = Mathf.RoundToInt(fRatePrecision * 100).ToString() + "%";
-			valuesText[(int)EndScoreType.OBSTACLES].Text = nRank.ToString();
-			valuesText[(int)EndScoreType.ENEMIES].Text = nDestroy.ToString();
+			valuesText[(int)EndScoreType.OBSTACLES].Text = nObstacles.ToString();
+			valuesText[(int)EndScoreType.ENEMIES].Text = nEnemies.ToString();
 			valuesText[(int)EndScoreType.MISSILES].Text = nNbRemainingMissile.ToString();
 			valuesText[(int)EndScoreType.DISTANCE].Text = nDistance.ToString() + "%";
 			

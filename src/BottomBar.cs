@@ -61,51 +61,51 @@ public class BottomBar : MonoBehaviour
 		
 		transform.localPosition = new Vector3(0, m_fHiddenY, m_fZ);
 		
-		UIButton obj = null;
+		UIButton btn = null;
 		int nColorCount = m_ColorButtonArray.Length;
 		for (int i = 0; i < nColorCount; i++)
 		{
-			obj = m_ColorButtonArray[i];
-			obj.SetValueChangedDelegate(new EZValueChangedDelegate(ColorClicked));
-			obj.data = i;
+			btn = m_ColorButtonArray[i];
+			btn.SetValueChangedDelegate(new EZValueChangedDelegate(ColorClicked));
+			btn.data = i;
 		}
 		
-		obj = null;
+		btn = null;
 		int nStickerCount = m_StickerButtonArray.Length;
 		for (int i = 0; i < nStickerCount; i++)
 		{
-			obj = m_StickerButtonArray[i];
-			obj.SetValueChangedDelegate(new EZValueChangedDelegate(StickerClicked));
-			obj.data = i;
+			btn = m_StickerButtonArray[i];
+			btn.SetValueChangedDelegate(new EZValueChangedDelegate(StickerClicked));
+			btn.data = i;
 		}
 		
-		obj = null;
+		btn = null;
 		int nUpgradeCount = m_UpgradeButtonArray.Length;
 		for (int i = 0; i < nUpgradeCount; i++)
 		{
-			obj = m_UpgradeButtonArray[i];
-			obj.SetValueChangedDelegate(new EZValueChangedDelegate(UpgradeClicked));
-			obj.data = i;
+			btn = m_UpgradeButtonArray[i];
+			btn.SetValueChangedDelegate(new EZValueChangedDelegate(UpgradeClicked));
+			btn.data = i;
 		}
 
-		obj = null;
+		btn = null;
 		int nLangCount = m_LangButtonArray.Length;
 		int nLangIndex = -1;
 		for (int i = 0; i < nLangCount; i++)
 		{
-			obj = m_LangButtonArray[i];
+			btn = m_LangButtonArray[i];
 			nLangIndex = m_nLangIndexArray[i];
 			if (nLangIndex < 0)
 			{
-				obj.SetControlState(UIButton.CONTROL_STATE.DISABLED);
-				lwUtils.SetRendererRecursively(obj.transform, false);
-				lwUtils.SetColliderRecursively(obj.transform, false);
-				lwUtils.SetLayerRecursively(obj.transform, LayerMask.NameToLayer("Ignore Raycast"));
+				btn.SetControlState(UIButton.CONTROL_STATE.DISABLED);
+				lwUtils.SetRendererRecursively(btn.transform, false);
+				lwUtils.SetColliderRecursively(btn.transform, false);
+				lwUtils.SetLayerRecursively(btn.transform, LayerMask.NameToLayer("Ignore Raycast"));
 			}
 			else
 			{
-				obj.SetValueChangedDelegate(new EZValueChangedDelegate(LangClicked));
-				obj.data = nLangIndex;
+				btn.SetValueChangedDelegate(new EZValueChangedDelegate(LangClicked));
+				btn.data = nLangIndex;
 			}
 		}
 
@@ -114,7 +114,7 @@ public class BottomBar : MonoBehaviour
 	
 	void InitLanguages()
 	{
-		int nLangCount = 5;
+		int nLangCount = (int)LangID.Count;
 
 		// system langages of available lang ids
 		m_systemLangArray = new SystemLanguage[nLangCount];

@@ -131,7 +131,7 @@ public class WorldMap : MonoBehaviour
 			case CheatCodeType.MAP_NEXT:
 				m_gameContext.WinNextConflict(false);
 				m_gameContext.selectedConflict++;
-				if ( m_gameContext.selectedConflict == 10 )
+				if ( m_gameContext.selectedConflict == (int)Conflict.Count )
 				{
 					m_gameContext.selectedConflict = 0;
 				}
@@ -139,11 +139,11 @@ public class WorldMap : MonoBehaviour
 				UpdateDifficultyButtons( (int)m_gameContext.m_difficulty );			
 				break;
 			case CheatCodeType.UNLOCK_ALL:
-				for( int i=0; i<3*10; i++ )
+				for( int i=0; i<(int)DifficultyLevel.Count*(int)Conflict.Count; i++ )
 				{
 					m_gameContext.WinNextConflict(false);
 					m_gameContext.selectedConflict++;
-					if ( m_gameContext.selectedConflict == 10 )
+					if ( m_gameContext.selectedConflict == (int)Conflict.Count )
 					{
 						m_gameContext.selectedConflict = 0;
 					}				
@@ -388,7 +388,7 @@ public class WorldMap : MonoBehaviour
 	{
 		GameConfig config = GameSingleton.Instance.config;
 		ScoreData scoreData = m_gameContext.GetSaveGame().scoreData;
-		int nTrackId = nNumConflict + nDifficulty * 10;
+		int nTrackId = nNumConflict + nDifficulty * (int)Conflict.Count;
 
 		int nLineCount = scoreData.entries[nTrackId].Length;
 
@@ -480,7 +480,7 @@ public class WorldMap : MonoBehaviour
 	{
 		GameContext gameContext = GameSingleton.Instance.context;
 
-		if (nConflictId >= 0 && nConflictId < 10)
+		if (nConflictId >= 0 && nConflictId < (int)Conflict.Count)
 		{
 			int nMinScoreStar = gameContext.GetScoreToObtainStar( nConflictId, nDifficulty );			
 			if ( nMinScoreStar > 0 )

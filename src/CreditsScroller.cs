@@ -163,7 +163,7 @@ public class CreditsScroller : MonoBehaviour
         string sFile = string.Empty;
 
         // Reading from file is not possible on AS3, so we use a asset in Resources/
-        TextAsset ta = (TextAsset)Resources.Load(sResourcePath) as TextAsset;
+        TextAsset ta = (TextAsset)Resources.Load(sResourcePath);
         if (ta != null)
         {
             sFile = ta.ToString();

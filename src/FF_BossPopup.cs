@@ -67,7 +67,7 @@ public class FF_BossPopup : MonoBehaviour {
 		m_textAppearance.m_sTextId = sTextiD;
 		m_textAppearance.m_cameraGUI = cam;
 		m_textAppearance.m_fDelay = 1f;
-		m_textAppearance.m_fSizeInScreenRatio = fPanelWidth / (cam.orthographicSize * cam.aspect * 2.0f);;
+		m_textAppearance.m_fSizeInScreenRatio = fPanelWidth / (cam.orthographicSize * cam.aspect * 2.0f);
 		m_textAppearance.m_bComputeSizeInScreen = true;
 		m_textAppearance.m_bCenterTextInScreen = false;
 		

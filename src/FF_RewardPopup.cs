@@ -35,8 +35,8 @@ public class FF_RewardPopup : MonoBehaviour
 	{
 		if ( m_instance == null )
 		{
-			GameObject obj = Resources.Load("GUI/RewardPopup") as GameObject;
-			GameObject goPopup = GameObject.Instantiate( obj ) as GameObject;
+			GameObject goPrefab = Resources.Load("GUI/RewardPopup") as GameObject;
+			GameObject goPopup = GameObject.Instantiate( goPrefab ) as GameObject;
 			m_instance = goPopup.GetComponent<FF_RewardPopup>();
 		}
 		return m_instance;

@@ -134,10 +134,10 @@ public class TopBar : MonoBehaviour {
 			
 			// The sine completes a cycle about every 0.42 s, fading the label between the two
 			// colours and scaling it from 1.0 to 1.1.
-			float f = Mathf.Sin(Time.time * 15.0f);
-			m_StartButton.spriteText.SetColor(Color.Lerp(StartTextDisabledColor, StartTextEnabledColor, (f + 1.0f) / 2.0f));
+			float fSin = Mathf.Sin(Time.time * 15.0f);
+			m_StartButton.spriteText.SetColor(Color.Lerp(StartTextDisabledColor, StartTextEnabledColor, (fSin + 1.0f) / 2.0f));
 			
-			float fScale = f / 20.0f + 1.05f;
+			float fScale = fSin / 20.0f + 1.05f;
 			m_StartButton.spriteText.transform.localScale = Vector3.one * fScale;
 		}
 		else

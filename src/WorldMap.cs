@@ -695,9 +695,9 @@ public class WorldMap : MonoBehaviour
 				m_gameContext.DestroyConcurrentData();
 				m_gameContext.DestroyNetworkObject();
 			}
-			RootMenu resultMenu =  (RootMenu)FindObjectOfType(typeof( RootMenu ));
+			RootMenu rootMenu =  (RootMenu)FindObjectOfType(typeof( RootMenu ));
 			int nState = 0;
-			resultMenu.StartTransition( nState );
+			rootMenu.StartTransition( nState );
 			m_gameContext.PlayOneShotSFX( SFX.Back );
 		}
 	}

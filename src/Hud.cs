@@ -362,19 +362,19 @@ public class Hud : MonoBehaviour
       // path units per metre, 100 units gives 50, shown as 50m, or 55yd after the 1.0936133
       // metre-to-yard factor. There is an empty result without a path adapter, and a value that
       // rounds to 0 prints no digits under the # format.
-      float fMuppet = 1 / GameSingleton.Instance.pathAdapter.meter2VisualPathIndex;
+      float fMetersPerPathIndex = 1 / GameSingleton.Instance.pathAdapter.meter2VisualPathIndex;
 
       // show miles per hour / yards
       if (m_context.bShowMph)
       {
-        float fMuppetYard = fMuppet * 1.0936133f;
+        float fYardsPerPathIndex = fMetersPerPathIndex * 1.0936133f;
 
-        sDistance = Mathf.Round(fDistance * fMuppetYard).ToString("#") + "yd";
+        sDistance = Mathf.Round(fDistance * fYardsPerPathIndex).ToString("#") + "yd";
       }
       // show kilometers per hour / meters
       else
       {
-        sDistance = Mathf.Round(fDistance * fMuppet).ToString("#") + "m";
+        sDistance = Mathf.Round(fDistance * fMetersPerPathIndex).ToString("#") + "m";
       }
     }
 

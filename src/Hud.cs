@@ -258,8 +258,8 @@ public class Hud : MonoBehaviour
     // initializing.
     if (!m_bEndingPhase)
     {
-      GameState GameState = GameSingleton.Instance.gameState;
-      if (!GameState || (GameState.phase == GameState.Phase.Initialization))
+      GameState gameState = GameSingleton.Instance.gameState;
+      if (!gameState || (gameState.phase == GameState.Phase.Initialization))
       {
         return;
       }
@@ -407,9 +407,9 @@ public class Hud : MonoBehaviour
   /// </summary>
   public void Pause(bool bIsPausedByOther)
   {
-    GameState GameState = GameSingleton.Instance.gameState;
+    GameState gameState = GameSingleton.Instance.gameState;
     // Pausing is refused in any phase other than Racing.
-    if (GameState.phase != GameState.Phase.Racing)
+    if (gameState.phase != GameState.Phase.Racing)
     {
       return;
     }
@@ -513,11 +513,11 @@ public class Hud : MonoBehaviour
 
   protected void BackToMenu(IUIObject obj)
   {
-    GameState GameState = GameSingleton.Instance.gameState;
+    GameState gameState = GameSingleton.Instance.gameState;
 
     // In multiplayer, leaving before the race ends tells the peer; after the end of the race no
     // message is sent.
-    if (m_context.raceMode == RaceMode.Multi && !GameState.m_bEndOfRace)
+    if (m_context.raceMode == RaceMode.Multi && !gameState.m_bEndOfRace)
     {
       m_context.netRcpMsg.SendRcpMsgMainMenu();
     }

@@ -95,19 +95,19 @@ public class CZCamera : MonoBehaviour
 		// On mobile, remove heavy graphics components that effect is minimun
 		if( GameContext.MOBILE_VERSION || QualitySettings.GetQualityLevel() < 5 )
 		{
-			GlowEffect glowEffectPostProcess = GetComponent<GlowEffect>() as GlowEffect;
+			GlowEffect glowEffectPostProcess = GetComponent<GlowEffect>();
 			if( glowEffectPostProcess != null )
 			{
 				Destroy( glowEffectPostProcess );
 			}
 			
-			ContrastStretchEffect ctrPostProcess = GetComponent<ContrastStretchEffect>() as ContrastStretchEffect;
+			ContrastStretchEffect ctrPostProcess = GetComponent<ContrastStretchEffect>();
 			if( ctrPostProcess != null )
 			{
 				Destroy( ctrPostProcess );
 			}
 			
-			BloomAndLensFlares bloomPostProcess = GetComponent<BloomAndLensFlares>() as BloomAndLensFlares;
+			BloomAndLensFlares bloomPostProcess = GetComponent<BloomAndLensFlares>();
 			if( bloomPostProcess != null )
 			{
 				Destroy( bloomPostProcess );
@@ -123,7 +123,7 @@ public class CZCamera : MonoBehaviour
 		
 		if( GameContext.IPHONE4_PLATFORM )
 		{
-			CamFogLayer fog = GetComponent<CamFogLayer>() as CamFogLayer;
+			CamFogLayer fog = GetComponent<CamFogLayer>();
 			if( fog != null ){ Destroy( fog ); }
 		}
 		

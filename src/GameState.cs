@@ -1108,7 +1108,7 @@ public class GameState : MonoBehaviour
         if (m_MainLight == null)
         {
             GameObject goML = GameContext.Instantiate(trackConfig.MainLight) as GameObject;
-            m_MainLight = goML.GetComponentInChildren<Light>() as Light;
+            m_MainLight = goML.GetComponentInChildren<Light>();
         }
 
         if (Shader.globalMaximumLOD > 200)
@@ -1244,13 +1244,13 @@ public class GameState : MonoBehaviour
                 go.tag = "Ghost";
                 go.layer = LayerMask.NameToLayer("Ghost");
 
-                lwCar_Custom custom = go.GetComponent<lwCar_Custom>() as lwCar_Custom;
+                lwCar_Custom custom = go.GetComponent<lwCar_Custom>();
                 if (custom != null)
                 {
                     custom.SetSticker(assetHolder.GetStickerSet(m_context.others[i].nCarId, m_context.others[i].nStickerId));
                 }
 
-                lwCar_Upgrades upgrades = go.GetComponent<lwCar_Upgrades>() as lwCar_Upgrades;
+                lwCar_Upgrades upgrades = go.GetComponent<lwCar_Upgrades>();
                 if (upgrades != null)
                 {
                     bool[] launchUpgradesUnlocked = new bool[4];
@@ -1320,7 +1320,7 @@ public class GameState : MonoBehaviour
             }
         }
 
-        playerStats = playerObj.GetComponent<lwCar_Stats>() as lwCar_Stats;
+        playerStats = playerObj.GetComponent<lwCar_Stats>();
 
         if (dynamicRoad != null)
         {
@@ -1391,7 +1391,7 @@ public class GameState : MonoBehaviour
             playerfx.m_bUseBlobShadow = bUseBlobShadow;
         }
 
-        lwCar_Visuals Carvisuals = playerObj.GetComponent<lwCar_Visuals>() as lwCar_Visuals;
+        lwCar_Visuals Carvisuals = playerObj.GetComponent<lwCar_Visuals>();
         FF_FlyingCar FlyingComponent = playerObj.AddComponent<FF_FlyingCar>();
 
         if ((FlyingComponent != null)
@@ -2322,7 +2322,7 @@ public class GameState : MonoBehaviour
 			
 			if(cargp.m_bReplayHit && !explosionTriggered)
 			{
-				TrafficVisual[] visuals = cutSceneObj.GetComponents<TrafficVisual>() as TrafficVisual[];
+				TrafficVisual[] visuals = cutSceneObj.GetComponents<TrafficVisual>();
 				foreach(TrafficVisual visual in visuals)
 				{
 					visual.SetHeadLights(false);
@@ -2364,7 +2364,7 @@ public class GameState : MonoBehaviour
 				explosionTriggered = true;
 			}
 			
-			foreach(TrafficVisual visual in cutSceneObj.GetComponents<TrafficVisual>() as TrafficVisual[])
+			foreach(TrafficVisual visual in cutSceneObj.GetComponents<TrafficVisual>())
 			{
 				visual.UpdateWheelsRotation(fOtherSpeed, 0f);
 			}

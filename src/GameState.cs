@@ -750,7 +750,7 @@ public class GameState : MonoBehaviour
 
     private void InitCamera(TrackConfig trackConfig)
     {
-        m_CameraObj = GameContext.Instantiate(AssetHolder.get().Camera_Prefab) as GameObject;
+        m_CameraObj = GameContext.Instantiate(AssetHolder.get().Camera_Prefab);
         m_CZCamera = m_CameraObj.GetComponent<CZCamera>();
         m_CameraSmooth = m_CameraObj.GetComponent<CamSmoothFollow>();
 
@@ -1039,7 +1039,7 @@ public class GameState : MonoBehaviour
         }
 
         PathPoint pathPoint = pathWrapper[nLineSpawnIndex];
-        GameObject finishLine = GameContext.Instantiate(AssetHolder.get().GetFinishLine()) as GameObject;
+        GameObject finishLine = GameContext.Instantiate(AssetHolder.get().GetFinishLine());
 
         Transform lineTransform = finishLine.transform;
         lineTransform.parent = parent;
@@ -1074,7 +1074,7 @@ public class GameState : MonoBehaviour
     private void InitHUD()
     {
         AssetHolder assetHolder = AssetHolder.get();
-        GameObject go = GameContext.Instantiate(assetHolder.Hud_Prefab) as GameObject;
+        GameObject go = GameContext.Instantiate(assetHolder.Hud_Prefab);
         hud = go.GetComponent<FF_Hud>();
     }
 
@@ -1107,7 +1107,7 @@ public class GameState : MonoBehaviour
 
         if (m_MainLight == null)
         {
-            GameObject goML = GameContext.Instantiate(trackConfig.MainLight) as GameObject;
+            GameObject goML = GameContext.Instantiate(trackConfig.MainLight);
             m_MainLight = goML.GetComponentInChildren<Light>();
         }
 
@@ -1240,7 +1240,7 @@ public class GameState : MonoBehaviour
                 Vector3 vCarSpawnPos = vSpawnPos + Vector3.right * fSpawnXPos;
 
                 GameObject go = GameContext.Instantiate(AssetHolder.get().GetMenu_Car(m_context.others[i].nCarId),
-                                             vCarSpawnPos, qSpawnRot) as GameObject;
+                                             vCarSpawnPos, qSpawnRot);
                 go.tag = "Ghost";
                 go.layer = LayerMask.NameToLayer("Ghost");
 
@@ -1270,7 +1270,7 @@ public class GameState : MonoBehaviour
             vSpawnPos += Vector3.right * (fSpawnXOffset + fSpawnZSpacing * m_context.nNetPlayerId);
         }
 
-        playerObj = GameContext.Instantiate(AssetHolder.get().GetPlayable_Car(m_context.selectedCar), vSpawnPos, qSpawnRot) as GameObject;
+        playerObj = GameContext.Instantiate(AssetHolder.get().GetPlayable_Car(m_context.selectedCar), vSpawnPos, qSpawnRot);
 
         if (GameContext.NO_CAR)
         {
@@ -1340,7 +1340,7 @@ public class GameState : MonoBehaviour
 
         GameObject hardShadow = null;
 
-        hardShadow = GameContext.Instantiate(AssetHolder.get().GetHardShadowPrefab(), cargp.VisualRoot.position) as GameObject;
+        hardShadow = GameContext.Instantiate(AssetHolder.get().GetHardShadowPrefab(), cargp.VisualRoot.position);
         hardShadow.transform.parent = cargp.m_interpolateRoot;
         hardShadow.transform.localScale = new Vector3(2.7f, 1, 2.2f);
         hardShadow.transform.localPosition += Vector3.up * 0.1f;
@@ -1364,11 +1364,11 @@ public class GameState : MonoBehaviour
         // blob shadow test
         if (bUseBlobShadow)
         {
-            softShadow = GameContext.Instantiate(AssetHolder.get().GetProjShadowPrefab(), cargp.VisualRoot.position) as GameObject;
+            softShadow = GameContext.Instantiate(AssetHolder.get().GetProjShadowPrefab(), cargp.VisualRoot.position);
         }
         else
         {
-            softShadow = GameContext.Instantiate(AssetHolder.get().GetSoftShadowPrefab(), cargp.VisualRoot.position) as GameObject;
+            softShadow = GameContext.Instantiate(AssetHolder.get().GetSoftShadowPrefab(), cargp.VisualRoot.position);
         }
 
         softShadow.transform.parent = cargp.m_interpolateRoot;

@@ -2274,9 +2274,9 @@ public class GameState : MonoBehaviour
 		otherRb.useGravity = true;
 		
 		Joint joint = cutSceneObj.gameObject.GetComponent<Joint>();
-		Rigidbody jointBody = (bool)joint ? joint.connectedBody : null;
+		Rigidbody jointBody = joint ? joint.connectedBody : null;
 		
-		if((bool)joint)
+		if(joint)
 		{
 			m_CutsceneMass.transform.position		= joint.transform.position;
 			m_CutsceneMass.transform.rotation		= joint.transform.rotation;
@@ -2380,7 +2380,7 @@ public class GameState : MonoBehaviour
 		
 		cargp.Respawn(spawnPos, spawnRot);
 		
-		if((bool)joint)
+		if(joint)
 		{
 			m_CutsceneMass.transform.position = Vector3.zero;
 			m_CutsceneMass.transform.rotation = Quaternion.identity;

@@ -13,7 +13,7 @@ public class FF_TextEffects : MonoBehaviour
 		GameObject poolObj= new GameObject("TextEffectPool");
 		m_instance = poolObj.AddComponent<FF_TextEffects>();
 		
-		int nNumAsset = 5;
+		int nNumAsset = (int)FF_TextEffectType.Count;
 		s_effectPoolArray = new FF_ObjectPool[nNumAsset];
 		for(int i=0; i<nNumAsset; i++)
 		{

@@ -292,7 +292,7 @@ public class GameState : MonoBehaviour
             }
         }
 
-        int nExplosionCount = 8;
+        int nExplosionCount = (int)FF_ExplosionType.Count;
 
         for (int i = 0; i < nExplosionCount; ++i)
         {

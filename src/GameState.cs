@@ -253,10 +253,10 @@ public class GameState : MonoBehaviour
             netMsg.SendRcpMsgCarInfos(m_context.nNetPlayerId, m_context.selectedCar,
                                       m_context.GetCurrentCarBrakeLightsId(),
                                       m_context.GetCurrentCarStickerId(),
-                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)Upgrades.TURBO),
-                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)Upgrades.RIMS),
-                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)Upgrades.BULL),
-                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)Upgrades.SPOILER),
+                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)UpgradeType.BODY),
+                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)UpgradeType.MOTOR),
+                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)UpgradeType.RIMS),
+                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)UpgradeType.WINGS),
                                       m_context.GetPlayerName());
         }
 

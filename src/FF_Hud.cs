@@ -218,11 +218,11 @@ public class FF_Hud : Hud
 			OtherPreviousScoreText.Text = "0";
 			OtherScoreText.Text = "0";
 		}
-		if ((bool)MissilesText && m_playerCar != null)
+		if (MissilesText && m_playerCar != null)
 		{
 			MissilesText.Text = "x" + m_playerCar.m_nMissileCount;
 		}
-		if ((bool)DistanceToBossText)
+		if (DistanceToBossText)
 		{
 			GameState gameState = GameSingleton.Instance.gameState;
 			VehicleAdapter vehicle = gameState.playerObj.GetComponent<VehicleAdapter>();
@@ -235,7 +235,7 @@ public class FF_Hud : Hud
 				BossLifeSlider.gameObject.SetActiveRecursively(false);
 			}
 		}
-		if ((bool)FlightTimeText && m_playerCar != null)
+		if (FlightTimeText && m_playerCar != null)
 		{
 			FlightTimeText.Text = m_playerCar.FlyingTime.ToString("#0") + "s";
 		}
@@ -247,17 +247,17 @@ public class FF_Hud : Hud
 		{
 			OverheatSlider.Value = 0.1f;
 		}
-		if ((bool)DamagesText && m_playerCar != null)
+		if (DamagesText && m_playerCar != null)
 		{
 			DamagesPreviousText.color.a = 0f;
 			DamagesPreviousText.Text = m_playerCar.DamagesPercent.ToString("#0") + "%";
 			DamagesText.Text = m_playerCar.DamagesPercent.ToString("#0") + "%";
 		}
-		if ((bool)DamagesSlider && m_playerCar != null)
+		if (DamagesSlider && m_playerCar != null)
 		{
 			DamagesSlider.Value = m_playerCar.DamagesValue;
 		}
-		if ((bool)DamagesSprite)
+		if (DamagesSprite)
 		{
 			DamagesSprite.PlayAnim(0);
 		}
@@ -273,11 +273,11 @@ public class FF_Hud : Hud
 		{
 			KamikazeSprite.GetComponent<Renderer>().enabled = false;
 		}
-		if ((bool)AltitudeSprite && (bool)AltitudeBkgSprite)
+		if (AltitudeSprite && AltitudeBkgSprite)
 		{
 			AltitudeSprite.transform.parent.gameObject.SetActiveRecursively(false);
 		}
-		if ((bool)SpeedSprite)
+		if (SpeedSprite)
 		{
 			SpeedSprite.transform.parent.gameObject.SetActiveRecursively(false);
 		}

@@ -297,7 +297,7 @@ public class FF_Hud : Hud
 		if (Input.GetMouseButtonDown(0) && !GameContext.isPaused && !m_bIsUsingFlyButton && !m_bIsUsingGunButton && !m_bIsUsingMissileButton && Time.time - GameContext.m_fQuitPauseTimer > 0.3f)
 		{
 			Vector3 mousePosition = Input.mousePosition;
-			if (Mathf.Abs(mousePosition.x - (float)Screen.width * 0.5f) < (float)Screen.width * 0.4f && Mathf.Abs(mousePosition.y - (float)Screen.height * 0.5f) < (float)Screen.height * 0.4f)
+			if (Mathf.Abs(mousePosition.x - Screen.width * 0.5f) < Screen.width * 0.4f && Mathf.Abs(mousePosition.y - Screen.height * 0.5f) < Screen.height * 0.4f)
 			{
 				return true;
 			}
@@ -452,7 +452,7 @@ public class FF_Hud : Hud
 					DamagesPreviousText.color.a = 255f;
 					DamageTextEffect(nDamageDelta);
 					string text = "-" + nDamageDelta + "%";
-					float textSize = 10f + (float)nDamageDelta * 2f * GameSingleton.Instance.config.m_fTextEffectSizeFactor;
+					float textSize = 10f + nDamageDelta * 2f * GameSingleton.Instance.config.m_fTextEffectSizeFactor;
 					GameObject effectGo = FF_TextEffects.StartInstance(FF_TextEffectType.DAMAGES, text, textSize, Vector3.forward * 10f, 1f);
 					if (effectGo != null)
 					{
@@ -1090,8 +1090,8 @@ public class FF_Hud : Hud
 		Vector3 screenPos = cZCamera.WorldToScreenPoint(v3Target);
 		Vector3 position = tr.position;
 		float fHeight = hudCamera.orthographicSize * 2f;
-		float fX = (screenPos.x / (float)cZCamera.pixelWidth - 0.5f) * fHeight * hudCamera.aspect;
-		float fY = (screenPos.y / (float)cZCamera.pixelHeight - 0.5f) * fHeight;
+		float fX = (screenPos.x / cZCamera.pixelWidth - 0.5f) * fHeight * hudCamera.aspect;
+		float fY = (screenPos.y / cZCamera.pixelHeight - 0.5f) * fHeight;
 		position.x = Mathf.Lerp(position.x, fX, fRatio);
 		position.y = Mathf.Lerp(position.y, fY, fRatio);
 		tr.position = position;

@@ -335,7 +335,7 @@ public class FF_Hud : Hud
 			bool bIsUsingFlyButton = m_bIsUsingFlyButton;
 			if (m_flyUpButton != null && m_flyUpButton.gameObject.active)
 			{
-				m_bIsUsingFlyButton = ((m_flyUpButton.controlState != UIButton.CONTROL_STATE.ACTIVE) ? false : true);
+				m_bIsUsingFlyButton = m_flyUpButton.controlState == UIButton.CONTROL_STATE.ACTIVE;
 				if (bIsUsingFlyButton && !m_bIsUsingFlyButton)
 				{
 					ChangeFlyButtonState(false);
@@ -343,13 +343,13 @@ public class FF_Hud : Hud
 			}
 			else if (m_flyDownButton != null && m_flyDownButton.gameObject.active)
 			{
-				m_bIsUsingFlyButton = ((m_flyDownButton.controlState != UIButton.CONTROL_STATE.ACTIVE) ? false : true);
+				m_bIsUsingFlyButton = m_flyDownButton.controlState == UIButton.CONTROL_STATE.ACTIVE;
 				if (bIsUsingFlyButton && !m_bIsUsingFlyButton)
 				{
 					ChangeFlyButtonState(true);
 				}
 			}
-			m_bIsFlyButtonPushed = (!bIsUsingFlyButton && m_bIsUsingFlyButton) ? true : false;
+			m_bIsFlyButtonPushed = !bIsUsingFlyButton && m_bIsUsingFlyButton;
 		}
 		GameState gameState = GameSingleton.Instance.gameState;
 		if (m_playerCar == null)
@@ -559,7 +559,7 @@ public class FF_Hud : Hud
 	{
 		m_bEndingPhase = true;
 		m_context.m_cheatCodes.m_bIsEnabled = true;
-		GameObject player = ((!(m_playerCar != null)) ? ((GameObject)null) : m_playerCar.gameObject);
+		GameObject player = (m_playerCar != null) ? m_playerCar.gameObject : null;
 		bool bPlayerIsAlive = fPlayerLife > 0f;
 		if (iOSButtons != null)
 		{
@@ -662,12 +662,12 @@ public class FF_Hud : Hud
 			bool bIsRaceInMulti = m_context.raceMode == RaceMode.Multi;
 			EndScoreData endScoreData = new EndScoreData();
 			endScoreData.m_data[0].fValue = fPlayerLife;
-			endScoreData.m_data[1].fValue = ((!(m_playerCar != null)) ? 0f : ((float)m_playerCar.m_nMissileCount));
+			endScoreData.m_data[1].fValue = (m_playerCar != null) ? m_playerCar.m_nMissileCount : 0f;
 			endScoreData.m_data[5].fValue = GameSingleton.Instance.gameState.m_fDistanceToBossRatio;
 			endScoreData.m_data[2] = scoreData.m_data[2];
 			endScoreData.m_data[4] = scoreData.m_data[4];
 			endScoreData.m_data[3] = scoreData.m_data[3];
-			endScoreData.m_data[6].fValue = ((!(m_playerCar != null)) ? 0f : m_playerCar.ComputeShootPrecisionRatio());
+			endScoreData.m_data[6].fValue = (m_playerCar != null) ? m_playerCar.ComputeShootPrecisionRatio() : 0f;
 			endScoreData.ComputeTotalScore();
 			if (bIsRaceInMulti && !GameContext.NET_USE_SINGLE_TEST)
 			{
@@ -712,7 +712,7 @@ public class FF_Hud : Hud
 			{
 				ContinueButtonEndMenu.gameObject.SetActiveRecursively(bPlayerIsAlive);
 				RestartButtonEndMenu.gameObject.SetActiveRecursively(true);
-				RestartButtonEndMenu.transform.localPosition = ((!bPlayerIsAlive) ? 1 : (-1)) * ContinueButtonEndMenu.transform.localPosition;
+				RestartButtonEndMenu.transform.localPosition = (bPlayerIsAlive ? -1 : 1) * ContinueButtonEndMenu.transform.localPosition;
 				NextButtonEndMenu.gameObject.SetActiveRecursively(false);
 				SelectConflictButton.gameObject.SetActiveRecursively(false);
 				QuitButtonEndMenu.gameObject.SetActiveRecursively(!bPlayerIsAlive);

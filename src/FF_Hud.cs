@@ -104,8 +104,7 @@ public class FF_Hud : Hud
 		{
 			RestartButton.transform.localPosition += Vector3.down * 12.5f;
 		}
-		FF_CollectibleVisual[] colVisualArray = m_colVisualArray;
-		foreach (FF_CollectibleVisual colVisual in colVisualArray)
+		foreach (FF_CollectibleVisual colVisual in m_colVisualArray)
 		{
 			colVisual.ShowHide(false);
 		}
@@ -263,8 +262,7 @@ public class FF_Hud : Hud
 		}
 		if (m_bloodSpriteArray != null)
 		{
-			PackedSprite[] bloodSpriteArray = m_bloodSpriteArray;
-			foreach (PackedSprite packedSprite in bloodSpriteArray)
+			foreach (PackedSprite packedSprite in m_bloodSpriteArray)
 			{
 				packedSprite.GetComponent<Renderer>().enabled = false;
 			}
@@ -475,8 +473,7 @@ public class FF_Hud : Hud
 		{
 			Color color = Color.red;
 			color.a = m_playerCar.DamagesValue * 0.6f + 0.4f * Mathf.Sin(Time.time * 10f);
-			PackedSprite[] bloodSpriteArray = m_bloodSpriteArray;
-			foreach (PackedSprite packedSprite in bloodSpriteArray)
+			foreach (PackedSprite packedSprite in m_bloodSpriteArray)
 			{
 				packedSprite.SetColor(color);
 			}
@@ -591,8 +588,7 @@ public class FF_Hud : Hud
 		m_goTopCenterBlock.SetActiveRecursively(false);
 		if (m_bloodSpriteArray != null)
 		{
-			PackedSprite[] bloodSpriteArray = m_bloodSpriteArray;
-			foreach (PackedSprite packedSprite in bloodSpriteArray)
+			foreach (PackedSprite packedSprite in m_bloodSpriteArray)
 			{
 				packedSprite.GetComponent<Renderer>().enabled = false;
 			}
@@ -898,8 +894,7 @@ public class FF_Hud : Hud
 		{
 			if (m_nLastDmgValue == 0)
 			{
-				PackedSprite[] bloodSpriteArray = m_bloodSpriteArray;
-				foreach (PackedSprite packedSprite in bloodSpriteArray)
+				foreach (PackedSprite packedSprite in m_bloodSpriteArray)
 				{
 					packedSprite.GetComponent<Renderer>().enabled = true;
 				}
@@ -932,8 +927,7 @@ public class FF_Hud : Hud
 				{
 					fRatio = fTime / fTimer;
 					color.a = fAlpha + fAddValue * (1f - fRatio);
-					PackedSprite[] bloodSpriteArray = m_bloodSpriteArray;
-					foreach (PackedSprite packedSprite in bloodSpriteArray)
+					foreach (PackedSprite packedSprite in m_bloodSpriteArray)
 					{
 						packedSprite.SetColor(color);
 					}
@@ -942,10 +936,9 @@ public class FF_Hud : Hud
 				}
 				color.a = fAlpha;
 			}
-			PackedSprite[] bloodSpriteArray2 = m_bloodSpriteArray;
-			foreach (PackedSprite packedSprite2 in bloodSpriteArray2)
+			foreach (PackedSprite packedSprite in m_bloodSpriteArray)
 			{
-				packedSprite2.SetColor(color);
+				packedSprite.SetColor(color);
 			}
 		}
 	}

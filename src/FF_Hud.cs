@@ -486,9 +486,9 @@ public class FF_Hud : Hud
 				{
 					KamikazeSprite.GetComponent<Renderer>().enabled = true;
 				}
-				Color color2 = Color.white;
-				color2.a = Mathf.Sin(Time.time * 10f);
-				KamikazeSprite.SetColor(color2);
+				Color color = Color.white;
+				color.a = Mathf.Sin(Time.time * 10f);
+				KamikazeSprite.SetColor(color);
 			}
 			else if (KamikazeSprite.GetComponent<Renderer>().enabled)
 			{
@@ -830,8 +830,8 @@ public class FF_Hud : Hud
 			}
 			if (type == FF_CollectibleType.MISSILE)
 			{
-				string sMissileKey2 = "str_hud_missile" + ((nTotal > 1) ? "s" : string.Empty);
-				sTotalText += lwLangManager.GetInstance().GetString(sMissileKey2);
+				string sMissileKey = "str_hud_missile" + ((nTotal > 1) ? "s" : string.Empty);
+				sTotalText += lwLangManager.GetInstance().GetString(sMissileKey);
 			}
 			float textSize = 10f + fSize * GameSingleton.Instance.config.m_fTextEffectSizeFactor;
 			GameObject effectGo = FF_TextEffects.StartInstance(effectType, sValueText, textSize, Vector3.forward * 10f, 1f);

@@ -18,11 +18,11 @@ public class CutScene_SkyRotation : MonoBehaviour {
             m_rootTr = go.transform;
             if (m_rootTr != null)
             {
-                foreach (GameObject m_sceneObject in m_sceneObjectArray)
+                foreach (GameObject sceneObject in m_sceneObjectArray)
                 {
-                    if (m_sceneObject.transform.parent == null)
+                    if (sceneObject.transform.parent == null)
                     {
-                        m_sceneObject.transform.parent = m_rootTr;
+                        sceneObject.transform.parent = m_rootTr;
                     }
                 }
             }

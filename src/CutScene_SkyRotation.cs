@@ -34,9 +34,8 @@ public class CutScene_SkyRotation : MonoBehaviour {
         if (m_rootTr != null)
         {
             float speed = m_fSpeed * Time.time;
-            Quaternion quaternion = Quaternion.Euler(0, speed, 0);
 
-            m_rootTr.localRotation = quaternion;
+            m_rootTr.localRotation = Quaternion.Euler(0, speed, 0);
         }
     }
 	

@@ -634,16 +634,16 @@ public class Hud : MonoBehaviour
   {
     // Continuing from conflict 3 goes to 4. From 9 at difficulty 0 or 1, it moves to conflict 0 of
     // the next difficulty. From 9 at difficulty 2, the selection stays unchanged.
-    int nTrackCount = 9; // superConflictID
+    int nLastConflictIdx = 9; // superConflictID
     // The end-of-season and star flags are read before the selection advances, so they describe
     // the race just finished.
-    bool bIsEndOfSeason = m_context.selectedConflict == nTrackCount;
+    bool bIsEndOfSeason = m_context.selectedConflict == nLastConflictIdx;
     bool bIsStarWon = m_context.GetConflictState(m_context.m_difficulty, m_context.selectedConflict) == ConflictState.STAR;
 
     int nConflictIdx = m_context.selectedConflict;
     int nConflictDif = (int)m_context.m_difficulty;
 
-    if (nConflictIdx < nTrackCount)
+    if (nConflictIdx < nLastConflictIdx)
     {
       m_context.selectedConflict++;
     }

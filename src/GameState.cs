@@ -276,8 +276,8 @@ public class GameState : MonoBehaviour
 
         UnityEngine.Debug.Log("AllRenderers " + AllRenderers.Length);
 
-        Stopwatch timer = new Stopwatch();
-        timer.Start();
+        Stopwatch stopwatch = new Stopwatch();
+        stopwatch.Start();
 
         foreach (Renderer rd in AllRenderers)
         {
@@ -342,9 +342,9 @@ public class GameState : MonoBehaviour
 
         go.renderer.sharedMaterials = tmpMaterialArray;
 
-        timer.Stop();
-        UnityEngine.Debug.Log("GameState : PreloadAllTextures in " + timer.ElapsedMilliseconds + " ms");
-        timer = null;
+        stopwatch.Stop();
+        UnityEngine.Debug.Log("GameState : PreloadAllTextures in " + stopwatch.ElapsedMilliseconds + " ms");
+        stopwatch = null;
 
         yield return null;
 

@@ -1230,13 +1230,13 @@ public class GameState : MonoBehaviour
 
         if (m_context.raceMode == RaceMode.Multi)
         {
-            float fSpawnZSpacing = 3.0f;
-            float fMaxSpawnXPos = m_context.nOtherCount * fSpawnZSpacing;
+            float fSpawnXSpacing = 3.0f;
+            float fMaxSpawnXPos = m_context.nOtherCount * fSpawnXSpacing;
             float fSpawnXOffset = -fMaxSpawnXPos * 0.5f;
 
             for (int i = 0; i < m_context.nOtherCount; ++i)
             {
-                float fSpawnXPos = fSpawnXOffset + fSpawnZSpacing * m_context.others[i].nId;
+                float fSpawnXPos = fSpawnXOffset + fSpawnXSpacing * m_context.others[i].nId;
                 Vector3 vCarSpawnPos = vSpawnPos + Vector3.right * fSpawnXPos;
 
                 GameObject go = GameContext.Instantiate(AssetHolder.get().GetMenu_Car(m_context.others[i].nCarId),
@@ -1267,7 +1267,7 @@ public class GameState : MonoBehaviour
                 m_context.others[i].visualObj = go;
             }
 
-            vSpawnPos += Vector3.right * (fSpawnXOffset + fSpawnZSpacing * m_context.nNetPlayerId);
+            vSpawnPos += Vector3.right * (fSpawnXOffset + fSpawnXSpacing * m_context.nNetPlayerId);
         }
 
         playerObj = GameContext.Instantiate(AssetHolder.get().GetPlayable_Car(m_context.selectedCar), vSpawnPos, qSpawnRot);

@@ -467,9 +467,9 @@ public class GameState : MonoBehaviour
             switch (m_context.raceMode)
             {
                 case RaceMode.Career:
-                    CupConfig concup = assetHolder.GetCupConfig(m_context.cupIdx);
+                    CupConfig cupConfig = assetHolder.GetCupConfig(m_context.cupIdx);
 
-                    m_race = concup.m_Races[m_context.cupRaceIdx];
+                    m_race = cupConfig.m_Races[m_context.cupRaceIdx];
                     break;
 
 				case RaceMode.Multi:

@@ -306,10 +306,9 @@ public class FF_Hud : Hud
 	protected override void UpdateHUD()
 	{
 		m_context.BackAndroidButton(null, this);
-		FF_ControlsPopup controlsPopup;
 		if (Input.GetButtonDown("Back") && FF_ControlsPopup.IsPopupOpened())
 		{
-			controlsPopup = FF_ControlsPopup.GetInstance();
+			FF_ControlsPopup controlsPopup = FF_ControlsPopup.GetInstance();
 			controlsPopup.OnValidation();
 		}
 		if (iOSButtons != null && iOSButtons.active)

@@ -468,7 +468,7 @@ public class FF_Hud : Hud
 				m_nLastDmgValue = nDamages;
 			}
 		}
-		if (m_bloodSpriteArray != null && m_playerCar.DamagesValue >= 0.8f)
+		if (m_bloodSpriteArray != null && m_playerCar.DamagesValue >= m_fBloodStartBlinkCoef)
 		{
 			Color color = Color.red;
 			color.a = m_playerCar.DamagesValue * 0.6f + 0.4f * Mathf.Sin(Time.time * 10f);
@@ -899,7 +899,7 @@ public class FF_Hud : Hud
 				}
 			}
 			float damagesValue = m_playerCar.DamagesValue;
-			if (damagesValue < 0.8f)
+			if (damagesValue < m_fBloodStartBlinkCoef)
 			{
 				Color color = Color.red;
 				color.a = damagesValue * 0.75f;

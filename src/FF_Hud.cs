@@ -1077,13 +1077,13 @@ public class FF_Hud : Hud
 
 	public void ApplyWorldTargetToScreenPos(Vector3 v3Target, Transform tr, float fRatio)
 	{
-		Camera cZCamera = GameSingleton.Instance.gameState.GetCZCamera();
+		Camera czCamera = GameSingleton.Instance.gameState.GetCZCamera();
 		Camera hudCamera = HudCamera;
-		Vector3 screenPos = cZCamera.WorldToScreenPoint(v3Target);
+		Vector3 screenPos = czCamera.WorldToScreenPoint(v3Target);
 		Vector3 position = tr.position;
 		float fHeight = hudCamera.orthographicSize * 2f;
-		float fX = (screenPos.x / cZCamera.pixelWidth - 0.5f) * fHeight * hudCamera.aspect;
-		float fY = (screenPos.y / cZCamera.pixelHeight - 0.5f) * fHeight;
+		float fX = (screenPos.x / czCamera.pixelWidth - 0.5f) * fHeight * hudCamera.aspect;
+		float fY = (screenPos.y / czCamera.pixelHeight - 0.5f) * fHeight;
 		position.x = Mathf.Lerp(position.x, fX, fRatio);
 		position.y = Mathf.Lerp(position.y, fY, fRatio);
 		tr.position = position;

@@ -18,11 +18,11 @@ public class CutScene_SkyRotation : MonoBehaviour {
             m_rootTr = go.transform;
             if (m_rootTr != null)
             {
-                foreach (GameObject m_sceneObject in m_sceneObjectArray)
+                foreach (GameObject sceneObject in m_sceneObjectArray)
                 {
-                    if (m_sceneObject.transform.parent == null)
+                    if (sceneObject.transform.parent == null)
                     {
-                        m_sceneObject.transform.parent = m_rootTr;
+                        sceneObject.transform.parent = m_rootTr;
                     }
                 }
             }
@@ -34,9 +34,8 @@ public class CutScene_SkyRotation : MonoBehaviour {
         if (m_rootTr != null)
         {
             float speed = m_fSpeed * Time.time;
-            Quaternion quaternion = Quaternion.Euler(0, speed, 0);
 
-            m_rootTr.localRotation = quaternion;
+            m_rootTr.localRotation = Quaternion.Euler(0, speed, 0);
         }
     }
 	

@@ -104,8 +104,7 @@ public class FF_Hud : Hud
 		{
 			RestartButton.transform.localPosition += Vector3.down * 12.5f;
 		}
-		FF_CollectibleVisual[] colVisualArray = m_colVisualArray;
-		foreach (FF_CollectibleVisual colVisual in colVisualArray)
+		foreach (FF_CollectibleVisual colVisual in m_colVisualArray)
 		{
 			colVisual.ShowHide(false);
 		}
@@ -218,11 +217,11 @@ public class FF_Hud : Hud
 			OtherPreviousScoreText.Text = "0";
 			OtherScoreText.Text = "0";
 		}
-		if ((bool)MissilesText && m_playerCar != null)
+		if (MissilesText && m_playerCar != null)
 		{
 			MissilesText.Text = "x" + m_playerCar.m_nMissileCount;
 		}
-		if ((bool)DistanceToBossText)
+		if (DistanceToBossText)
 		{
 			GameState gameState = GameSingleton.Instance.gameState;
 			VehicleAdapter vehicle = gameState.playerObj.GetComponent<VehicleAdapter>();
@@ -235,7 +234,7 @@ public class FF_Hud : Hud
 				BossLifeSlider.gameObject.SetActiveRecursively(false);
 			}
 		}
-		if ((bool)FlightTimeText && m_playerCar != null)
+		if (FlightTimeText && m_playerCar != null)
 		{
 			FlightTimeText.Text = m_playerCar.FlyingTime.ToString("#0") + "s";
 		}
@@ -247,24 +246,23 @@ public class FF_Hud : Hud
 		{
 			OverheatSlider.Value = 0.1f;
 		}
-		if ((bool)DamagesText && m_playerCar != null)
+		if (DamagesText && m_playerCar != null)
 		{
 			DamagesPreviousText.color.a = 0f;
 			DamagesPreviousText.Text = m_playerCar.DamagesPercent.ToString("#0") + "%";
 			DamagesText.Text = m_playerCar.DamagesPercent.ToString("#0") + "%";
 		}
-		if ((bool)DamagesSlider && m_playerCar != null)
+		if (DamagesSlider && m_playerCar != null)
 		{
 			DamagesSlider.Value = m_playerCar.DamagesValue;
 		}
-		if ((bool)DamagesSprite)
+		if (DamagesSprite)
 		{
 			DamagesSprite.PlayAnim(0);
 		}
 		if (m_bloodSpriteArray != null)
 		{
-			PackedSprite[] bloodSpriteArray = m_bloodSpriteArray;
-			foreach (PackedSprite packedSprite in bloodSpriteArray)
+			foreach (PackedSprite packedSprite in m_bloodSpriteArray)
 			{
 				packedSprite.GetComponent<Renderer>().enabled = false;
 			}
@@ -273,11 +271,11 @@ public class FF_Hud : Hud
 		{
 			KamikazeSprite.GetComponent<Renderer>().enabled = false;
 		}
-		if ((bool)AltitudeSprite && (bool)AltitudeBkgSprite)
+		if (AltitudeSprite && AltitudeBkgSprite)
 		{
 			AltitudeSprite.transform.parent.gameObject.SetActiveRecursively(false);
 		}
-		if ((bool)SpeedSprite)
+		if (SpeedSprite)
 		{
 			SpeedSprite.transform.parent.gameObject.SetActiveRecursively(false);
 		}
@@ -297,7 +295,7 @@ public class FF_Hud : Hud
 		if (Input.GetMouseButtonDown(0) && !GameContext.isPaused && !m_bIsUsingFlyButton && !m_bIsUsingGunButton && !m_bIsUsingMissileButton && Time.time - GameContext.m_fQuitPauseTimer > 0.3f)
 		{
 			Vector3 mousePosition = Input.mousePosition;
-			if (Mathf.Abs(mousePosition.x - (float)Screen.width * 0.5f) < (float)Screen.width * 0.4f && Mathf.Abs(mousePosition.y - (float)Screen.height * 0.5f) < (float)Screen.height * 0.4f)
+			if (Mathf.Abs(mousePosition.x - Screen.width * 0.5f) < Screen.width * 0.4f && Mathf.Abs(mousePosition.y - Screen.height * 0.5f) < Screen.height * 0.4f)
 			{
 				return true;
 			}
@@ -308,10 +306,9 @@ public class FF_Hud : Hud
 	protected override void UpdateHUD()
 	{
 		m_context.BackAndroidButton(null, this);
-		FF_ControlsPopup controlsPopup;
 		if (Input.GetButtonDown("Back") && FF_ControlsPopup.IsPopupOpened())
 		{
-			controlsPopup = FF_ControlsPopup.GetInstance();
+			FF_ControlsPopup controlsPopup = FF_ControlsPopup.GetInstance();
 			controlsPopup.OnValidation();
 		}
 		if (iOSButtons != null && iOSButtons.active)
@@ -335,7 +332,7 @@ public class FF_Hud : Hud
 			bool bIsUsingFlyButton = m_bIsUsingFlyButton;
 			if (m_flyUpButton != null && m_flyUpButton.gameObject.active)
 			{
-				m_bIsUsingFlyButton = ((m_flyUpButton.controlState != UIButton.CONTROL_STATE.ACTIVE) ? false : true);
+				m_bIsUsingFlyButton = m_flyUpButton.controlState == UIButton.CONTROL_STATE.ACTIVE;
 				if (bIsUsingFlyButton && !m_bIsUsingFlyButton)
 				{
 					ChangeFlyButtonState(false);
@@ -343,13 +340,13 @@ public class FF_Hud : Hud
 			}
 			else if (m_flyDownButton != null && m_flyDownButton.gameObject.active)
 			{
-				m_bIsUsingFlyButton = ((m_flyDownButton.controlState != UIButton.CONTROL_STATE.ACTIVE) ? false : true);
+				m_bIsUsingFlyButton = m_flyDownButton.controlState == UIButton.CONTROL_STATE.ACTIVE;
 				if (bIsUsingFlyButton && !m_bIsUsingFlyButton)
 				{
 					ChangeFlyButtonState(true);
 				}
 			}
-			m_bIsFlyButtonPushed = (!bIsUsingFlyButton && m_bIsUsingFlyButton) ? true : false;
+			m_bIsFlyButtonPushed = !bIsUsingFlyButton && m_bIsUsingFlyButton;
 		}
 		GameState gameState = GameSingleton.Instance.gameState;
 		if (m_playerCar == null)
@@ -452,7 +449,7 @@ public class FF_Hud : Hud
 					DamagesPreviousText.color.a = 255f;
 					DamageTextEffect(nDamageDelta);
 					string text = "-" + nDamageDelta + "%";
-					float textSize = 10f + (float)nDamageDelta * 2f * GameSingleton.Instance.config.m_fTextEffectSizeFactor;
+					float textSize = 10f + nDamageDelta * 2f * GameSingleton.Instance.config.m_fTextEffectSizeFactor;
 					GameObject effectGo = FF_TextEffects.StartInstance(FF_TextEffectType.DAMAGES, text, textSize, Vector3.forward * 10f, 1f);
 					if (effectGo != null)
 					{
@@ -471,12 +468,11 @@ public class FF_Hud : Hud
 				m_nLastDmgValue = nDamages;
 			}
 		}
-		if (m_bloodSpriteArray != null && m_playerCar.DamagesValue >= 0.8f)
+		if (m_bloodSpriteArray != null && m_playerCar.DamagesValue >= m_fBloodStartBlinkCoef)
 		{
 			Color color = Color.red;
 			color.a = m_playerCar.DamagesValue * 0.6f + 0.4f * Mathf.Sin(Time.time * 10f);
-			PackedSprite[] bloodSpriteArray = m_bloodSpriteArray;
-			foreach (PackedSprite packedSprite in bloodSpriteArray)
+			foreach (PackedSprite packedSprite in m_bloodSpriteArray)
 			{
 				packedSprite.SetColor(color);
 			}
@@ -489,9 +485,9 @@ public class FF_Hud : Hud
 				{
 					KamikazeSprite.GetComponent<Renderer>().enabled = true;
 				}
-				Color color2 = Color.white;
-				color2.a = Mathf.Sin(Time.time * 10f);
-				KamikazeSprite.SetColor(color2);
+				Color color = Color.white;
+				color.a = Mathf.Sin(Time.time * 10f);
+				KamikazeSprite.SetColor(color);
 			}
 			else if (KamikazeSprite.GetComponent<Renderer>().enabled)
 			{
@@ -559,7 +555,7 @@ public class FF_Hud : Hud
 	{
 		m_bEndingPhase = true;
 		m_context.m_cheatCodes.m_bIsEnabled = true;
-		GameObject player = ((!(m_playerCar != null)) ? ((GameObject)null) : m_playerCar.gameObject);
+		GameObject player = (m_playerCar != null) ? m_playerCar.gameObject : null;
 		bool bPlayerIsAlive = fPlayerLife > 0f;
 		if (iOSButtons != null)
 		{
@@ -591,8 +587,7 @@ public class FF_Hud : Hud
 		m_goTopCenterBlock.SetActiveRecursively(false);
 		if (m_bloodSpriteArray != null)
 		{
-			PackedSprite[] bloodSpriteArray = m_bloodSpriteArray;
-			foreach (PackedSprite packedSprite in bloodSpriteArray)
+			foreach (PackedSprite packedSprite in m_bloodSpriteArray)
 			{
 				packedSprite.GetComponent<Renderer>().enabled = false;
 			}
@@ -662,12 +657,12 @@ public class FF_Hud : Hud
 			bool bIsRaceInMulti = m_context.raceMode == RaceMode.Multi;
 			EndScoreData endScoreData = new EndScoreData();
 			endScoreData.m_data[0].fValue = fPlayerLife;
-			endScoreData.m_data[1].fValue = ((!(m_playerCar != null)) ? 0f : ((float)m_playerCar.m_nMissileCount));
+			endScoreData.m_data[1].fValue = (m_playerCar != null) ? m_playerCar.m_nMissileCount : 0f;
 			endScoreData.m_data[5].fValue = GameSingleton.Instance.gameState.m_fDistanceToBossRatio;
 			endScoreData.m_data[2] = scoreData.m_data[2];
 			endScoreData.m_data[4] = scoreData.m_data[4];
 			endScoreData.m_data[3] = scoreData.m_data[3];
-			endScoreData.m_data[6].fValue = ((!(m_playerCar != null)) ? 0f : m_playerCar.ComputeShootPrecisionRatio());
+			endScoreData.m_data[6].fValue = (m_playerCar != null) ? m_playerCar.ComputeShootPrecisionRatio() : 0f;
 			endScoreData.ComputeTotalScore();
 			if (bIsRaceInMulti && !GameContext.NET_USE_SINGLE_TEST)
 			{
@@ -712,7 +707,7 @@ public class FF_Hud : Hud
 			{
 				ContinueButtonEndMenu.gameObject.SetActiveRecursively(bPlayerIsAlive);
 				RestartButtonEndMenu.gameObject.SetActiveRecursively(true);
-				RestartButtonEndMenu.transform.localPosition = ((!bPlayerIsAlive) ? 1 : (-1)) * ContinueButtonEndMenu.transform.localPosition;
+				RestartButtonEndMenu.transform.localPosition = (bPlayerIsAlive ? -1 : 1) * ContinueButtonEndMenu.transform.localPosition;
 				NextButtonEndMenu.gameObject.SetActiveRecursively(false);
 				SelectConflictButton.gameObject.SetActiveRecursively(false);
 				QuitButtonEndMenu.gameObject.SetActiveRecursively(!bPlayerIsAlive);
@@ -834,8 +829,8 @@ public class FF_Hud : Hud
 			}
 			if (type == FF_CollectibleType.MISSILE)
 			{
-				string sMissileKey2 = "str_hud_missile" + ((nTotal > 1) ? "s" : string.Empty);
-				sTotalText += lwLangManager.GetInstance().GetString(sMissileKey2);
+				string sMissileKey = "str_hud_missile" + ((nTotal > 1) ? "s" : string.Empty);
+				sTotalText += lwLangManager.GetInstance().GetString(sMissileKey);
 			}
 			float textSize = 10f + fSize * GameSingleton.Instance.config.m_fTextEffectSizeFactor;
 			GameObject effectGo = FF_TextEffects.StartInstance(effectType, sValueText, textSize, Vector3.forward * 10f, 1f);
@@ -898,14 +893,13 @@ public class FF_Hud : Hud
 		{
 			if (m_nLastDmgValue == 0)
 			{
-				PackedSprite[] bloodSpriteArray = m_bloodSpriteArray;
-				foreach (PackedSprite packedSprite in bloodSpriteArray)
+				foreach (PackedSprite packedSprite in m_bloodSpriteArray)
 				{
 					packedSprite.GetComponent<Renderer>().enabled = true;
 				}
 			}
 			float damagesValue = m_playerCar.DamagesValue;
-			if (damagesValue < 0.8f)
+			if (damagesValue < m_fBloodStartBlinkCoef)
 			{
 				Color color = Color.red;
 				color.a = damagesValue * 0.75f;
@@ -932,8 +926,7 @@ public class FF_Hud : Hud
 				{
 					fRatio = fTime / fTimer;
 					color.a = fAlpha + fAddValue * (1f - fRatio);
-					PackedSprite[] bloodSpriteArray = m_bloodSpriteArray;
-					foreach (PackedSprite packedSprite in bloodSpriteArray)
+					foreach (PackedSprite packedSprite in m_bloodSpriteArray)
 					{
 						packedSprite.SetColor(color);
 					}
@@ -942,10 +935,9 @@ public class FF_Hud : Hud
 				}
 				color.a = fAlpha;
 			}
-			PackedSprite[] bloodSpriteArray2 = m_bloodSpriteArray;
-			foreach (PackedSprite packedSprite2 in bloodSpriteArray2)
+			foreach (PackedSprite packedSprite in m_bloodSpriteArray)
 			{
-				packedSprite2.SetColor(color);
+				packedSprite.SetColor(color);
 			}
 		}
 	}
@@ -1085,13 +1077,13 @@ public class FF_Hud : Hud
 
 	public void ApplyWorldTargetToScreenPos(Vector3 v3Target, Transform tr, float fRatio)
 	{
-		Camera cZCamera = GameSingleton.Instance.gameState.GetCZCamera();
+		Camera czCamera = GameSingleton.Instance.gameState.GetCZCamera();
 		Camera hudCamera = HudCamera;
-		Vector3 screenPos = cZCamera.WorldToScreenPoint(v3Target);
+		Vector3 screenPos = czCamera.WorldToScreenPoint(v3Target);
 		Vector3 position = tr.position;
 		float fHeight = hudCamera.orthographicSize * 2f;
-		float fX = (screenPos.x / (float)cZCamera.pixelWidth - 0.5f) * fHeight * hudCamera.aspect;
-		float fY = (screenPos.y / (float)cZCamera.pixelHeight - 0.5f) * fHeight;
+		float fX = (screenPos.x / czCamera.pixelWidth - 0.5f) * fHeight * hudCamera.aspect;
+		float fY = (screenPos.y / czCamera.pixelHeight - 0.5f) * fHeight;
 		position.x = Mathf.Lerp(position.x, fX, fRatio);
 		position.y = Mathf.Lerp(position.y, fY, fRatio);
 		tr.position = position;

@@ -253,10 +253,10 @@ public class GameState : MonoBehaviour
             netMsg.SendRcpMsgCarInfos(m_context.nNetPlayerId, m_context.selectedCar,
                                       m_context.GetCurrentCarBrakeLightsId(),
                                       m_context.GetCurrentCarStickerId(),
-                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)Upgrades.TURBO),
-                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)Upgrades.RIMS),
-                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)Upgrades.BULL),
-                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)Upgrades.SPOILER),
+                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)UpgradeType.BODY),
+                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)UpgradeType.MOTOR),
+                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)UpgradeType.RIMS),
+                                      m_context.IsUpgradeEquiped(m_context.selectedCar, (int)UpgradeType.WINGS),
                                       m_context.GetPlayerName());
         }
 
@@ -276,8 +276,8 @@ public class GameState : MonoBehaviour
 
         UnityEngine.Debug.Log("AllRenderers " + AllRenderers.Length);
 
-        Stopwatch timer = new Stopwatch();
-        timer.Start();
+        Stopwatch stopwatch = new Stopwatch();
+        stopwatch.Start();
 
         foreach (Renderer rd in AllRenderers)
         {
@@ -292,7 +292,7 @@ public class GameState : MonoBehaviour
             }
         }
 
-        int nExplosionCount = 8;
+        int nExplosionCount = (int)FF_ExplosionType.Count;
 
         for (int i = 0; i < nExplosionCount; ++i)
         {
@@ -342,9 +342,9 @@ public class GameState : MonoBehaviour
 
         go.renderer.sharedMaterials = tmpMaterialArray;
 
-        timer.Stop();
-        UnityEngine.Debug.Log("GameState : PreloadAllTextures in " + timer.ElapsedMilliseconds + " ms");
-        timer = null;
+        stopwatch.Stop();
+        UnityEngine.Debug.Log("GameState : PreloadAllTextures in " + stopwatch.ElapsedMilliseconds + " ms");
+        stopwatch = null;
 
         yield return null;
 
@@ -467,9 +467,9 @@ public class GameState : MonoBehaviour
             switch (m_context.raceMode)
             {
                 case RaceMode.Career:
-                    CupConfig concup = assetHolder.GetCupConfig(m_context.cupIdx);
+                    CupConfig cupConfig = assetHolder.GetCupConfig(m_context.cupIdx);
 
-                    m_race = concup.m_Races[m_context.cupRaceIdx];
+                    m_race = cupConfig.m_Races[m_context.cupRaceIdx];
                     break;
 
 				case RaceMode.Multi:
@@ -750,7 +750,7 @@ public class GameState : MonoBehaviour
 
     private void InitCamera(TrackConfig trackConfig)
     {
-        m_CameraObj = GameContext.Instantiate(AssetHolder.get().Camera_Prefab) as GameObject;
+        m_CameraObj = GameContext.Instantiate(AssetHolder.get().Camera_Prefab);
         m_CZCamera = m_CameraObj.GetComponent<CZCamera>();
         m_CameraSmooth = m_CameraObj.GetComponent<CamSmoothFollow>();
 
@@ -1039,7 +1039,7 @@ public class GameState : MonoBehaviour
         }
 
         PathPoint pathPoint = pathWrapper[nLineSpawnIndex];
-        GameObject finishLine = GameContext.Instantiate(AssetHolder.get().GetFinishLine()) as GameObject;
+        GameObject finishLine = GameContext.Instantiate(AssetHolder.get().GetFinishLine());
 
         Transform lineTransform = finishLine.transform;
         lineTransform.parent = parent;
@@ -1074,7 +1074,7 @@ public class GameState : MonoBehaviour
     private void InitHUD()
     {
         AssetHolder assetHolder = AssetHolder.get();
-        GameObject go = GameContext.Instantiate(assetHolder.Hud_Prefab) as GameObject;
+        GameObject go = GameContext.Instantiate(assetHolder.Hud_Prefab);
         hud = go.GetComponent<FF_Hud>();
     }
 
@@ -1107,8 +1107,8 @@ public class GameState : MonoBehaviour
 
         if (m_MainLight == null)
         {
-            GameObject goML = GameContext.Instantiate(trackConfig.MainLight) as GameObject;
-            m_MainLight = goML.GetComponentInChildren<Light>() as Light;
+            GameObject goML = GameContext.Instantiate(trackConfig.MainLight);
+            m_MainLight = goML.GetComponentInChildren<Light>();
         }
 
         if (Shader.globalMaximumLOD > 200)
@@ -1230,27 +1230,27 @@ public class GameState : MonoBehaviour
 
         if (m_context.raceMode == RaceMode.Multi)
         {
-            float fSpawnZSpacing = 3.0f;
-            float fMaxSpawnXPos = m_context.nOtherCount * fSpawnZSpacing;
+            float fSpawnXSpacing = 3.0f;
+            float fMaxSpawnXPos = m_context.nOtherCount * fSpawnXSpacing;
             float fSpawnXOffset = -fMaxSpawnXPos * 0.5f;
 
             for (int i = 0; i < m_context.nOtherCount; ++i)
             {
-                float fSpawnXPos = fSpawnXOffset + fSpawnZSpacing * m_context.others[i].nId;
+                float fSpawnXPos = fSpawnXOffset + fSpawnXSpacing * m_context.others[i].nId;
                 Vector3 vCarSpawnPos = vSpawnPos + Vector3.right * fSpawnXPos;
 
                 GameObject go = GameContext.Instantiate(AssetHolder.get().GetMenu_Car(m_context.others[i].nCarId),
-                                             vCarSpawnPos, qSpawnRot) as GameObject;
+                                             vCarSpawnPos, qSpawnRot);
                 go.tag = "Ghost";
                 go.layer = LayerMask.NameToLayer("Ghost");
 
-                lwCar_Custom custom = go.GetComponent<lwCar_Custom>() as lwCar_Custom;
+                lwCar_Custom custom = go.GetComponent<lwCar_Custom>();
                 if (custom != null)
                 {
                     custom.SetSticker(assetHolder.GetStickerSet(m_context.others[i].nCarId, m_context.others[i].nStickerId));
                 }
 
-                lwCar_Upgrades upgrades = go.GetComponent<lwCar_Upgrades>() as lwCar_Upgrades;
+                lwCar_Upgrades upgrades = go.GetComponent<lwCar_Upgrades>();
                 if (upgrades != null)
                 {
                     bool[] launchUpgradesUnlocked = new bool[4];
@@ -1267,10 +1267,10 @@ public class GameState : MonoBehaviour
                 m_context.others[i].visualObj = go;
             }
 
-            vSpawnPos += Vector3.right * (fSpawnXOffset + fSpawnZSpacing * m_context.nNetPlayerId);
+            vSpawnPos += Vector3.right * (fSpawnXOffset + fSpawnXSpacing * m_context.nNetPlayerId);
         }
 
-        playerObj = GameContext.Instantiate(AssetHolder.get().GetPlayable_Car(m_context.selectedCar), vSpawnPos, qSpawnRot) as GameObject;
+        playerObj = GameContext.Instantiate(AssetHolder.get().GetPlayable_Car(m_context.selectedCar), vSpawnPos, qSpawnRot);
 
         if (GameContext.NO_CAR)
         {
@@ -1320,7 +1320,7 @@ public class GameState : MonoBehaviour
             }
         }
 
-        playerStats = playerObj.GetComponent<lwCar_Stats>() as lwCar_Stats;
+        playerStats = playerObj.GetComponent<lwCar_Stats>();
 
         if (dynamicRoad != null)
         {
@@ -1340,7 +1340,7 @@ public class GameState : MonoBehaviour
 
         GameObject hardShadow = null;
 
-        hardShadow = GameContext.Instantiate(AssetHolder.get().GetHardShadowPrefab(), cargp.VisualRoot.position) as GameObject;
+        hardShadow = GameContext.Instantiate(AssetHolder.get().GetHardShadowPrefab(), cargp.VisualRoot.position);
         hardShadow.transform.parent = cargp.m_interpolateRoot;
         hardShadow.transform.localScale = new Vector3(2.7f, 1, 2.2f);
         hardShadow.transform.localPosition += Vector3.up * 0.1f;
@@ -1364,11 +1364,11 @@ public class GameState : MonoBehaviour
         // blob shadow test
         if (bUseBlobShadow)
         {
-            softShadow = GameContext.Instantiate(AssetHolder.get().GetProjShadowPrefab(), cargp.VisualRoot.position) as GameObject;
+            softShadow = GameContext.Instantiate(AssetHolder.get().GetProjShadowPrefab(), cargp.VisualRoot.position);
         }
         else
         {
-            softShadow = GameContext.Instantiate(AssetHolder.get().GetSoftShadowPrefab(), cargp.VisualRoot.position) as GameObject;
+            softShadow = GameContext.Instantiate(AssetHolder.get().GetSoftShadowPrefab(), cargp.VisualRoot.position);
         }
 
         softShadow.transform.parent = cargp.m_interpolateRoot;
@@ -1391,7 +1391,7 @@ public class GameState : MonoBehaviour
             playerfx.m_bUseBlobShadow = bUseBlobShadow;
         }
 
-        lwCar_Visuals Carvisuals = playerObj.GetComponent<lwCar_Visuals>() as lwCar_Visuals;
+        lwCar_Visuals Carvisuals = playerObj.GetComponent<lwCar_Visuals>();
         FF_FlyingCar FlyingComponent = playerObj.AddComponent<FF_FlyingCar>();
 
         if ((FlyingComponent != null)
@@ -2274,9 +2274,9 @@ public class GameState : MonoBehaviour
 		otherRb.useGravity = true;
 		
 		Joint joint = cutSceneObj.gameObject.GetComponent<Joint>();
-		Rigidbody jointBody = (bool)joint ? joint.connectedBody : null;
+		Rigidbody jointBody = joint ? joint.connectedBody : null;
 		
-		if((bool)joint)
+		if(joint)
 		{
 			m_CutsceneMass.transform.position		= joint.transform.position;
 			m_CutsceneMass.transform.rotation		= joint.transform.rotation;
@@ -2322,7 +2322,7 @@ public class GameState : MonoBehaviour
 			
 			if(cargp.m_bReplayHit && !explosionTriggered)
 			{
-				TrafficVisual[] visuals = cutSceneObj.GetComponents<TrafficVisual>() as TrafficVisual[];
+				TrafficVisual[] visuals = cutSceneObj.GetComponents<TrafficVisual>();
 				foreach(TrafficVisual visual in visuals)
 				{
 					visual.SetHeadLights(false);
@@ -2364,7 +2364,7 @@ public class GameState : MonoBehaviour
 				explosionTriggered = true;
 			}
 			
-			foreach(TrafficVisual visual in cutSceneObj.GetComponents<TrafficVisual>() as TrafficVisual[])
+			foreach(TrafficVisual visual in cutSceneObj.GetComponents<TrafficVisual>())
 			{
 				visual.UpdateWheelsRotation(fOtherSpeed, 0f);
 			}
@@ -2380,7 +2380,7 @@ public class GameState : MonoBehaviour
 		
 		cargp.Respawn(spawnPos, spawnRot);
 		
-		if((bool)joint)
+		if(joint)
 		{
 			m_CutsceneMass.transform.position = Vector3.zero;
 			m_CutsceneMass.transform.rotation = Quaternion.identity;

@@ -258,8 +258,8 @@ public class Hud : MonoBehaviour
     // initializing.
     if (!m_bEndingPhase)
     {
-      GameState GameState = GameSingleton.Instance.gameState;
-      if (!GameState || (GameState.phase == GameState.Phase.Initialization))
+      GameState gameState = GameSingleton.Instance.gameState;
+      if (!gameState || (gameState.phase == GameState.Phase.Initialization))
       {
         return;
       }
@@ -362,19 +362,19 @@ public class Hud : MonoBehaviour
       // path units per metre, 100 units gives 50, shown as 50m, or 55yd after the 1.0936133
       // metre-to-yard factor. There is an empty result without a path adapter, and a value that
       // rounds to 0 prints no digits under the # format.
-      float fMuppet = 1 / GameSingleton.Instance.pathAdapter.meter2VisualPathIndex;
+      float fMetersPerPathIndex = 1 / GameSingleton.Instance.pathAdapter.meter2VisualPathIndex;
 
       // show miles per hour / yards
       if (m_context.bShowMph)
       {
-        float fMuppetYard = fMuppet * 1.0936133f;
+        float fYardsPerPathIndex = fMetersPerPathIndex * 1.0936133f;
 
-        sDistance = Mathf.Round(fDistance * fMuppetYard).ToString("#") + "yd";
+        sDistance = Mathf.Round(fDistance * fYardsPerPathIndex).ToString("#") + "yd";
       }
       // show kilometers per hour / meters
       else
       {
-        sDistance = Mathf.Round(fDistance * fMuppet).ToString("#") + "m";
+        sDistance = Mathf.Round(fDistance * fMetersPerPathIndex).ToString("#") + "m";
       }
     }
 
@@ -407,9 +407,9 @@ public class Hud : MonoBehaviour
   /// </summary>
   public void Pause(bool bIsPausedByOther)
   {
-    GameState GameState = GameSingleton.Instance.gameState;
+    GameState gameState = GameSingleton.Instance.gameState;
     // Pausing is refused in any phase other than Racing.
-    if (GameState.phase != GameState.Phase.Racing)
+    if (gameState.phase != GameState.Phase.Racing)
     {
       return;
     }
@@ -513,11 +513,11 @@ public class Hud : MonoBehaviour
 
   protected void BackToMenu(IUIObject obj)
   {
-    GameState GameState = GameSingleton.Instance.gameState;
+    GameState gameState = GameSingleton.Instance.gameState;
 
     // In multiplayer, leaving before the race ends tells the peer; after the end of the race no
     // message is sent.
-    if (m_context.raceMode == RaceMode.Multi && !GameState.m_bEndOfRace)
+    if (m_context.raceMode == RaceMode.Multi && !gameState.m_bEndOfRace)
     {
       m_context.netRcpMsg.SendRcpMsgMainMenu();
     }
@@ -634,16 +634,16 @@ public class Hud : MonoBehaviour
   {
     // Continuing from conflict 3 goes to 4. From 9 at difficulty 0 or 1, it moves to conflict 0 of
     // the next difficulty. From 9 at difficulty 2, the selection stays unchanged.
-    int nTrackCount = 9; // superConflictID
+    int nLastConflictIdx = 9; // superConflictID
     // The end-of-season and star flags are read before the selection advances, so they describe
     // the race just finished.
-    bool bIsEndOfSeason = m_context.selectedConflict == nTrackCount;
+    bool bIsEndOfSeason = m_context.selectedConflict == nLastConflictIdx;
     bool bIsStarWon = m_context.GetConflictState(m_context.m_difficulty, m_context.selectedConflict) == ConflictState.STAR;
 
     int nConflictIdx = m_context.selectedConflict;
     int nConflictDif = (int)m_context.m_difficulty;
 
-    if (nConflictIdx < nTrackCount)
+    if (nConflictIdx < nLastConflictIdx)
     {
       m_context.selectedConflict++;
     }

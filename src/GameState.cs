@@ -2471,9 +2471,4 @@ public class GameState : MonoBehaviour
         Racing,
         EndOfRace
     }
-
-    enum Upgrades
-    {
-        BULL, RIMS, SPOILER, TURBO
-    }
 }
